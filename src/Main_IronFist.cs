@@ -1,0 +1,47 @@
+using UnityEngine;
+using System.Collections;
+
+using gConstant;
+using gClass;
+
+/// <summary>
+/// Hero that grants a FIST damage aura of m_iValue1 and summons an ally FIST unit every
+/// m_fSummonTime seconds.
+/// </summary>
+public class Main_IronFist : MainCharacterBase
+{
+    protected float m_fSummonTime = 30f;
+
+    public override void InitMainCharacter()
+    {
+        // The aura and the summoning loop start only if FIST unit info exists.
+        if (GameDataManager.Instance.m_cDefenceControl.GetElementalUnitInfo(GameManager.Elemental.FIST) != null)
+        {
+            Hero_Aura_State Hawng_Aura = CreateUnitBuffState(GameManager.Elemental.FIST, Unit_Buff_Type.DAMAGEUP, m_iValue1);
+            SetBuffState(Hawng_Aura);
+
+            StartCoroutine(SummonUnit());
+        }
+    }
+
+    IEnumerator SummonUnit()
+    {
+
+        while (true)
+        {
+            yield return new WaitForSeconds(m_fSummonTime);
+
+            m_Animator.SetAnimationTrigger(HeroAnimationControll.HeroAction.ACTION);
+        }
+    }
+
+    public override void UsedSkill()
+    {
+        if (GameDataManager.Instance.m_cDefenceControl != null)
+        {
+            // The unit itself is created here, when the animation event fires, not in the timer
+            // loop.
+            GameDataManager.Instance.m_cDefenceControl.CreateUnit(GameManager.Elemental.FIST, DefenceGameControl.BaseCamp.Ally, "Ally");
+        }
+    }
+}

@@ -1,0 +1,46 @@
+using UnityEngine;
+using System.Collections;
+
+using gConstant;
+using gClass;
+
+/// <summary>
+/// Hero that grants a SPEAR damage aura of m_iValue1 and summons an ally SPEAR unit every
+/// m_fSummonTime seconds.
+/// </summary>
+public class Main_Piker : MainCharacterBase
+{
+    protected float m_fSummonTime = 30f;
+
+    public override void InitMainCharacter()
+    {
+        // The aura and the summoning loop start only if SPEAR unit info exists.
+        if (GameDataManager.Instance.m_cDefenceControl.GetElementalUnitInfo(GameManager.Elemental.SPEAR) != null)
+        {
+            Hero_Aura_State Hawng_Aura = CreateUnitBuffState(GameManager.Elemental.SPEAR, Unit_Buff_Type.DAMAGEUP, m_iValue1);
+            SetBuffState(Hawng_Aura);
+
+            StartCoroutine(SummonUnit());
+        }
+    }
+
+    IEnumerator SummonUnit()
+    {
+
+        while (true)
+        {
+            yield return new WaitForSeconds(m_fSummonTime);
+
+            m_Animator.SetAnimationTrigger(HeroAnimationControll.HeroAction.ACTION);
+        }
+    }
+
+    public override void UsedSkill()
+    {
+        if (GameDataManager.Instance.m_cDefenceControl != null)
+        {
+            // The unit is created on the animation event, not directly by the timer.
+            GameDataManager.Instance.m_cDefenceControl.CreateUnit(GameManager.Elemental.SPEAR, DefenceGameControl.BaseCamp.Ally, "Ally");
+        }
+    }
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+using gConstant;
+using gClass;
+
+/// <summary>
+/// Ranged monster whose behaviour comes entirely from ShotDistanceUnit.
+/// </summary>
+public class Mon_Banshee : ShotDistanceUnit
+{
+}

@@ -1,0 +1,6 @@
+/// <summary>
+/// Adds nothing; all behaviour comes from ShotDistanceUnit.
+/// </summary>
+public class Mon_GoblinPG : ShotDistanceUnit
+{
+}

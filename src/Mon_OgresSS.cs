@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// Adds nothing; all behaviour comes from LongDistanceUnit.
+/// </summary>
+public class Mon_OgresSS : LongDistanceUnit
+{
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+/// <summary>
+/// Adds nothing; all behaviour comes from ShotDistanceUnit.
+/// </summary>
+public class Mon_SkeletonStamper : ShotDistanceUnit
+{
+
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// Adds nothing; all behaviour comes from ShotDistanceUnit.
+/// </summary>
+public class Mon_Troll : ShotDistanceUnit
+{
+}

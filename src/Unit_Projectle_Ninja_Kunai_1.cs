@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// Uses the base direct-flight behaviour unchanged.
+/// </summary>
+public class Unit_Projectle_Ninja_Kunai_1 : ProjectlleDirect 
+{
+}

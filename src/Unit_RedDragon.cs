@@ -1,0 +1,21 @@
+using UnityEngine;
+
+/// <summary>
+/// When this unit dies, each slot in CreateUnitSlot is released once before the base death
+/// handling.
+/// </summary>
+public class Unit_RedDragon : ShotDistanceUnit
+{
+	public override void SetAlive(bool state)
+	{
+		if (state == false && CreateUnitSlot.Count > 0)
+		{
+			for (int i = 0; i < CreateUnitSlot.Count; i++)
+			{
+				GameDataManager.Instance.m_cDefenceControl.CountingUnitCount(false, CreateUnitSlot[i], this);
+			}
+		}
+
+		base.SetAlive(state);
+	}
+}

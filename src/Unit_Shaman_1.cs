@@ -1,0 +1,9 @@
+using UnityEngine;
+
+/// <summary>
+/// All behaviour, including the projectile, comes from LongDistanceUnit.
+/// </summary>
+public class Unit_Shaman_1 : LongDistanceUnit
+{
+   
+}

@@ -1,0 +1,7 @@
+/// <summary>
+/// Inherits all behaviour from ShotDistanceUnit.
+/// </summary>
+public class Unit_Skill_Wall : ShotDistanceUnit
+{
+
+}
