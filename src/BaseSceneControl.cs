@@ -267,7 +267,7 @@ public class BaseSceneControl : MonoBehaviour
     /// <param name="closeExistForm">closeExistForm : true 폼을 생성하면 생성되어 있던 폼창 Close</param>
     /// <param name="setModal">setModal : true 모달을 사용하게 한다</param>
     /// <param name="additionalEventOpenForm">additionalEventOpenForm : 폼창을 띄우면서 함께 실행할 이벤트. OpenForm의 리턴값으로 날라오는 형식이어야 한다.</param>
-    public Form_Base OpenForm(FormName form, bool closeExistForm, bool setModal, MIFormEvent additionalEventOpenForm = null)
+    public Form_Base OpenForm(FormName form, bool closeExistForm = false, bool setModal = false, MIFormEvent additionalEventOpenForm = null)
     {
         // Form 오픈
         Form_Base newForm = OpenForm(form);

@@ -129,6 +129,13 @@ public abstract class BaseUnit : MonoBehaviour
 
     protected float FlameDelayTime;
 
+    // 슬롯 종류 (GameDataManager.BaseUnitInfoList 의 인덱스, 목록에 없는 슬롯은 MULTI)
+    public enum SlotType
+    {
+        SWORD, HAMMER, SPEAR, BOW, MAGIC, MULTI,
+        NONE = MULTI,
+    }
+
     public enum ActionState
     {
         MOVE,
@@ -795,7 +802,7 @@ public abstract class BaseUnit : MonoBehaviour
     /// Dodge is rolled before anything else, so a dodged hit neither triggers the wolf change nor
     /// heals on negative damage.
     /// </summary>
-    public virtual void SetHp(float m_iDamage, BaseUnit AttackUnit, bool m_bUseDefence = true, bool m_bEffectOn = false)
+    public virtual void SetHp(float m_iDamage, BaseUnit AttackUnit = null, bool m_bUseDefence = true, bool m_bEffectOn = false)
     {
         if (DO_Dodge != null && gFunction.PercentCalc(DO_Dodge.m_fPercent))
         {

@@ -1,5 +1,4 @@
 using System.Collections.Generic; 
-using sl;
 using gStruct;
 
 //상자에 대한 정보만 담아 놓을 것임.

@@ -1439,11 +1439,11 @@ public class DefenceGameControl : MonoBehaviour
             return null;
         }
 
-        if (CreateMaxUnitCount > GetCreateUnitCount((int)GameManager.Elemental.SPECIAL))
+        if (CreateMaxUnitCount > GetCreateUnitCount((int)BaseUnit.SlotType.MULTI))
         {
             BaseUnit Info = OriExtendUnitSlot[0];
             BaseUnit unit = CreateUnit(Info.OriState.UnitCode, Info.OriState.UnitID, CampType, TagState);
-            CountingUnitCount(true, (int)GameManager.Elemental.SPECIAL, unit);
+            CountingUnitCount(true, (int)BaseUnit.SlotType.MULTI, unit);
             CheckPlusUnit(unit);
             return unit;
         }

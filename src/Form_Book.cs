@@ -2,7 +2,7 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 using gStruct;
-using gConstant;
+using static gConstant;
 
 public class Form_Book : Form_Base
 {

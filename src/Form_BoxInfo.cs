@@ -1,5 +1,5 @@
 using UnityEngine;
-using gConstant;
+using static gConstant;
 using gStruct;
 
 public class Form_BoxInfo : Form_Base

@@ -1,6 +1,6 @@
 using UnityEngine;
 using gStruct;
-using gConstant;
+using static gConstant;
 
 public class Form_Character : Form_Base
 {

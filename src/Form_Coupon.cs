@@ -4,7 +4,6 @@ using System.Collections;
 using PritaDor;
 using System.Collections.Generic;
 using gStruct;
-using LanveVioProtocol;
 
 public class Form_Coupon : Form_Base {
 

@@ -847,7 +847,7 @@ public class Form_Main : Form_Base
 		tp.SetOnFinished (addEvent);
     }
 
-    public void SetMainButtons(bool state, bool info = true)
+    public void SetMainButtons(bool state = false, bool info = true)
     {
 		m_gMainCharacter.SetActive (state);
 

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using MiniJSON;
 
 /// <summary>
 /// Upgrade screen for one slot type: shows current and next-level stats, success chance, gold cost

@@ -25,11 +25,10 @@ public class Form_SoulshotListView : Form_Base
 
         for (int i = 0; i < itemList.Count; ++i)
         {
-            // Every item is placed with index 0, so all cells share the position (-215, -15).
-            Create(itemList[i], 0);
+            Create(itemList[i], i);
         }
         // A default InventoryInfo adds one more cell after the real items.
-        Create(new gStruct.InventoryInfo(), 0);
+        Create(new gStruct.InventoryInfo(), itemList.Count);
 
 
         SetButton();

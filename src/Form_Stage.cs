@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using JsonFx.Json;
 using UnityEngine;
 
 public class Form_Stage : Form_Base

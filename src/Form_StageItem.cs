@@ -2,7 +2,6 @@ using UnityEngine;
 using System;
 using System.Collections.Generic;
 using PritaDor;
-using CodeStage.AntiCheat.ObscuredTypes;
 
 /// <summary>
 /// Pre-stage screen: opened either from the stage list (scene control present) or standalone; Start

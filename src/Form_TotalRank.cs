@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using Net;
 
 public class Form_TotalRank : Form_Base {
 	public GameObject m_pfGrid_TotalRank;

@@ -4,7 +4,7 @@ using System.Collections;
 using System.Collections.Generic;
 using PritaDor;
 using gStruct;
-using gConstant;
+using static gConstant;
 
 public class Form_Unit : Form_Base
 {
@@ -144,8 +144,8 @@ public class Form_Unit : Form_Base
         //Sound
         GameDataManager.Instance.m_cSoundControl.StartEffectAudio(SoundControl.PlayAudioName.SFX_24, false);
         if (GameDataManager.Instance.m_cNowOpenSceneControl != null && GameDataManager.Instance.m_bFirstEnterUnit &&
-            (!gFunction.CheckTutorialState(TutotialState.CLOSE_BATTLEANGEL1) && !gFunction.CheckTutorialState(TutotialState.CLOSE_BATTLEANGEL2) &&
-            !gFunction.CheckTutorialState(TutotialState.CLOSE_BATTLEANGEL3) && !gFunction.CheckTutorialState(TutotialState.CLOSE_BATTLEANGEL4)))
+            (!gFunction.CheckTutorialState(TutorialState.CLOSE_BATTLEANGEL1) && !gFunction.CheckTutorialState(TutorialState.CLOSE_BATTLEANGEL2) &&
+            !gFunction.CheckTutorialState(TutorialState.CLOSE_BATTLEANGEL3) && !gFunction.CheckTutorialState(TutorialState.CLOSE_BATTLEANGEL4)))
         {
             LobbySceneControl Scene = GameDataManager.Instance.m_cNowOpenSceneControl as LobbySceneControl;
             Scene.ActivePakageEliteUnitForm(true);
@@ -232,7 +232,7 @@ public class Form_Unit : Form_Base
             arg.Button.ClickFinish();
         };
 
-        gFunction.CheckTutorial(TutotialState.CLOSE_TOWERANGEL, -1);
+        gFunction.CheckTutorial(TutorialState.CLOSE_TOWERANGEL, -1);
     }
     public void SetUnitNameLabel()
     {
@@ -489,7 +489,7 @@ public class Form_Unit : Form_Base
         btn.transform.position = parent.FindChild(childName).position + new Vector3(0, (float)(sp.drawingDimensions.y - sp.drawingDimensions.w) * 0.5f, -5) / 640f;
     }
 
-    public TweenScale MoveTowerWindow(string m_Type, bool Openstate)
+    public TweenScale MoveTowerWindow(string m_Type, bool Openstate = false)
     {
         TweenScale m_ts = null;
         switch (m_Type)

@@ -207,7 +207,7 @@ public class GameDataManager
     /// <summary>
     /// None means no scene change is pending.
     /// </summary>
-    public Loading.LoadScene ChangeSceneName = Loading.LoadScene.None;
+    public Loading.LoadScene ChangeSceneName = Loading.LoadScene.NONE;
 
     //튜토리얼
     public bool m_bTutorialState;

@@ -4,7 +4,8 @@ using UnityEngine;
 public enum EGiftType
 {
 	Present,
-	Sale
+	Sale,
+	Normal = Present
 }
 
 /// <summary>

@@ -1,5 +1,4 @@
 using UnityEngine;
-using JsonFx.Json;
 
 /// <summary>
 /// One row of the quest list: title, progress, quest type and the reward icon with its count.
@@ -36,6 +35,7 @@ public class Grid_Quest : Form_Base
 			lb_Type = GetLabel("Left/lb_Type");
 			sp_Item = GetSprite("Right/sp_Item");
 			m_gClearMark = GetGameObject("ClearMark");
+			m_bInit = true;
 		}
 
 	}

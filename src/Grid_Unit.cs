@@ -1,6 +1,4 @@
 using UnityEngine;
-using DifferenceTable;
-using sl;
 
 /// <summary>
 /// Grid cell for one owned unit. The same cell serves several parent forms, and Init's MotherForm

@@ -1457,13 +1457,13 @@ public class InGameUIControl : MonoBehaviour {
 			for( int i = 1; i < wave; i++ )
 			{
 				// Wave i scores the stage before i in the list, wrapping around. With 10 stages, i
-				// = 1 uses index 0, i = 10 wraps to modNum 0 and also uses index 0, and i = 11
+				// = 1 uses index 0, i = 10 wraps to modNum 0 and uses the last index 9, and i = 11
 				// uses index 0 again.
 				int modNum = i % infinityStageInfo.Count;
 				int addScore = 0;
 				
 				if(modNum == 0) {
-					addScore = infinityStageInfo[0].iScore;
+					addScore = infinityStageInfo[infinityStageInfo.Count - 1].iScore;
 				}else {
 					addScore = infinityStageInfo[modNum - 1].iScore;
 				}

@@ -1,4 +1,3 @@
-using DownloadXml;
 using gStruct;
 using PritaDor;
 using System;

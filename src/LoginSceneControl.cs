@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using gStruct;
 using PritaDor;
+using SlotType = BaseUnit.SlotType;
 
 public class LoginSceneControl : BaseSceneControl
 {

@@ -1,7 +1,7 @@
 using UnityEngine;
 using System.Collections;
 
-using gConstant;
+using static gConstant;
 using gClass;
 
 /// <summary>

@@ -1,7 +1,7 @@
 using UnityEngine;
 using System.Collections;
 
-using gConstant;
+using static gConstant;
 using gClass;
 
 /// <summary>
@@ -14,7 +14,7 @@ public class Main_Panda : MainCharacterBase
 
     public GameObject OriObject;
 
-    ConditionState state = null;
+    gClass.ConditionState state = null;
 
     void Awake()
     {
@@ -30,7 +30,7 @@ public class Main_Panda : MainCharacterBase
 
         // One flame state is shared by all targets, so its damage is overwritten for each unit in
         // the loop below.
-        state = BaseUnit.CreateConditionState(ConditionState.Flame, 2f, "Panda_Fire", 50f, 1f, 10f);
+        state = BaseUnit.CreateConditionState(gConstant.ConditionState.Flame, 2f, "Panda_Fire", 50f, 1f, 10f);
     }
     public override void InitMainCharacter()
     {

@@ -2,7 +2,7 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 
-using gConstant;
+using static gConstant;
 using gClass;
 
 /// <summary>

@@ -1,6 +1,6 @@
 using UnityEngine;
 
-using gConstant;
+using static gConstant;
 using gClass;
 
 /// <summary>

@@ -1,7 +1,7 @@
 using UnityEngine;
 using System.Collections.Generic;
 
-using gConstant;
+using static gConstant;
 using gClass;
 /// <summary>
 /// Boss that, below a health threshold and once its cooldown has passed, hits every allied unit and
@@ -58,12 +58,12 @@ public class Mon_Boss_Chimera : StageTargetUnit
     public override void AttackActionEvent()
     {
         // Damage over time is derived from the base attack for each condition type.
-        float fPoisonDamage = BaseUnit.GetConditionRealDamage(ConditionState.Poison, GetDamage);
-        float fFlameDamage = BaseUnit.GetConditionRealDamage(ConditionState.Flame, GetDamage);
+        float fPoisonDamage = BaseUnit.GetConditionRealDamage(gConstant.ConditionState.Poison, GetDamage);
+        float fFlameDamage = BaseUnit.GetConditionRealDamage(gConstant.ConditionState.Flame, GetDamage);
 
-        ConditionState ConditionPoison = BaseUnit.CreateConditionState(ConditionState.Poison, 5f, "CimeraPoison", m_iConditionPercent, 1f, fPoisonDamage);
-        ConditionState ConditionFlame = BaseUnit.CreateConditionState(ConditionState.Flame, 5f, "CimeraFlame", m_iConditionPercent, 1f, fFlameDamage);
-        ConditionState ConditionFrozen = BaseUnit.CreateConditionState(ConditionState.Freezing, 5f, "CimeraForzen", m_iConditionPercent, 0f, 0f);
+        gClass.ConditionState ConditionPoison = BaseUnit.CreateConditionState(gConstant.ConditionState.Poison, 5f, "CimeraPoison", m_iConditionPercent, 1f, fPoisonDamage);
+        gClass.ConditionState ConditionFlame = BaseUnit.CreateConditionState(gConstant.ConditionState.Flame, 5f, "CimeraFlame", m_iConditionPercent, 1f, fFlameDamage);
+        gClass.ConditionState ConditionFrozen = BaseUnit.CreateConditionState(gConstant.ConditionState.Freezing, 5f, "CimeraForzen", m_iConditionPercent, 0f, 0f);
 
         for (int i = 0; i < TargetUnitList.Count; i++)
         {

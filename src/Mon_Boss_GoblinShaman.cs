@@ -1,7 +1,7 @@
 using UnityEngine;
 using System.Collections.Generic;
 
-using gConstant;
+using static gConstant;
 using gClass;
 
 /// <summary>
@@ -59,10 +59,10 @@ public class Mon_Boss_GoblinShaman : StageTargetUnit
     public override void AttackActionEvent()
     {
         // Poison damage is derived from the base attack.
-        float fPoisonReacl = BaseUnit.GetConditionRealDamage(ConditionState.Poison, GetDamage); 
+        float fPoisonReacl = BaseUnit.GetConditionRealDamage(gConstant.ConditionState.Poison, GetDamage); 
         // A single poison state is shared by all targets. It lasts 5 seconds and ticks every 1
         // second.
-        ConditionState ConditionPoison = BaseUnit.CreateConditionState(ConditionState.Poison, m_fPoisonDelayTime, "Goblin_Shaman_Poison", m_iPoisonPercent, m_fPoisonDwellTime, fPoisonReacl, 5);
+        gClass.ConditionState ConditionPoison = BaseUnit.CreateConditionState(gConstant.ConditionState.Poison, m_fPoisonDelayTime, "Goblin_Shaman_Poison", m_iPoisonPercent, m_fPoisonDwellTime, fPoisonReacl, 5);
         
         for (int i = 0; i < TargetUnitList.Count; i++)
         {

@@ -508,7 +508,7 @@ public class ShopTable : BaseTable
 
     public void HandleShopItem(string itemCode, bool optType, int optCount = 1)
     {
-        gStruct.ItemInfo itemInfo = null;
+        gStruct.ItemInfo itemInfo = default;
         itemInfo = shopItemList.Find(
             delegate(gStruct.ItemInfo info) { return info.sShopItemCode == itemCode; }
             );

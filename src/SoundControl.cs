@@ -112,8 +112,7 @@ public class SoundControl : MonoBehaviour
 		
 		for(int i=0;i<SoundList.Length;i++)
 		{
-			// BGM_1 is skipped, so AudioList is one shorter than the enum and index i in the list
-			// holds enum value i+1.
+			// BGM_1 is skipped, so AudioList is one shorter than the enum; clips are looked up by name.
 			if(SoundList[i] == "BGM_1")
 			{
 				continue;
@@ -134,8 +133,7 @@ public class SoundControl : MonoBehaviour
 	
 	public AudioClip GetAudioSource(PlayAudioName Name)
 	{
-		// Looks clips up by name, so it is unaffected by the list being shifted by the skipped
-		// BGM_1.
+		// Looks clips up by name, so it is unaffected by the skipped BGM_1.
 		return AudioList.Find(m => m.name == Name.ToString());
 	}
 	
@@ -232,7 +230,7 @@ public class SoundControl : MonoBehaviour
 		m_BGAudioSource.Stop();
 	}
 	
-	public void StartEffectAudio(PlayAudioName audioName, bool IsLooping)
+	public void StartEffectAudio(PlayAudioName audioName, bool IsLooping = false)
 	{
 		if(CheckLastPlayTime(audioName))
 		{
@@ -263,8 +261,8 @@ public class SoundControl : MonoBehaviour
 	{
 		try
 		{
-			// Returns null instead of throwing when the index is past the end of the list.
-			return AudioList[m_AudioName];
+			// Returns null instead of throwing when the clip is not in the list.
+			return GetAudioSource((PlayAudioName)m_AudioName);
 		}
 		catch(System.Exception)
 		{
@@ -284,7 +282,7 @@ public class SoundControl : MonoBehaviour
 	
 	public void Play3DAudio(ref AudioSource Asr, PlayAudioName AudioName)
 	{
-		AudioClip ac = AudioList[System.Convert.ToInt32(AudioName)];
+		AudioClip ac = GetAudioSource(AudioName);
 		Asr.clip = ac;
 		Asr.Play();
 	}

@@ -24,7 +24,7 @@ public class Unit_StoneFighter_1 : ShotDistanceUnit
         m_sMagic = gFunction.GetTypeString(GameManager.Elemental.MAGIC.ToString());
         m_sFist = gFunction.GetTypeString(GameManager.Elemental.FIST.ToString());
     }
-    public override void SetHp(float m_iDamage, BaseUnit AttackUnit, bool m_bUseDefence = true, bool m_bEffectOn = false)
+    public override void SetHp(float m_iDamage, BaseUnit AttackUnit = null, bool m_bUseDefence = true, bool m_bEffectOn = false)
     {
 
         float iCalDamage = m_iDamage;

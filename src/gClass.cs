@@ -5,7 +5,7 @@ using PritaDor;
 /// <summary>
 /// Shared data holders for conditions, units, buffs and attack options.
 /// </summary>
-public class gClass
+namespace gClass
 {
 	//여기는 보조 클래스
 	public class ConditionState

@@ -45,6 +45,31 @@ public class gConstant
         Poison
     }
 
+    // 유닛 장착 마크 (m_iEquipMark 10 = 슬롯에 속하지 않은 유닛, m_sMark 문자열과 비교)
+    public enum Mark
+    {
+        NONE = 10,
+        Special,
+        M_BOSS
+    }
+
+    // 튜토리얼 번호 ("Tuto_n/" 기록)
+    public static class TutorialState
+    {
+        public const int Form_OpenBox = 7;
+        public const int Form_PakageEliteUnit = 8;
+        public const int CLOSE_BATTLEANGEL1 = 10;
+        public const int CLOSE_BATTLEANGEL2 = 11;
+        public const int CLOSE_BATTLEANGEL3 = 12;
+        public const int CLOSE_BATTLEANGEL4 = 13;
+        public const int CLOSE_TOWERANGEL = 14;
+    }
+
+    public static class TutorialStep
+    {
+        public const int Unit_DisCheck = 9;
+    }
+
     public enum EnchatType
     {
         ATTACK_POWER,

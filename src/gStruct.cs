@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 
-public class gStruct {
+namespace gStruct {
 
 	public struct SingleItem
 	{

@@ -1,0 +1,55 @@
+// The scenes that are not in the repository: each builder makes the scene's root objects as placeholders with the scripts the scene holds.
+using UnityEngine;
+using UnityEngine.StandIn;
+
+namespace Player
+{
+    public static class Scenes
+    {
+        public const string LanguageAsset = "Language";
+
+        /// <summary>Registers the scene builders and the prefab table with the engine.</summary>
+        public static void Register()
+        {
+            Engine.RegisterScene("Login", BuildLogin);
+            Engine.RegisterScene("Loading", () => { MainCamera(); Root<Loading>("Loading"); });
+            Engine.RegisterScene("Lobby", () => { MainCamera(); Root<LobbySceneControl>("LobbySceneControl"); });
+            Engine.RegisterScene("Game", BuildGame);
+            Engine.RegisterScene("MultiGame", BuildGame);
+            PrefabTable.Register();
+        }
+
+        static void BuildLogin()
+        {
+            MainCamera();
+            Root<SoundControl>("SoundControl");
+            // LanguageManager has its text before LoginSceneControl asks for any: it is made first, so its Start runs first.
+            Root<LanguageManager>("LanguageManager").m_tAsset = Resources.Load(LanguageAsset) as TextAsset;
+            Root<SDKManager>("SDKManager");
+            Root<EffectControl>("EffectControl");
+            Root<LoginSceneControl>("LoginSceneControl");
+        }
+
+        static void BuildGame()
+        {
+            MainCamera();
+            Engine.CreatePlaceholder("UI Root");
+            Root<GameManager>("GameManager");
+            Root<DefenceGameControl>("DefenceGameControl");
+            Root<ItemControl>("ItemControl");
+            Root<UnitEffectControl>("UnitEffectControl");
+        }
+
+        static void MainCamera()
+        {
+            GameObject camera = Engine.CreatePlaceholder("Main Camera");
+            camera.tag = "MainCamera";
+            camera.AddComponent<Camera>();
+        }
+
+        static T Root<T>(string name) where T : MonoBehaviour
+        {
+            return Engine.CreatePlaceholder(name).AddComponent<T>();
+        }
+    }
+}

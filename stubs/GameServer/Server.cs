@@ -1,0 +1,188 @@
+// Stand-in for the game server and the coupon service: a plain loopback HTTP server, no accounts, answers from the request and the shipped tables.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Text.Encodings.Web;
+using System.Text.Json;
+using System.Text.Json.Nodes;
+using System.Threading.Tasks;
+using System.Xml.Linq;
+
+namespace GameServer
+{
+    public class Server
+    {
+        // The coupon codes that exist, with their rewards in the service's "KIND,count:KIND,count" form.
+        static readonly Dictionary<string, string> Coupons = new Dictionary<string, string> { { "WELCOME", "GOLD,100:CASH,10" } };
+
+        static readonly JsonSerializerOptions JsonOptions = new JsonSerializerOptions { Encoder = JavaScriptEncoder.UnsafeRelaxedJsonEscaping };
+
+        HttpListener m_Listener;
+        internal bool Verbose;
+
+        public int Port { get; private set; }
+
+        // Port 0 picks a free port.
+        public void Start(int port)
+        {
+            if (port == 0)
+            {
+                TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
+                probe.Start();
+                port = ((IPEndPoint)probe.LocalEndpoint).Port;
+                probe.Stop();
+            }
+            m_Listener = new HttpListener();
+            m_Listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
+            m_Listener.Start();
+            Port = port;
+            Task.Run(Loop);
+        }
+
+        public void Stop()
+        {
+            if (m_Listener == null) return;
+            m_Listener.Close();
+            m_Listener = null;
+        }
+
+        async Task Loop()
+        {
+            HttpListener listener = m_Listener;
+            while (listener.IsListening)
+            {
+                HttpListenerContext ctx;
+                try { ctx = await listener.GetContextAsync(); }
+                catch (Exception) { return; }
+                _ = Task.Run(() => Handle(ctx));
+            }
+        }
+
+        void Handle(HttpListenerContext ctx)
+        {
+            int status = 200;
+            string body;
+            string path = ctx.Request.Url.AbsolutePath;
+            try
+            {
+                Dictionary<string, string> form = ReadForm(ctx.Request);
+                body = Answer(path, form);
+                if (body == null) { status = 404; body = "Not Found"; }
+            }
+            catch (Exception e) { status = 500; body = e.Message; }
+            if (Verbose) Console.Error.WriteLine(ctx.Request.HttpMethod + " " + path + " -> " + status + " " + body);
+            byte[] data = Encoding.UTF8.GetBytes(body);
+            ctx.Response.StatusCode = status;
+            ctx.Response.ContentType = "text/plain; charset=utf-8";
+            ctx.Response.ContentLength64 = data.Length;
+            ctx.Response.OutputStream.Write(data, 0, data.Length);
+            ctx.Response.Close();
+        }
+
+        // Query string and url-encoded form body together; the last value of a repeated key wins.
+        static Dictionary<string, string> ReadForm(HttpListenerRequest req)
+        {
+            string text = req.Url.Query.TrimStart('?');
+            if (req.HasEntityBody)
+                using (StreamReader reader = new StreamReader(req.InputStream, Encoding.UTF8))
+                    text += "&" + reader.ReadToEnd();
+            Dictionary<string, string> form = new Dictionary<string, string>();
+            foreach (string pair in text.Split('&', StringSplitOptions.RemoveEmptyEntries))
+            {
+                int eq = pair.IndexOf('=');
+                string key = WebUtility.UrlDecode(eq < 0 ? pair : pair.Substring(0, eq));
+                form[key] = eq < 0 ? "" : WebUtility.UrlDecode(pair.Substring(eq + 1));
+            }
+            return form;
+        }
+
+        // The reply body for a path, or null when the path is not served.
+        static string Answer(string path, Dictionary<string, string> form)
+        {
+            string Arg(string key) { string v; return form.TryGetValue(key, out v) ? v : ""; }
+            JsonObject message = new JsonObject();
+            JsonObject top = new JsonObject();
+            string result = "SUCCESS";
+            switch (path)
+            {
+                case "/code/activeCode.php":
+                    string rewards;
+                    return Coupons.TryGetValue(Arg("Code").Trim().ToUpperInvariant(), out rewards) ? "SUCCESS;" + rewards : "FAIL;NOT_EXIST";
+                case "/Unit/UnitEvolution":
+                    message["NewUnitNo"] = EvolvedUnitNo();
+                    break;
+                case "/Login/ChangePassword":
+                    message["NewPassword"] = Arg("newPassword");
+                    break;
+                case "/Login/CheckHeart2":
+                    // No accounts, so no key is ever due; a success would make the client ask again at once, forever.
+                    result = "FAIL";
+                    break;
+                case "/Login/GetUserInfo":
+                    message["CHARACTER"] = new JsonObject { ["sCharacterNo"] = "CHAR0001", ["iCharacterLevel"] = 1,
+                        ["sCharacterName"] = Rows("TB_BaseCharacter").Where(r => Field(r, "sCharacterNo") == "CHAR0001").Select(r => Field(r, "sCharacterName")).FirstOrDefault() ?? "" };
+                    message["TOWER_LEVEL"] = 0;
+                    message["USER_NICKNAME"] = Arg("UserID");
+                    message["USER_COMMENT"] = "";
+                    message["STAGE_RECORD"] = new JsonObject { ["iScore"] = 0, ["iArea"] = 1 };
+                    message["INFINITY_RECORD"] = new JsonObject { ["iScore"] = 0, ["iLastLevel"] = 1 };
+                    message["SLOT"] = new JsonArray((JsonNode)null);
+                    break;
+                case "/Message/SendHeart":
+                    message["FriendList"] = new JsonArray(new JsonObject { ["sFriend"] = Arg("friendID"),
+                        ["dtLastSend"] = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"), ["bAllowKakaoMessage"] = false });
+                    break;
+                case "/Login/LoginConfirm":
+                    top["Comment"] = "";
+                    break;
+                case "/Play/StartEventStage":
+                    message["PlayID"] = Guid.NewGuid().ToString("N");
+                    message["TicketCount"] = 0;
+                    message["StageInfo"] = new JsonObject { ["sScript"] = "", ["bAutoLevel"] = true };
+                    break;
+                case "/Message/SetComment":
+                case "/Login/Secede":
+                case "/Message/SendUserReport":
+                case "/Login/Invite":
+                    break;
+                default:
+                    return null;
+            }
+            JsonObject envelope = new JsonObject { ["Result"] = result, ["Message"] = message };
+            foreach (KeyValuePair<string, JsonNode> kv in top.ToList()) { top.Remove(kv.Key); envelope[kv.Key] = kv.Value; }
+            return "\"" + envelope.ToJsonString(JsonOptions) + "\"";
+        }
+
+        // The unit is not known here (unitID is the client's own row id), so: the first player unit of the lowest grade
+        // above the lowest in TB_BaseUnit, else the first player unit.
+        static string EvolvedUnitNo()
+        {
+            List<XElement> units = Rows("TB_BaseUnit").Where(r => !string.IsNullOrEmpty(Field(r, "sUnitNo")) && Field(r, "bUse") != "0"
+                && !(Field(r, "sSlotTypeString") ?? "").StartsWith("M_")).ToList();
+            if (units.Count == 0) return "U0000001";
+            int Grade(XElement r) { int g; return int.TryParse(Field(r, "sGrade"), out g) ? g : 0; }
+            int low = units.Min(Grade);
+            return (units.Where(r => Grade(r) > low).OrderBy(Grade).FirstOrDefault() ?? units[0]).Element("sUnitNo").Value.Trim();
+        }
+
+        static string Field(XElement row, string tag) { XElement e = row.Element(tag); return e == null ? null : e.Value.Trim(); }
+
+        // The rows of a shipped table, Resources/Xml/NAME.xml, looked for beside the program and above it; none when missing or unreadable.
+        static IEnumerable<XElement> Rows(string table)
+        {
+            foreach (string start in new[] { AppContext.BaseDirectory, Directory.GetCurrentDirectory() })
+                for (DirectoryInfo dir = new DirectoryInfo(start); dir != null; dir = dir.Parent)
+                {
+                    string file = Path.Combine(dir.FullName, "Resources", "Xml", table + ".xml");
+                    if (!File.Exists(file)) continue;
+                    try { return XDocument.Load(file).Root.Elements().ToList(); }
+                    catch (Exception) { return new XElement[0]; }
+                }
+            return new XElement[0];
+        }
+    }
+}
