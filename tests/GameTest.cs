@@ -65,6 +65,22 @@ namespace Tests
             Engine.Step();
         }
 
+        /// <summary>
+        /// A player past the tutorial with a nickname: a first start writes the save, the save gets its nickname
+        /// through the game's own table, and a second start opens Form_Main.
+        /// </summary>
+        protected void StartInMain()
+        {
+            StartGame();
+            WaitUntil(() => IsActive("Cartoon_0_0"), 30, "the first start");
+            MonoSingleton<SLDatabase>.Instance.tbUser.SetUserInfo("sNickName", "Tester");
+            MonoSingleton<SLDatabase>.Instance.tbUser.SetUserInfo("iTutorialState", "2");
+            Restart();
+            StartGame();
+            WaitUntil(() => IsActive("Form_Main"), 30, "the main form");
+            Wait(3);
+        }
+
         /// <summary>Runs frames until the condition holds; fails after maxSeconds of game time.</summary>
         protected void WaitUntil(Func<bool> condition, float maxSeconds, string what)
         {
