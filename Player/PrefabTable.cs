@@ -8,6 +8,8 @@ namespace Player
         public static void Register()
         {
             var p = Engine.PrefabScripts;
+            // FormName.SoulShotListView names the prefab of class Form_SoulshotListView.
+            p["Form/Form_SoulShotListView"] = typeof(Form_SoulshotListView);
             // Ally units of TB_BaseUnit (grade 1: the default unit and the tutorial rewards; grade 2: first unit box; grade 3: elite pack).
             p["Unit/U0000001"] = typeof(ShotDistanceUnit);
             p["Unit/U0000101"] = typeof(Unit_Grappler_1);
