@@ -62,7 +62,11 @@ namespace Player
                     Find(arg).GetComponent<UIInput>().value = parts.Length > 2 ? parts[2] : "";
                     return "";
                 case "anim":
-                    Engine.SetClip(Find(arg).GetComponent<Animator>(), parts.Length > 2 ? parts[2] : "");
+                    // A clip on a child the code has not reached yet: the placeholder rule makes it, as the code's GetChild/Find would.
+                    int cut = arg.LastIndexOf('/');
+                    GameObject target = cut > 0 && !Engine.AllObjects().Any(go => Engine.PathOf(go).EndsWith(arg))
+                        ? Find(arg.Substring(0, cut)).transform.Find(arg.Substring(cut + 1)).gameObject : Find(arg);
+                    Engine.SetClip(target.GetComponent<Animator>(), parts.Length > 2 ? parts[2] : "");
                     return "";
                 case "event":
                     Engine.FireEvent(Find(arg), parts.Length > 2 ? parts[2] : "");

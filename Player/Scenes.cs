@@ -33,11 +33,11 @@ namespace Player
         static void BuildGame()
         {
             MainCamera();
-            Engine.CreatePlaceholder("UI Root");
-            Root<GameManager>("GameManager");
-            Root<DefenceGameControl>("DefenceGameControl");
-            Root<ItemControl>("ItemControl");
-            Root<UnitEffectControl>("UnitEffectControl");
+            // NGUI's UI Root scale, which the code relies on when it turns world positions into UI units (* 640).
+            Engine.CreatePlaceholder("UI Root").transform.localScale = Vector3.one / 640f;
+            foreach (MonoBehaviour root in new MonoBehaviour[] { Root<GameManager>("GameManager"), Root<DefenceGameControl>("DefenceGameControl"),
+                Root<ItemControl>("ItemControl"), Root<UnitEffectControl>("UnitEffectControl") })
+                root.transform.localScale = Vector3.one / 640f;
         }
 
         static void MainCamera()
