@@ -33,11 +33,12 @@ namespace Player
         static void BuildGame()
         {
             MainCamera();
-            Engine.CreatePlaceholder("UI Root");
-            Root<GameManager>("GameManager");
+            // NGUI's UI Root scale, which the code relies on when it turns world positions into UI units (* 640).
+            Engine.CreatePlaceholder("UI Root").transform.localScale = Vector3.one / 640f;
+            GameManager game = Root<GameManager>("GameManager");
             DefenceGameControl defence = Root<DefenceGameControl>("DefenceGameControl");
-            // The battlefield is laid out in NGUI pixels under a 1280-high UI root: units move in world units, placed in pixels.
-            defence.transform.localScale = Vector3.one * (2f / 1280f);
+            foreach (MonoBehaviour root in new MonoBehaviour[] { game, defence, Root<ItemControl>("ItemControl"), Root<UnitEffectControl>("UnitEffectControl") })
+                root.transform.localScale = Vector3.one / 640f;
             // The condition effects the scene's inspector list holds, by the names the code looks them up by.
             foreach (string name in new[] { "Icing", "Poison", "Sturn", "Bleeding", "Flame", "Slow" })
             {
@@ -45,8 +46,6 @@ namespace Player
                 effect.SetActive(false);
                 defence.OriConditionState.Add(effect);
             }
-            Root<ItemControl>("ItemControl");
-            Root<UnitEffectControl>("UnitEffectControl");
         }
 
         // The one inspector list the lobby cannot open without: Form_Main's main-button tweens, whose first end releases the lobby's buttons.
