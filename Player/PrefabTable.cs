@@ -8,6 +8,8 @@ namespace Player
         public static void Register()
         {
             var p = Engine.PrefabScripts;
+            // FormName.SoulShotListView names the prefab of class Form_SoulshotListView.
+            p["Form/Form_SoulShotListView"] = typeof(Form_SoulshotListView);
             // Ally units of TB_BaseUnit (grade 1: the default unit and the tutorial rewards; grade 2: first unit box; grade 3: elite pack).
             p["Unit/U0000001"] = typeof(ShotDistanceUnit);
             p["Unit/U0000101"] = typeof(Unit_Grappler_1);
@@ -39,6 +41,8 @@ namespace Player
                 p["Tower/AllyTower" + i] = typeof(StageTargetUnit);
             p["Tutorial/T_Devil"] = typeof(Mon_Boss_Devil);
             p["Tutorial/T_Princess"] = typeof(StageTargetUnit);
+            // The event stage boss, which Form_EventStage shows.
+            p["Unit/US000001"] = typeof(Mon_Boss_Magpie);
         }
     }
 }

@@ -225,7 +225,7 @@ public class Form_PointShop : Form_Base
                     ItemList.Add(ItemInfo);
                 }
                 StopCoroutine("CheckGenTime");
-                StartCoroutine("CheckGenTime", gFunction.CalcServerTime("서버 시간을 받아서 넣어줘야 함"));
+                StartCoroutine("CheckGenTime", DateTime.Now.AddSeconds(GameDataManager.Instance.m_iTimeDefference));
             }
             else
             {

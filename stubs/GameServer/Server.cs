@@ -5,6 +5,7 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.Security.Cryptography;
 using System.Text;
 using System.Text.Encodings.Web;
 using System.Text.Json;
@@ -70,8 +71,13 @@ namespace GameServer
             try
             {
                 Dictionary<string, string> form = ReadForm(ctx.Request);
+                // A client whose config turns the cipher on sends every value enciphered, and reads the answer so.
+                string os;
+                bool cipher = form.TryGetValue("osType", out os) && os != "" && os != "ANDROID";
+                if (cipher) form = form.ToDictionary(kv => kv.Key, kv => Cipher(kv.Value, false));
                 body = Answer(path, form);
                 if (body == null) { status = 404; body = "Not Found"; }
+                else if (cipher && body.StartsWith("\"")) body = "\"" + Cipher(body.Substring(1, body.Length - 2), true) + "\"";
             }
             catch (Exception e) { status = 500; body = e.Message; }
             if (Verbose) Console.Error.WriteLine(ctx.Request.HttpMethod + " " + path + " -> " + status + " " + body);
@@ -81,6 +87,20 @@ namespace GameServer
             ctx.Response.ContentLength64 = data.Length;
             ctx.Response.OutputStream.Write(data, 0, data.Length);
             ctx.Response.Close();
+        }
+
+        // The game's network cipher: TripleDES (ECB, PKCS7) keyed with the MD5 of the key the client holds, in base64.
+        static string Cipher(string text, bool encrypt)
+        {
+            if (text == "") return text;
+            using (TripleDES des = TripleDES.Create())
+            {
+                byte[] key = MD5.HashData(Encoding.UTF8.GetBytes("ENCRYPTION_KEY_PLACEHOLDER"));
+                des.Key = key.Concat(key.Take(8)).ToArray();   // the two-key form, spelled out
+                byte[] data = encrypt ? Encoding.UTF8.GetBytes(text) : Convert.FromBase64String(text.Replace(" ", "+"));
+                data = encrypt ? des.EncryptEcb(data, PaddingMode.PKCS7) : des.DecryptEcb(data, PaddingMode.PKCS7);
+                return encrypt ? Convert.ToBase64String(data) : Encoding.UTF8.GetString(data);
+            }
         }
 
         // Query string and url-encoded form body together; the last value of a repeated key wins.
@@ -128,6 +148,7 @@ namespace GameServer
                     message["TOWER_LEVEL"] = 0;
                     message["USER_NICKNAME"] = Arg("UserID");
                     message["USER_COMMENT"] = "";
+                    message["PROFILE_URL"] = "";
                     message["STAGE_RECORD"] = new JsonObject { ["iScore"] = 0, ["iArea"] = 1 };
                     message["INFINITY_RECORD"] = new JsonObject { ["iScore"] = 0, ["iLastLevel"] = 1 };
                     message["SLOT"] = new JsonArray((JsonNode)null);

@@ -64,8 +64,7 @@ namespace UnityEngine.StandIn
         static FieldInfo[] CopiedFields(Type t)
         {
             if (s_CopyFields.TryGetValue(t, out FieldInfo[] r)) return r;
-            string asm = t.Assembly.GetName().Name;
-            bool all = asm == "UnityEngine" || asm == "NGUI" || asm == "Plugins";
+            bool all = IsStandIn(t);
             var list = new List<FieldInfo>();
             foreach (FieldInfo f in t.GetFields(Fields))
             {
@@ -73,6 +72,12 @@ namespace UnityEngine.StandIn
                 if (all || IsSerialized(f) && Serializable(f.FieldType, true)) list.Add(f);
             }
             return s_CopyFields[t] = list.ToArray();
+        }
+
+        static bool IsStandIn(Type t)
+        {
+            string asm = t.Assembly.GetName().Name;
+            return asm == "UnityEngine" || asm == "NGUI" || asm == "Plugins";
         }
 
         static bool IsSerialized(FieldInfo f)
@@ -113,6 +118,13 @@ namespace UnityEngine.StandIn
                 foreach (object e in src) n.Add(Remap(e, map));
                 return n;
             }
+            // Instances of [Serializable] classes of the project are copied by value, as Unity's serializer does.
+            if (t.IsClass && Serializable(t, false) && !(v is Delegate) && CopiedFields(t).Length > 0 && !IsStandIn(t))
+            {
+                object n = Activator.CreateInstance(t, true);
+                foreach (FieldInfo f in CopiedFields(t)) f.SetValue(n, CopyValue(f.GetValue(v), map));
+                return n;
+            }
             if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(Dictionary<,>))
             {
                 var n = (IDictionary)Activator.CreateInstance(t);
@@ -151,16 +163,29 @@ namespace UnityEngine.StandIn
         {
             if (!(c is MonoBehaviour)) return;
             for (Type t = c.GetType(); t != typeof(MonoBehaviour); t = t.BaseType)
-                foreach (FieldInfo f in t.GetFields(Fields))
+                FillFields(c, t, c.m_GameObject);
+        }
+
+        // A field of a [Serializable] class is never null in Unity: it gets an instance, whose own fields are filled alike.
+        static void FillFields(object o, Type t, GameObject owner)
+        {
+            foreach (FieldInfo f in t.GetFields(Fields))
+            {
+                if (!IsSerialized(f) || f.IsDefined(typeof(HideInInspector), false) || f.GetValue(o) != null) continue;
+                Type ft = f.FieldType;
+                object v = null;
+                if (typeof(Object).IsAssignableFrom(ft)) v = MakeFor(ft, f.Name, owner);
+                else if (ft.IsArray) v = Array.CreateInstance(ft.GetElementType(), 0);
+                else if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>)) v = Activator.CreateInstance(ft);
+                else if (ft.IsClass && ft != typeof(string) && Serializable(ft, false) && s_FillDepth < 4)
                 {
-                    if (!IsSerialized(f) || f.IsDefined(typeof(HideInInspector), false) || f.GetValue(c) != null) continue;
-                    Type ft = f.FieldType;
-                    object v = null;
-                    if (typeof(Object).IsAssignableFrom(ft)) v = MakeFor(ft, f.Name, c.m_GameObject);
-                    else if (ft.IsArray) v = Array.CreateInstance(ft.GetElementType(), 0);
-                    else if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>)) v = Activator.CreateInstance(ft);
-                    if (v != null) f.SetValue(c, v);
+                    v = Activator.CreateInstance(ft, true);
+                    s_FillDepth++;
+                    try { FillFields(v, ft, owner); }
+                    finally { s_FillDepth--; }
                 }
+                if (v != null) f.SetValue(o, v);
+            }
         }
 
         static bool PrefabName(string n)
