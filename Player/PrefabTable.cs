@@ -41,6 +41,8 @@ namespace Player
                 p["Tower/AllyTower" + i] = typeof(StageTargetUnit);
             p["Tutorial/T_Devil"] = typeof(Mon_Boss_Devil);
             p["Tutorial/T_Princess"] = typeof(StageTargetUnit);
+            // The event stage boss, which Form_EventStage shows.
+            p["Unit/US000001"] = typeof(Mon_Boss_Magpie);
         }
     }
 }
