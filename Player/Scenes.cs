@@ -17,6 +17,8 @@ namespace Player
             Engine.RegisterScene("Game", BuildGame);
             Engine.RegisterScene("MultiGame", BuildGame);
             PrefabTable.Register();
+            // A form or popup that a prefab holds on its own child stays hidden until the code shows it; list cells (Grid_*) show with their list.
+            Engine.StartsHidden = t => typeof(Form_Base).IsAssignableFrom(t) && !t.Name.StartsWith("Grid_");
         }
 
         static void BuildLogin()

@@ -155,6 +155,7 @@ namespace UnityEngine.StandIn
         {
             if (type == typeof(Collider)) type = typeof(BoxCollider);
             if (!typeof(Component).IsAssignableFrom(type) || Generic(type)) return null;
+            if (!go.m_Asset && go.m_Transform.m_Parent != null && go.m_Components.Count == 1 && StartsHidden(type)) go.m_ActiveSelf = false;
             return AddComponent(go, type);
         }
 
@@ -204,6 +205,7 @@ namespace UnityEngine.StandIn
                 Type ct = ft == typeof(Collider) ? typeof(BoxCollider) : ft;
                 if (Generic(ct) || s_FillDepth >= 4) return null;
                 GameObject go = prefab || ct.Name == "UIAtlas" || ct.Name == "UIFont" ? NewAsset(name) : NewChild(owner, name);
+                if (!go.m_Asset && StartsHidden(ct)) go.m_ActiveSelf = false;
                 s_FillDepth++;
                 try { return AddComponent(go, ct); }
                 finally { s_FillDepth--; }

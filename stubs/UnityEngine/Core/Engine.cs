@@ -11,6 +11,8 @@ namespace UnityEngine.StandIn
     {
         public const float FrameTime = 1f / 60f;
         public static Dictionary<string, Type> PrefabScripts = new Dictionary<string, Type>();
+        // Scripts that a prefab holds on a hidden child until the code shows it (set by the Player); a blank child made for one starts inactive.
+        public static Func<Type, bool> StartsHidden = t => false;
         public static bool QuitRequested { get; internal set; }
 
         internal static readonly List<GameObject> s_Roots = new List<GameObject>();
