@@ -320,7 +320,7 @@ public class Form_Main : Form_Base
 
 		bt_Book.ButtonClicked += delegate(ButtonClickEventArgs arg, object obj) {
 
-			GameDataManager.Instance.m_cNowOpenSceneControl.OpenForm(BaseSceneControl.FormName.Book);
+			GameDataManager.Instance.m_cNowOpenSceneControl.OpenForm(BaseSceneControl.FormName.Book, false, true);
 			arg.Button.ClickFinish();
 
 		};

@@ -313,7 +313,7 @@ public class Form_UnitInfo : Form_Base
 		{
 			if (CheckMixEvolution())
 			{
-				Form_Mix form = GameDataManager.Instance.m_cNowOpenSceneControl.OpenForm(BaseSceneControl.FormName.Mix, false) as Form_Mix;
+				Form_Mix form = GameDataManager.Instance.m_cNowOpenSceneControl.OpenForm(BaseSceneControl.FormName.Mix, false, true) as Form_Mix;
 
 				form.Init(m_MyHaveInfo);
 			}

@@ -83,7 +83,7 @@ public class Grid_Book : Form_Base
 
 	public void OnClick()
 	{
-		Form_UnitInfo form = GameDataManager.Instance.m_cNowOpenSceneControl.OpenForm(BaseSceneControl.FormName.UnitInfo) as Form_UnitInfo;
+		Form_UnitInfo form = GameDataManager.Instance.m_cNowOpenSceneControl.OpenForm(BaseSceneControl.FormName.UnitInfo, false, true) as Form_UnitInfo;
 		form.Init(m_MyBaseUnitInfo);
 
 	}

@@ -159,6 +159,7 @@ namespace UnityEngine.StandIn
                     if (typeof(Object).IsAssignableFrom(ft)) v = MakeFor(ft, f.Name, c.m_GameObject);
                     else if (ft.IsArray) v = Array.CreateInstance(ft.GetElementType(), 0);
                     else if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>)) v = Activator.CreateInstance(ft);
+                    else if (ft.IsClass && ft != typeof(string) && Serializable(ft, false)) v = Activator.CreateInstance(ft, true);   // Unity makes [Serializable] class fields
                     if (v != null) f.SetValue(c, v);
                 }
         }
