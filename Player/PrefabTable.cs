@@ -1,4 +1,5 @@
-// The project script that each unit, hero, tower and tutorial prefab path of the shipped data (Resources/Xml) carries.
+// The project script that each unit, hero, tower and tutorial prefab path of the shipped data (Resources/Xml) carries, and the inspector lists a form prefab needs.
+using UnityEngine;
 using UnityEngine.StandIn;
 
 namespace Player
@@ -43,6 +44,8 @@ namespace Player
             p["Tutorial/T_Princess"] = typeof(StageTargetUnit);
             // The event stage boss, which Form_EventStage shows.
             p["Unit/US000001"] = typeof(Mon_Boss_Magpie);
+            // Form_Main's inspector list of main-button tweens: the first one's end starts the notice and attendance check.
+            Engine.PrefabSetup["Form/Form_Main"] = go => go.AddComponent<MainFormAnimationControl>().m_MainBtn.Add(go.transform.Find("bt_Stage").gameObject.AddComponent<TweenPosition>());
         }
     }
 }

@@ -13,7 +13,7 @@ namespace Player
         {
             Engine.RegisterScene("Login", BuildLogin);
             Engine.RegisterScene("Loading", () => { MainCamera(); Root<Loading>("Loading"); });
-            Engine.RegisterScene("Lobby", () => { MainCamera(); MainButtonTween(); Root<LobbySceneControl>("LobbySceneControl"); });
+            Engine.RegisterScene("Lobby", () => { MainCamera(); Root<LobbySceneControl>("LobbySceneControl"); });
             Engine.RegisterScene("Game", BuildGame);
             Engine.RegisterScene("MultiGame", BuildGame);
             PrefabTable.Register();
@@ -48,15 +48,6 @@ namespace Player
                 effect.SetActive(false);
                 defence.OriConditionState.Add(effect);
             }
-        }
-
-        // The one inspector list the lobby cannot open without: Form_Main's main-button tweens, whose first end releases the lobby's buttons.
-        static void MainButtonTween()
-        {
-            GameObject main = Resources.Load<GameObject>("Form/Form_Main");
-            var ani = main.GetComponent<MainFormAnimationControl>();
-            if (ani.m_MainBtn.Count == 0)
-                ani.m_MainBtn.Add(main.transform.Find("Btns_Main").gameObject.AddComponent<TweenPosition>());
         }
 
         static void MainCamera()

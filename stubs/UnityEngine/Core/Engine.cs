@@ -13,6 +13,8 @@ namespace UnityEngine.StandIn
         public static Dictionary<string, Type> PrefabScripts = new Dictionary<string, Type>();
         // Scripts that a prefab holds on a hidden child until the code shows it (set by the Player); a blank child made for one starts inactive.
         public static Func<Type, bool> StartsHidden = t => false;
+        // Resources path -> what the missing prefab's inspector held, set on its placeholder once made
+        public static Dictionary<string, Action<GameObject>> PrefabSetup = new Dictionary<string, Action<GameObject>>();
         public static bool QuitRequested { get; internal set; }
 
         internal static readonly List<GameObject> s_Roots = new List<GameObject>();
