@@ -5,6 +5,7 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.Security.Cryptography;
 using System.Text;
 using System.Text.Encodings.Web;
 using System.Text.Json;
@@ -18,6 +19,9 @@ namespace GameServer
     {
         // The coupon codes that exist, with their rewards in the service's "KIND,count:KIND,count" form.
         static readonly Dictionary<string, string> Coupons = new Dictionary<string, string> { { "WELCOME", "GOLD,100:CASH,10" } };
+
+        // The game's field cipher (3DES of the MD5 of this key, ECB, base64), on as the shipped config sets EncryptSend and EncryptReceive.
+        const string EncryptKey = "ENCRYPTION_KEY_PLACEHOLDER";
 
         static readonly JsonSerializerOptions JsonOptions = new JsonSerializerOptions { Encoder = JavaScriptEncoder.UnsafeRelaxedJsonEscaping };
 
@@ -75,6 +79,7 @@ namespace GameServer
             }
             catch (Exception e) { status = 500; body = e.Message; }
             if (Verbose) Console.Error.WriteLine(ctx.Request.HttpMethod + " " + path + " -> " + status + " " + body);
+            if (status == 200 && path != CouponPath) body = "\"" + WebUtility.UrlEncode(Cipher(body, true)) + "\"";
             byte[] data = Encoding.UTF8.GetBytes(body);
             ctx.Response.StatusCode = status;
             ctx.Response.ContentType = "text/plain; charset=utf-8";
@@ -103,13 +108,13 @@ namespace GameServer
         // The reply body for a path, or null when the path is not served.
         static string Answer(string path, Dictionary<string, string> form)
         {
-            string Arg(string key) { string v; return form.TryGetValue(key, out v) ? v : ""; }
+            string Arg(string key) { string v; return form.TryGetValue(key, out v) ? (path == CouponPath ? v : Cipher(v, false)) : ""; }
             JsonObject message = new JsonObject();
             JsonObject top = new JsonObject();
             string result = "SUCCESS";
             switch (path)
             {
-                case "/code/activeCode.php":
+                case CouponPath:
                     string rewards;
                     return Coupons.TryGetValue(Arg("Code").Trim().ToUpperInvariant(), out rewards) ? "SUCCESS;" + rewards : "FAIL;NOT_EXIST";
                 case "/Unit/UnitEvolution":
@@ -154,7 +159,20 @@ namespace GameServer
             }
             JsonObject envelope = new JsonObject { ["Result"] = result, ["Message"] = message };
             foreach (KeyValuePair<string, JsonNode> kv in top.ToList()) { top.Remove(kv.Key); envelope[kv.Key] = kv.Value; }
-            return "\"" + envelope.ToJsonString(JsonOptions) + "\"";
+            return envelope.ToJsonString(JsonOptions);
+        }
+
+        const string CouponPath = "/code/activeCode.php";
+
+        static string Cipher(string text, bool encrypt)
+        {
+            using (TripleDES des = TripleDES.Create())
+            {
+                byte[] key = MD5.HashData(Encoding.UTF8.GetBytes(EncryptKey));
+                des.Key = key.Concat(key.Take(8)).ToArray();   // the 16-byte key as two-key 3DES (K1 K2 K1)
+                if (encrypt) return Convert.ToBase64String(des.EncryptEcb(Encoding.UTF8.GetBytes(text), PaddingMode.PKCS7));
+                return text.Length == 0 ? text : Encoding.UTF8.GetString(des.DecryptEcb(Convert.FromBase64String(text.Replace(' ', '+')), PaddingMode.PKCS7));
+            }
         }
 
         // The unit is not known here (unitID is the client's own row id), so: the first player unit of the lowest grade

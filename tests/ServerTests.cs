@@ -1,0 +1,75 @@
+using System;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.StandIn;
+using Xunit;
+using Xunit.Abstractions;
+
+namespace Tests
+{
+    public class ServerTests : GameTest
+    {
+        readonly GameServer.Server m_Server = new GameServer.Server();
+        readonly string m_Host = Environment.GetEnvironmentVariable("GAME_HTTP_HOST");
+        readonly ITestOutputHelper m_Out;
+
+        public ServerTests(ITestOutputHelper output)
+        {
+            m_Out = output;
+            m_Server.Start(0);
+            Environment.SetEnvironmentVariable("GAME_HTTP_HOST", "127.0.0.1:" + m_Server.Port);
+        }
+
+        public override void Dispose()
+        {
+            base.Dispose();
+            m_Server.Stop();
+            Environment.SetEnvironmentVariable("GAME_HTTP_HOST", m_Host);
+        }
+
+        // As the Player does from GAME_SERVER_URL, once the program's statics are in place.
+        void StartInMainWithServer()
+        {
+            StartInMain();
+            gConstant.LocalUrl = "http://127.0.0.1:" + m_Server.Port;
+        }
+
+        static string Text(string key) { return GameDataManager.Instance.m_LanguageControl.XMLGetText(key); }
+
+        static string Label(string path) { return Find(path).GetComponent<UILabel>().text; }
+
+        [Fact]
+        public void Settings_ReportPasswordChangeAndSecedeRunThroughTheServer()
+        {
+            StartInMainWithServer();
+            Click("bt_Setting");
+            Wait(1);
+
+            Click("Form_SettingChina/Buttons/bt_QnA");
+            Wait(1);
+            Click("Form_Report/RadioButtons/2");
+            Click("Form_Report/bt_Send");
+            WaitUntil(() => !IsActive("Form_Report"), 5, "the report to be sent");
+            Assert.Equal(Text("Form_Report2"), Label("m_Prefab_MessageBox/lb_Message"));
+            Click("m_Prefab_MessageBox/bt_Check");
+
+            Click("Form_SettingChina/Buttons/bt_PasswordChange");
+            Wait(1);
+            Run("input Form_PasswordChange/Input_PW secret7");
+            Run("input Form_PasswordChange/Input_RPW secret7");
+            Click("Form_PasswordChange/bt_Sign");
+            WaitUntil(() => !IsActive("Form_PasswordChange"), 5, "the password change");
+            Assert.Equal("secret7", PlayerPrefs.GetString("Password"));
+
+            Click("Form_SettingChina/Bottom/bt_Secede");
+            Click("m_Prefab_MessageBox/bt_OK");
+            WaitUntil(() => IsActive("m_Prefab_MessageBox"), 5, "the secede answer");
+            Assert.Equal(Text("Form_Setting15"), Label("m_Prefab_MessageBox/lb_Message"));
+            Click("m_Prefab_MessageBox/bt_OK");
+            Assert.True(Engine.QuitRequested);
+            Assert.Equal("", PlayerPrefs.GetString("UserID"));
+        }
+
+        static void Run(string command) { Player.Program.Run(command); }
+    }
+}
