@@ -155,8 +155,8 @@ public class Form_UserInfo : Form_Base
                 m_UnitInfoList.Add(stList_Info);
             }
 
-            // Only the close handler is attached here.
             bt_Close.ButtonClicked += CloseButtonClicked;
+            bt_Comment.ButtonClicked += CommentButtonClick;
         }
     }
 

@@ -71,5 +71,40 @@ namespace Tests
         }
 
         static void Run(string command) { Player.Program.Run(command); }
+
+        [Fact]
+        public void Profile_TheOwnCommentIsUploaded()
+        {
+            StartInMainWithServer();
+            Click("Form_Main/tx_UserProfile");
+            Wait(1);
+            Assert.Equal(Text("Form_UserInfo11") + "Tester", Label("Form_UserInfo/BaseInfo/Comment/lb_Comment"));
+            Click("Form_UserInfo/BaseInfo/Comment/bt_Comment");
+            WaitUntil(() => IsActive("m_Prefab_MessageBox"), 5, "the comment upload");
+            Assert.Equal(Text("Form_UserInfo1"), Label("m_Prefab_MessageBox/lb_Message"));
+        }
+
+        [Fact]
+        public void Coupon_AKnownCodeMailsItsRewards_AnUnknownOneIsRefused()
+        {
+            StartInMainWithServer();
+            int mails = GameDataManager.Instance.MessageList.Count;
+            Click("Btns_Side/bt_Coupon");
+            Wait(1);
+            Run("input Form_Coupon/Input NOSUCHCODE");
+            Click("Form_Coupon/bt_Check");
+            WaitUntil(() => IsActive("Form_Coupon/lb_Result"), 5, "the coupon answer");
+            Assert.Equal(Text("Form_Coupon2"), Label("Form_Coupon/lb_Result"));
+            Assert.Equal(mails, GameDataManager.Instance.MessageList.Count);
+
+            Wait(1);
+            Run("input Form_Coupon/Input WELCOME");
+            Click("Form_Coupon/bt_Check");
+            WaitUntil(() => IsActive("m_Prefab_MessageBox"), 5, "the coupon answer");
+            Assert.Equal(Text("Form_Coupon5"), Label("m_Prefab_MessageBox/lb_Message"));
+            Assert.Equal(mails + 2, GameDataManager.Instance.MessageList.Count);
+            Click("m_Prefab_MessageBox/bt_Check");
+            Assert.False(IsActive("Form_Coupon"));
+        }
     }
 }
