@@ -106,5 +106,44 @@ namespace Tests
             Click("m_Prefab_MessageBox/bt_Check");
             Assert.False(IsActive("Form_Coupon"));
         }
+
+        static int Cash { get { return MonoSingleton<SLDatabase>.Instance.tbUser.GetInt("iCashMoney"); } }
+
+        // The cash list of the shop: the first product (100 diamonds), bought through the device.
+        void BuyTheFirstCashProduct()
+        {
+            Click("bt_Shop");
+            Wait(2);
+            Click("Form_Shop/Buttons/bt_Cash");
+            Wait(1);
+            Assert.Equal("100 Diamonds", Label("Form_ShopListView/ScrollView/m_pf_Grid_ShopItem(Clone)/Title/lb_Title"));
+            Click("m_pf_Grid_ShopItem(Clone)/bt_Buy");
+            Wait(0.5f);
+            Click("m_Prefab_MessageBox/bt_Buy");
+            Wait(1);
+        }
+
+        [Fact]
+        public void Purchase_TheDeviceAnswersUnpaid_NothingIsGranted()
+        {
+            StartInMain();
+            BuyTheFirstCashProduct();
+            Assert.Contains(Device.Calls, c => c.StartsWith("PurchaseItem("));
+            Assert.Equal(0, Cash);
+        }
+
+        [Fact]
+        public void Purchase_PaidByTheDevice_GrantsTheProduct()
+        {
+            StartInMain();
+            Device.AnswerPaid = true;
+            BuyTheFirstCashProduct();
+            Assert.Equal(200, Cash);   // the first purchase counts double
+            Click("m_pf_Grid_ShopItem(Clone)/bt_Buy");
+            Wait(0.5f);
+            Click("m_Prefab_MessageBox/bt_Buy");
+            Wait(1);
+            Assert.Equal(300, Cash);
+        }
     }
 }
