@@ -325,7 +325,7 @@ public class Form_UnitInfo : Form_Base
 		{
 			if (CheckMixEvolution(false))
 			{
-				Form_Evolution form = GameDataManager.Instance.m_cNowOpenSceneControl.OpenForm(BaseSceneControl.FormName.Evolution, false) as Form_Evolution;
+				Form_Evolution form = GameDataManager.Instance.m_cNowOpenSceneControl.OpenForm(BaseSceneControl.FormName.Evolution, false, true) as Form_Evolution;
 
 				form.Init(m_MyHaveInfo);
 			}

@@ -145,5 +145,44 @@ namespace Tests
             Wait(1);
             Assert.Equal(300, Cash);
         }
+
+        static SLDatabase Db { get { return MonoSingleton<SLDatabase>.Instance; } }
+
+        /// <summary>A click, then the second that an MIButton stays locked after one, and until the lobby's moves and form animations end.</summary>
+        void Press(string path)
+        {
+            Click(path);
+            Wait(1.1f);
+            WaitUntil(() => !GameDataManager.Instance.m_bMoveCharacter && !GameDataManager.Instance.m_bFormAniState, 5, "the lobby to settle");
+        }
+
+        [Fact]
+        public void InfinityKeys_AnExpiredKeyTimerAsksTheServerOnce_TheDaysCheckRefillsTheKeys()
+        {
+            StartInMainWithServer();
+            Db.tbAttendance.SetValue("LastClearStage", 10);
+            GameDataManager.Instance.m_bInfinityOepn = true;
+            Db.tbUser.SetUserInfo("iHeart2", "2");
+            Db.tbUser.SetUserInfo("dtLastHeart2Gen", DateTime.Now.AddHours(-25).ToString("yyyy-MM-dd HH:mm:ss"));
+            System.IO.TextWriter stderr = Console.Error;
+            System.IO.StringWriter log = new System.IO.StringWriter();
+            Console.SetError(log);
+            try
+            {
+                Press("bt_Infinite");
+                WaitUntil(() => IsActive("Form_Infinity"), 5, "the infinity form");
+                Wait(3);
+            }
+            finally { Console.SetError(stderr); }
+            // The stand-in keeps no accounts, so it grants no key: the client asks once and waits for the day's check.
+            Assert.Single(log.ToString().Split('\n'), l => l.Contains("/Login/CheckHeart2"));
+            Assert.Equal(2, GameDataManager.Instance.UserInfo.iHeart2);
+
+            Restart();
+            StartGame();
+            WaitUntil(() => IsActive("Form_Main"), 30, "the main form");
+            Wait(3);
+            Assert.Equal(3, GameDataManager.Instance.UserInfo.iHeart2);
+        }
     }
 }

@@ -124,7 +124,8 @@ namespace GameServer
                     message["NewPassword"] = Arg("newPassword");
                     break;
                 case "/Login/CheckHeart2":
-                    // No accounts, so no key is ever due; a success would make the client ask again at once, forever.
+                    // No accounts: a success without the account's UserInfo (keys, a new dtLastHeart2Gen) makes the client ask again at
+                    // once, forever. The keys refill locally at the day's attendance check (AttendanceTable.OpenAttendance).
                     result = "FAIL";
                     break;
                 case "/Login/GetUserInfo":
