@@ -3,19 +3,17 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.StandIn;
 using Xunit;
-using Xunit.Abstractions;
 
 namespace Tests
 {
+    /// <summary>The server-backed buttons against the in-process server stand-in, and the purchases through the device stand-in.</summary>
     public class ServerTests : GameTest
     {
         readonly GameServer.Server m_Server = new GameServer.Server();
         readonly string m_Host = Environment.GetEnvironmentVariable("GAME_HTTP_HOST");
-        readonly ITestOutputHelper m_Out;
 
-        public ServerTests(ITestOutputHelper output)
+        public ServerTests()
         {
-            m_Out = output;
             m_Server.Start(0);
             Environment.SetEnvironmentVariable("GAME_HTTP_HOST", "127.0.0.1:" + m_Server.Port);
         }
