@@ -20,6 +20,9 @@ namespace GameServer
         // The coupon codes that exist, with their rewards in the service's "KIND,count:KIND,count" form.
         static readonly Dictionary<string, string> Coupons = new Dictionary<string, string> { { "WELCOME", "GOLD,100:CASH,10" } };
 
+        // The game's field cipher (3DES of the MD5 of this key, ECB, base64), on as the shipped config sets EncryptSend and EncryptReceive.
+        const string EncryptKey = "ENCRYPTION_KEY_PLACEHOLDER";
+
         static readonly JsonSerializerOptions JsonOptions = new JsonSerializerOptions { Encoder = JavaScriptEncoder.UnsafeRelaxedJsonEscaping };
 
         HttpListener m_Listener;
@@ -71,36 +74,18 @@ namespace GameServer
             try
             {
                 Dictionary<string, string> form = ReadForm(ctx.Request);
-                // A client whose config turns the cipher on sends every value enciphered, and reads the answer so.
-                string os;
-                bool cipher = form.TryGetValue("osType", out os) && os != "" && os != "ANDROID";
-                if (cipher) form = form.ToDictionary(kv => kv.Key, kv => Cipher(kv.Value, false));
                 body = Answer(path, form);
                 if (body == null) { status = 404; body = "Not Found"; }
-                else if (cipher && body.StartsWith("\"")) body = "\"" + Cipher(body.Substring(1, body.Length - 2), true) + "\"";
             }
             catch (Exception e) { status = 500; body = e.Message; }
             if (Verbose) Console.Error.WriteLine(ctx.Request.HttpMethod + " " + path + " -> " + status + " " + body);
+            if (status == 200 && path != CouponPath) body = "\"" + WebUtility.UrlEncode(Cipher(body, true)) + "\"";
             byte[] data = Encoding.UTF8.GetBytes(body);
             ctx.Response.StatusCode = status;
             ctx.Response.ContentType = "text/plain; charset=utf-8";
             ctx.Response.ContentLength64 = data.Length;
             ctx.Response.OutputStream.Write(data, 0, data.Length);
             ctx.Response.Close();
-        }
-
-        // The game's network cipher: TripleDES (ECB, PKCS7) keyed with the MD5 of the key the client holds, in base64.
-        static string Cipher(string text, bool encrypt)
-        {
-            if (text == "") return text;
-            using (TripleDES des = TripleDES.Create())
-            {
-                byte[] key = MD5.HashData(Encoding.UTF8.GetBytes("ENCRYPTION_KEY_PLACEHOLDER"));
-                des.Key = key.Concat(key.Take(8)).ToArray();   // the two-key form, spelled out
-                byte[] data = encrypt ? Encoding.UTF8.GetBytes(text) : Convert.FromBase64String(text.Replace(" ", "+"));
-                data = encrypt ? des.EncryptEcb(data, PaddingMode.PKCS7) : des.DecryptEcb(data, PaddingMode.PKCS7);
-                return encrypt ? Convert.ToBase64String(data) : Encoding.UTF8.GetString(data);
-            }
         }
 
         // Query string and url-encoded form body together; the last value of a repeated key wins.
@@ -123,13 +108,13 @@ namespace GameServer
         // The reply body for a path, or null when the path is not served.
         static string Answer(string path, Dictionary<string, string> form)
         {
-            string Arg(string key) { string v; return form.TryGetValue(key, out v) ? v : ""; }
+            string Arg(string key) { string v; return form.TryGetValue(key, out v) ? (path == CouponPath ? v : Cipher(v, false)) : ""; }
             JsonObject message = new JsonObject();
             JsonObject top = new JsonObject();
             string result = "SUCCESS";
             switch (path)
             {
-                case "/code/activeCode.php":
+                case CouponPath:
                     string rewards;
                     return Coupons.TryGetValue(Arg("Code").Trim().ToUpperInvariant(), out rewards) ? "SUCCESS;" + rewards : "FAIL;NOT_EXIST";
                 case "/Unit/UnitEvolution":
@@ -139,7 +124,8 @@ namespace GameServer
                     message["NewPassword"] = Arg("newPassword");
                     break;
                 case "/Login/CheckHeart2":
-                    // No accounts, so no key is ever due; a success would make the client ask again at once, forever.
+                    // No accounts: a success without the account's UserInfo (keys, a new dtLastHeart2Gen) makes the client ask again at
+                    // once, forever. The keys refill locally at the day's attendance check (AttendanceTable.OpenAttendance).
                     result = "FAIL";
                     break;
                 case "/Login/GetUserInfo":
@@ -175,7 +161,20 @@ namespace GameServer
             }
             JsonObject envelope = new JsonObject { ["Result"] = result, ["Message"] = message };
             foreach (KeyValuePair<string, JsonNode> kv in top.ToList()) { top.Remove(kv.Key); envelope[kv.Key] = kv.Value; }
-            return "\"" + envelope.ToJsonString(JsonOptions) + "\"";
+            return envelope.ToJsonString(JsonOptions);
+        }
+
+        const string CouponPath = "/code/activeCode.php";
+
+        static string Cipher(string text, bool encrypt)
+        {
+            using (TripleDES des = TripleDES.Create())
+            {
+                byte[] key = MD5.HashData(Encoding.UTF8.GetBytes(EncryptKey));
+                des.Key = key.Concat(key.Take(8)).ToArray();   // the 16-byte key as two-key 3DES (K1 K2 K1)
+                if (encrypt) return Convert.ToBase64String(des.EncryptEcb(Encoding.UTF8.GetBytes(text), PaddingMode.PKCS7));
+                return text.Length == 0 ? text : Encoding.UTF8.GetString(des.DecryptEcb(Convert.FromBase64String(text.Replace(' ', '+')), PaddingMode.PKCS7));
+            }
         }
 
         // The unit is not known here (unitID is the client's own row id), so: the first player unit of the lowest grade
