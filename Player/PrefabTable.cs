@@ -1,4 +1,5 @@
-// The project script that each unit, hero, tower and tutorial prefab path of the shipped data (Resources/Xml) carries.
+// The project script that each unit, hero, tower and tutorial prefab path of the shipped data (Resources/Xml) carries, and the inspector lists a form prefab needs.
+using UnityEngine;
 using UnityEngine.StandIn;
 
 namespace Player
@@ -39,6 +40,11 @@ namespace Player
                 p["Tower/AllyTower" + i] = typeof(StageTargetUnit);
             p["Tutorial/T_Devil"] = typeof(Mon_Boss_Devil);
             p["Tutorial/T_Princess"] = typeof(StageTargetUnit);
+            // Forms whose callers act once the close tween ends (Close(); FormClosed += ...) have one.
+            foreach (string form in new[] { "Form_Notice", "Form_BoxInfo" })
+                Engine.PrefabSetup["Form/" + form] = go => go.GetComponent<Form_Base>().CloseAnimation = Form_Base.FormAnimation.Scale;
+            // Form_Main's inspector list of main-button tweens: the first one's end starts the notice and attendance check.
+            Engine.PrefabSetup["Form/Form_Main"] = go => go.AddComponent<MainFormAnimationControl>().m_MainBtn.Add(go.transform.Find("bt_Stage").gameObject.AddComponent<TweenPosition>());
         }
     }
 }

@@ -564,7 +564,7 @@ public class Form_Main : Form_Base
 
 	private void AttendanceButtonClicked(ButtonClickEventArgs arg, object obj)
 	{
-		GameDataManager.Instance.m_cNowOpenSceneControl.OpenForm (BaseSceneControl.FormName.Attendance);
+		GameDataManager.Instance.m_cNowOpenSceneControl.OpenForm (BaseSceneControl.FormName.Attendance, false, true);
 		arg.Button.ClickFinish ();
 	}
 
@@ -964,7 +964,7 @@ public class Form_Main : Form_Base
     
 	private void GetUserInfoFromSL()
 	{
-		Form_UserInfo form_Info = GameDataManager.Instance.m_cNowOpenSceneControl.OpenForm (BaseSceneControl.FormName.UserInfo) as Form_UserInfo;
+		Form_UserInfo form_Info = GameDataManager.Instance.m_cNowOpenSceneControl.OpenForm (BaseSceneControl.FormName.UserInfo, false, true) as Form_UserInfo;
 
 		form_Info.InitFromSL(ProfileButton.ProfileState.USER);
 	}

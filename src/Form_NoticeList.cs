@@ -124,7 +124,7 @@ public class Form_NoticeList : Form_Base
                                                                            GameDataManager.Instance.
                                                                                m_cNowOpenSceneControl.OpenForm(
                                                                                    BaseSceneControl.FormName.Notice,
-                                                                                   false) as Form_Notice;
+                                                                                   false, true) as Form_Notice;
                                                                        fNotice.Init(
                                                                            m_NoticeList[
                                                                                int.Parse(arg.Button.gameObject.name)],

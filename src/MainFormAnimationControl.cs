@@ -123,7 +123,7 @@ public class MainFormAnimationControl : MonoBehaviour
             {
                 for (int i = 0; i < cnlist.Count; i++)
                 {
-                    Form_Notice form = GameDataManager.Instance.m_cNowOpenSceneControl.OpenForm(BaseSceneControl.FormName.Notice) as Form_Notice;
+                    Form_Notice form = GameDataManager.Instance.m_cNowOpenSceneControl.OpenForm(BaseSceneControl.FormName.Notice, false, true) as Form_Notice;
                     // Every pending notice opens its own form; only the first gets true as the
                     // second argument.
                     form.Init(cnlist[i], (i == 0 ? true : false), false);
