@@ -14,10 +14,11 @@ namespace Tests
         static int Cash { get { return Db.tbUser.GetInt("iCashMoney"); } }
         static string Label(string path) { return Find(path).GetComponent<UILabel>().text; }
 
-        /// <summary>Form_Main with the day's notice and attendance closed, as a player dismisses them.</summary>
+        /// <summary>Form_Main of a player who has seen the lobby's first tutorial, with the day's notice and attendance closed.</summary>
         void StartInLobby()
         {
             StartInMain();
+            Db.tbUser.SetUserInfo("sCustomString", Db.tbUser.GetValue("sCustomString") + "Tuto_0/");
             WaitUntil(() => IsActive("Form_Notice"), 10, "the notice");
             Wait(0.5f);
             Click("Form_Notice/bt_Close");
@@ -64,6 +65,123 @@ namespace Tests
             foreach (string u in before)
                 now.Remove(u);
             Assert.Equal(Db.tbUnit.baseUnitList.Find(b => b.sUnitNo == Assert.Single(now)).sUnitName, Label("Form_OpenBox/UnitCard/lb_Unit"));
+        }
+
+        [Fact]
+        public void MailboxListsTheMailAndReceivesAndDeletesOneOrAll()
+        {
+            StartInLobby();
+            Db.tbNotice.SendMessage_Item("System", "Stones", "", "IMTL0101", 2, DateTime.Now, true);
+            Db.tbNotice.SendMessage_Unit("System", "Unit", "", "U0000101", 1, DateTime.Now, true);
+            Db.tbNotice.SendMessage_Cash("System", "Cash", "", 30, DateTime.Now, true);
+            Db.tbNotice.SendMessage_Heart("System", "Meat", "", 2, DateTime.Now, true);
+            int gold = Gold, units = GameDataManager.Instance.HaveUnitInfoList.Count, hearts = Db.tbUser.GetInt("iHeart");
+            Click("Btns_Side/bt_Message");
+            Wait(1);
+            // the welcome mail of a new save, today's attendance gold and the four above
+            Assert.Equal("6/100", Label("Form_Message/lb_Count"));
+            int goldMail = GameDataManager.Instance.MessageList.FindIndex(m => m.sMessageType == "GOLD");
+            Assert.Equal("5000", GameDataManager.Instance.MessageList[goldMail].sContent);
+            Click("Form_Message/ScrollView/" + goldMail);
+            Click("Form_Message/Message/bt_Check");
+            Assert.Equal(gold + 5000, Gold);
+            Click("Form_Message/bt_GetAll");
+            Assert.Equal(2, GameDataManager.Instance.InventoryInfoList.Find(i => i.sItemCode == "IMTL0101").iCount);
+            Assert.Equal(units + 1, GameDataManager.Instance.HaveUnitInfoList.Count);
+            Assert.Equal(30, Cash);
+            Assert.Equal(hearts + 2, Db.tbUser.GetInt("iHeart"));
+            Assert.Equal(gold + 5000, Gold);
+            Assert.All(GameDataManager.Instance.MessageList, m => Assert.True(m.bReceived));
+            Click("Form_Message/ScrollView/0/bt_Delete");
+            Assert.Equal("5/100", Label("Form_Message/lb_Count"));
+            Click("Form_Message/bt_DelAll");
+            Assert.Equal("0/100", Label("Form_Message/lb_Count"));
+            Assert.True(IsActive("Form_Message/NotHave"));
+        }
+
+        [Fact]
+        public void NoticeNotTodayIsKeptAndTheNoticeListOpensItAgain()
+        {
+            StartInMain();
+            WaitUntil(() => IsActive("Form_Notice"), 10, "the notice");
+            Wait(0.5f);
+            Assert.Equal("Welcome", Label("Form_Notice/Title/lb_MessageTitle"));
+            Click("Form_Notice/Toggle");
+            Assert.False(string.IsNullOrEmpty(PlayerPrefs.GetString("12345_NOTICE_1")));
+            WaitUntil(() => IsActive("Form_Attendance"), 5, "the attendance after the last notice");
+            Wait(0.5f);
+            Click("Form_Attendance/bt_Close");
+            Wait(1);
+            Click("Btns_Side/bt_NoticeList");
+            Wait(1);
+            Click("Form_NoticeList/ScrollView/0");
+            Wait(1);
+            Assert.Equal("Welcome", Label("Form_Notice/Title/lb_MessageTitle"));
+
+            // kept across a restart: no notice, and attendance was taken today
+            Restart();
+            StartGame();
+            WaitUntil(() => IsActive("Form_Main"), 30, "the main form");
+            Wait(6);
+            Assert.False(IsActive("Form_Notice"));
+            Assert.False(IsActive("Form_Attendance"));
+        }
+
+        [Fact]
+        public void AttendanceShowsTheTenDaysMailsTodaysRewardAndResetsForGoldOrTheItem()
+        {
+            StartInMain();
+            WaitUntil(() => IsActive("Form_Notice"), 10, "the notice");
+            Wait(0.5f);
+            Click("Form_Notice/bt_Close");
+            WaitUntil(() => IsActive("Form_Attendance"), 5, "the attendance");
+            Wait(1);
+            for (int day = 1; day <= 10; day++)
+                Assert.Equal(day + "Attendance day", Label("Form_Attendance/Items/Item_" + (day - 1) + "/lb_Date"));
+            Assert.Equal("+5,000", Label("Form_Attendance/Items/Item_0/lb_Name"));
+            Assert.True(IsActive("Form_Attendance/Items/Item_0/sp_Mark"));
+            Assert.False(IsActive("Form_Attendance/Items/Item_1/sp_Mark"));
+            Assert.Contains(GameDataManager.Instance.MessageList, m => m.sMessageType == "GOLD" && m.sContent == "5000");
+
+            // reset with gold: day 1 again, its reward mailed again
+            Db.tbUser.HandleGameMoney(true, 10000);
+            Click("Form_Attendance/Info_Bottom/bt_Reset");
+            Click("m_Prefab_MessageBox/bt_OK");
+            Wait(1);
+            Assert.Equal(0, Gold);
+            Assert.Equal(2, GameDataManager.Instance.MessageList.Count(m => m.sMessageType == "GOLD"));
+        }
+
+        [Fact]
+        public void ProfileShowsLevelTowerBestStageInfinityAndSquad()
+        {
+            StartInLobby();
+            var unit = GameDataManager.Instance.HaveUnitInfoList.Find(u => u.sSlotTypeString.Contains("SWORD"));
+            Assert.True(Db.tbSlot.SetSlot("SWORD", unit.ID));
+            Click("tx_UserProfile");
+            Wait(1);
+            Assert.Equal("Tester", Label("Form_UserInfo/BaseInfo/lb_UserName"));
+            Assert.Equal(Db.tbStage.bestStageRecord.iArea.ToString(), Label("Form_UserInfo/StateInfo/Battle/lb_Rank"));
+            Assert.Equal("0", Label("Form_UserInfo/StateInfo/Infinity/lb_Score"));
+            Assert.Equal("Lv." + unit.iUnitLevel, Label("Form_UserInfo/Units/Unit_0/UnitInfo/lb_Level"));
+            Assert.Equal(unit.sUnitNo, Find("Form_UserInfo/Units/Unit_0/UnitImage/sp_UnitImage").GetComponent<UISprite>().spriteName);
+        }
+
+        [Fact]
+        public void SettingsSoundTogglesWritePlayerPrefsAndLogoutStartsTheLoginAgain()
+        {
+            StartInLobby();
+            Click("InfoBox/bt_Setting");
+            Wait(1);
+            Click("Form_SettingChina/CheckList/tg_Bgm");
+            Click("Form_SettingChina/CheckList/tg_EffectSound");
+            Assert.Equal(-1, PlayerPrefs.GetInt("BGM"));
+            Assert.Equal(-1, PlayerPrefs.GetInt("EffectSound"));
+            Click("Form_SettingChina/CheckList/tg_Bgm");
+            Assert.Equal(0, PlayerPrefs.GetInt("BGM"));
+            Click("Form_SettingChina/Bottom/bt_Logout");
+            WaitUntil(() => UnityEngine.Object.FindObjectOfType(typeof(LoginSceneControl)) != null, 10, "the login scene");
+            WaitUntil(() => IsActive("Form_Main"), 30, "the lobby again");
         }
     }
 }
