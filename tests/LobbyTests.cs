@@ -14,11 +14,11 @@ namespace Tests
         static int Cash { get { return Db.tbUser.GetInt("iCashMoney"); } }
         static string Label(string path) { return Find(path).GetComponent<UILabel>().text; }
 
-        /// <summary>Form_Main of a player who has seen the lobby's first tutorial, with the day's notice and attendance closed.</summary>
+        /// <summary>Form_Main of a player who has seen the lobby's tutorials 0 and 8 (the box one), with the day's notice and attendance closed.</summary>
         void StartInLobby()
         {
             StartInMain();
-            Db.tbUser.SetUserInfo("sCustomString", Db.tbUser.GetValue("sCustomString") + "Tuto_0/");
+            Db.tbUser.SetUserInfo("sCustomString", Db.tbUser.GetValue("sCustomString") + "Tuto_0/Tuto_8/");
             WaitUntil(() => IsActive("Form_Notice"), 10, "the notice");
             Wait(0.5f);
             Click("Form_Notice/bt_Close");
@@ -182,6 +182,60 @@ namespace Tests
             Click("Form_SettingChina/Bottom/bt_Logout");
             WaitUntil(() => UnityEngine.Object.FindObjectOfType(typeof(LoginSceneControl)) != null, 10, "the login scene");
             WaitUntil(() => IsActive("Form_Main"), 30, "the lobby again");
+        }
+
+        static int Count(string item) { return GameDataManager.Instance.InventoryInfoList.Where(i => i.sItemCode == item).Sum(i => i.iCount); }
+
+        /// <summary>Clicks the inventory cell of the item, as its grid shows it.</summary>
+        static void ChooseItem(string item)
+        {
+            Click("Form_Inventory/ScrollView/" + GameDataManager.Instance.InventoryInfoList.FindIndex(i => i.sItemCode == item));
+        }
+
+        [Fact]
+        public void InventorySellsJunkUsesAPotionOpensABoxAndResetsAttendance()
+        {
+            StartInLobby();
+            foreach (string item in new[] { "IMTL0101", "IGB00001", "IUSE0011", "IBOX1001", "IUSE0009" })
+                Db.tbInventory.HandleItemInfo(item, true, 2);
+            var unit = GameDataManager.Instance.HaveUnitInfoList.Find(u => u.sSlotTypeString.Contains("SWORD"));
+            Db.tbSlot.SetSlot("SWORD", unit.ID);
+            int level = unit.iUnitLevel;
+            Click("bt_Bag");
+            Wait(2);
+
+            ChooseItem("IMTL0101");
+            Click("Form_Inventory/InfoBox/bt_Sell");
+            Click("Form_Inventory/SellBox/bt_Max");
+            Click("Form_Inventory/SellBox/bt_SellCheck");
+            Assert.Equal(100, Gold);
+            Assert.Equal(0, Count("IMTL0101"));
+
+            Click("Form_Inventory/bt_SellAll");
+            Click("m_Prefab_MessageBox/bt_OK");
+            Assert.Equal(120, Gold);
+            Assert.Equal(0, Count("IGB00001"));
+            Click("m_Prefab_MessageBox/bt_OK");
+
+            ChooseItem("IUSE0011");
+            Click("Form_Inventory/InfoBox/bt_Use");
+            Click("m_Prefab_MessageBox/bt_OK");
+            Assert.Equal(level + 1, GameDataManager.Instance.HaveUnitInfoList.Find(u => u.ID == unit.ID).iUnitLevel);
+            Assert.Equal(1, Count("IUSE0011"));
+            Click("m_Prefab_MessageBox/bt_OK");
+
+            ChooseItem("IBOX1001");
+            Click("Form_Inventory/InfoBox/bt_Use");
+            WaitUntil(() => IsActive("Form_OpenBox"), 3, "the opened box");
+            Assert.Equal(1, Count("IBOX1001"));
+            Click("Form_OpenBox/Result/bt_Close");
+            Wait(1);
+
+            ChooseItem("IUSE0009");
+            Click("Form_Inventory/InfoBox/bt_Use");
+            Click("m_Prefab_MessageBox/bt_OK");
+            WaitUntil(() => IsActive("Form_Attendance"), 3, "the reset attendance");
+            Assert.Equal(1, Count("IUSE0009"));
         }
     }
 }
