@@ -43,22 +43,26 @@ namespace Player
             // Forms whose callers act once the close tween ends (Close(); FormClosed += ...) have one.
             foreach (string form in new[] { "Form_Notice", "Form_BoxInfo" })
                 Engine.PrefabSetup["Form/" + form] = go => go.GetComponent<Form_Base>().CloseAnimation = Form_Base.FormAnimation.Scale;
-            // Form_SettingChina's sound toggles call its Check(toggle) on change, as wired in its inspector.
-            Engine.PrefabSetup["Form/Form_SettingChina"] = go =>
-            {
-                // it opens with a tween, so FormOpened (which starts saving the toggles) comes after its Start
-                go.GetComponent<Form_Base>().ShowAnimation = Form_Base.FormAnimation.Scale;
-                foreach (string name in new[] { "tg_Bgm", "tg_EffectSound" })
-                    go.transform.Find("CheckList/" + name).gameObject.AddComponent<UIToggle>().onChange.Add(new EventDelegate(() =>
-                    {
-                        var form = (Form_SettingChina)Object.FindObjectOfType(typeof(Form_SettingChina));
-                        form.Check(form.transform.Find("CheckList/" + name).GetComponent<UIToggle>());
-                    }));
-            };
+            // Forms that listen for their own FormOpened in Start open with a tween, so it comes after Start;
+            // their toggles call the form's handler with the toggle, as wired in the inspector.
+            Engine.PrefabSetup["Form/Form_SettingChina"] = go => Toggles<Form_SettingChina>(go, "CheckList/tg_", (f, t) => f.Check(t), "Bgm", "EffectSound");
+            Engine.PrefabSetup["Form/Form_Quest"] = go => Toggles<Form_Quest>(go, "Toggle_", (f, t) => f.CheckButton(t), "CONTINUE", "DAILY", "WEEKLY");
             // The notice list's cell prefab is kept inactive; the list shows the cells it fills.
             Engine.PrefabSetup["Form/Form_NoticeList"] = go => go.GetComponent<Form_NoticeList>().m_pf_Grid_NoticeList.SetActive(false);
             // Form_Main's inspector list of main-button tweens: the first one's end starts the notice and attendance check.
             Engine.PrefabSetup["Form/Form_Main"] = go => go.AddComponent<MainFormAnimationControl>().m_MainBtn.Add(go.transform.Find("bt_Stage").gameObject.AddComponent<TweenPosition>());
+        }
+
+        static void Toggles<T>(GameObject prefab, string prefix, System.Action<T, UIToggle> handler, params string[] names) where T : Form_Base
+        {
+            prefab.GetComponent<T>().ShowAnimation = Form_Base.FormAnimation.Scale;
+            // the open form (a clone) is looked up when a toggle changes
+            foreach (string name in names)
+                prefab.transform.Find(prefix + name).gameObject.AddComponent<UIToggle>().onChange.Add(new EventDelegate(() =>
+                {
+                    T form = (T)Object.FindObjectOfType(typeof(T));
+                    handler(form, form.transform.Find(prefix + name).GetComponent<UIToggle>());
+                }));
         }
     }
 }

@@ -237,5 +237,34 @@ namespace Tests
             WaitUntil(() => IsActive("Form_Attendance"), 3, "the reset attendance");
             Assert.Equal(1, Count("IUSE0009"));
         }
+
+        [Fact]
+        public void QuestListShowsProgressThatATowerUpgradeMovesOnAndTheRewardComesByMail()
+        {
+            StartInLobby();
+            Db.tbUser.HandleGameMoney(true, 100000);
+            Click("bt_Quest");
+            Wait(1);
+            Assert.Equal("Daily Battle", Label("Form_Quest/ScrollView/0/lb_Title"));
+            Assert.Equal("0/1", Label("Form_Quest/ScrollView/0/lb_Progress"));
+            Click("Form_Quest/Toggle_CONTINUE");
+            Assert.Equal("Tower Builder 1", Label("Form_Quest/ScrollView/0/lb_Title"));
+            Click("Form_Quest/bt_Close");
+            Wait(1);
+
+            Click("bt_Unit");
+            Wait(2);
+            Click("Form_Unit/TowerLevel/sp_Background");
+            Click("Form_Unit/TowerUpgrade/bt_Check");
+            Assert.Equal(2, Db.tbUser.GetInt("iTowerLevel"));
+            Click("bt_Quest");
+            Wait(1);
+            Click("Form_Quest/Toggle_CONTINUE");
+            Assert.Equal("Tower Builder 2", Label("Form_Quest/ScrollView/0/lb_Title"));
+            Assert.Equal("0/1", Label("Form_Quest/ScrollView/0/lb_Progress"));
+            // the reward is in the mailbox (read as it lists it)
+            Db.tbNotice.CheckMessage();
+            Assert.Contains(GameDataManager.Instance.MessageList, m => m.sMessageType == "ITEM" && m.sContent == "IMTL0101,1" && m.sMessage == "Tower Builder 1");
+        }
     }
 }
