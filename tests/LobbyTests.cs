@@ -28,7 +28,6 @@ namespace Tests
             Wait(1);
         }
 
-        static void Dump(string n) { File.WriteAllText("/tmp/lob/" + n + ".txt", string.Join("\n", Screen().Split('\n').Where(l => !l.Contains("/Form_Main/")))); }
 
         [Fact]
         public void ShopSellsGoldForCashAndABoxForGoldThatGrantsTheUnitDrawn()
@@ -265,6 +264,28 @@ namespace Tests
             // the reward is in the mailbox (read as it lists it)
             Db.tbNotice.CheckMessage();
             Assert.Contains(GameDataManager.Instance.MessageList, m => m.sMessageType == "ITEM" && m.sContent == "IMTL0101,1" && m.sMessage == "Tower Builder 1");
+        }
+
+        [Fact]
+        public void HeartsComeBackOnePerRefreshTimeUpToTheMaximumAcrossARestartAndInTheLobby()
+        {
+            StartInMain();
+            // a player who had one heart left 650 s ago (refresh 300 s, maximum 5)
+            Db.tbUser.SetUserInfo("iHeart", "1");
+            Db.tbUser.SetUserInfo("dtLastHeartGen", DateTime.Now.AddSeconds(-650).ToString("yyyy-MM-dd HH:mm:ss"));
+            Restart();
+            StartGame();
+            WaitUntil(() => IsActive("Form_Main"), 30, "the main form");
+            Wait(1);
+            Assert.Equal("3", Label("Form_Main/lb_Heart"));
+            Assert.Equal(3, Db.tbUser.GetInt("iHeart"));
+            Wait(301);
+            Assert.Equal("4", Label("Form_Main/lb_Heart"));
+            Wait(301);
+            Assert.Equal("5", Label("Form_Main/lb_Heart"));
+            Assert.False(IsActive("InfoBox/CostInfo/HeartGen"));
+            Wait(310);
+            Assert.Equal(5, Db.tbUser.GetInt("iHeart"));
         }
     }
 }
