@@ -45,7 +45,7 @@ namespace Player
             // The event stage boss, which Form_EventStage shows.
             p["Unit/US000001"] = typeof(Mon_Boss_Magpie);
             // Forms whose callers act once the close tween ends (Close(); FormClosed += ...) have one.
-            foreach (string form in new[] { "Form_Notice", "Form_BoxInfo" })
+            foreach (string form in new[] { "Form_Notice", "Form_BoxInfo", "Form_Nickname" })
                 Engine.PrefabSetup["Form/" + form] = go => go.GetComponent<Form_Base>().CloseAnimation = Form_Base.FormAnimation.Scale;
             // Forms that listen for their own FormOpened in Start open with a tween, so it comes after Start;
             // their toggles call the form's handler with the toggle, as wired in the inspector.
@@ -53,8 +53,21 @@ namespace Player
             Engine.PrefabSetup["Form/Form_Quest"] = go => Toggles<Form_Quest>(go, "Toggle_", (f, t) => f.CheckButton(t), "CONTINUE", "DAILY", "WEEKLY");
             // The notice list's cell prefab is kept inactive; the list shows the cells it fills.
             Engine.PrefabSetup["Form/Form_NoticeList"] = go => go.GetComponent<Form_NoticeList>().m_pf_Grid_NoticeList.SetActive(false);
+            // A guide's pages, Pages/Page_0 on, one for each Tutorial{n}_{page} text; the guide shows them in turn.
+            for (int n = 0; n <= 203; n++)
+            {
+                int pages = n == 0 ? 7 : 3;
+                if (n <= 14 || (n >= 100 && n <= 102) || n >= 200)
+                    Engine.PrefabSetup["Tutorial/Tutorial_" + n] = go => Pages(go, pages);
+            }
             // Form_Main's inspector list of main-button tweens: the first one's end starts the notice and attendance check.
             Engine.PrefabSetup["Form/Form_Main"] = go => go.AddComponent<MainFormAnimationControl>().m_MainBtn.Add(go.transform.Find("bt_Stage").gameObject.AddComponent<TweenPosition>());
+        }
+
+        static void Pages(GameObject prefab, int count)
+        {
+            for (int i = 0; i < count; i++)
+                prefab.transform.Find("Pages/Page_" + i).gameObject.SetActive(false);
         }
 
         static void Toggles<T>(GameObject prefab, string prefix, System.Action<T, UIToggle> handler, params string[] names) where T : Form_Base

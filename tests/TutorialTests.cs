@@ -45,31 +45,47 @@ namespace Tests
         }
 
         [Fact]
-        public void StageMapOpensItsGuideUntilTheGuideIsMarkedDone_TheGuideRewardGrantsAUnit()
+        public void GuideShowsItsPagesClosesOnTheLastAndIsNotShownAgain_TheLastGuideGrantsAUnit()
         {
             StartGame();
             WaitUntil(() => IsActive("Cartoon_0_0"), 30, "the first start");
             Db.tbUser.SetUserInfo("iTutorialState", "1");
             Restart();
             StartGame();
-            WaitUntil(() => IsActive("Form_Stage"), 30, "the stage map");
-            Engine.Step();
-            Assert.NotNull(Find("Tutorial_1").GetComponent<TutorialControl>());
+            WaitUntil(() => IsActive("Tutorial_1/Pages/Page_0"), 30, "the stage map's guide");
+            LanguageManager text = GameDataManager.Instance.m_LanguageControl;
+            Assert.Equal(text.XMLGetText("Tutorial1_0"), Find("Tutorial_1/Pages/Page_0/Label").GetComponent<UILabel>().text);
+            Click("Tutorial_1/Pages/Page_0");
+            Assert.True(IsActive("Tutorial_1/Pages/Page_1"));
+            Wait(1);
+            Click("Tutorial_1/Pages/Page_1");
+            Wait(1);
+            Click("Tutorial_1/Pages/Page_2");
+            Wait(1);
+            Assert.False(IsActive("Tutorial_1"));
+            Assert.Contains("Tuto_1/", Db.tbUser.GetValue("sCustomString"));
+            Assert.True(IsActive("Form_StageItem"));
 
-            // Stage 1 cleared and guide 1 finished: the map goes on to the next guide.
+            // The map shows guide 1 again until stage 1 is cleared; then it goes on to the next guide.
             Db.tbStage.UpdateStageInfo(1, 100, 3);
-            Db.tbUser.SetUserInfo("sCustomString", "Tuto_1/");
             Restart();
             StartGame();
             WaitUntil(() => IsActive("Form_Stage"), 30, "the stage map");
-            Engine.Step();
+            Wait(1);
             Assert.False(IsActive("Tutorial_1"));
             Assert.True(IsActive("Tutorial_100"));
 
-            // The last guide's reward (its last page is prefab structure, so it is called here).
+            // Guide 7, the last of the unit guides, ends by granting one of the guide units and opening the box.
             string[] rewards = { "U0000101", "U0000201", "U0000301", "U0000401" };
             int units = GameDataManager.Instance.HaveUnitInfoList.Count(u => rewards.Contains(u.sUnitNo));
-            gFunction.FinishTutorial();
+            GameDataManager.Instance.m_cNowOpenSceneControl.OpenForm(BaseSceneControl.FormName.Unit);
+            gFunction.CheckTutorial(7);
+            Engine.Step();
+            for (int page = 0; page < 3; page++)
+            {
+                Click("Tutorial_7/Pages/Page_" + page);
+                Wait(1);
+            }
             Wait(1);
             Assert.Equal(units + 1, GameDataManager.Instance.HaveUnitInfoList.Count(u => rewards.Contains(u.sUnitNo)));
             Assert.True(IsActive("Form_OpenBox"));
@@ -111,12 +127,7 @@ namespace Tests
             Wait(1);
             Assert.False(IsActive("Form_Nickname"));
             Assert.Equal(name, Db.tbUser.GetValue("sNickName"));
-            // The form opens Form_Main from a handler it adds after Close, which fires at the end of the
-            // prefab's close animation; a blank form closes at once, so the main form comes at the next start.
-            Restart();
-            StartGame();
-            WaitUntil(() => IsActive("Form_Main"), 30, "the main form");
-            Assert.Equal(name, GameDataManager.Instance.UserInfo.sNickName);
+            WaitUntil(() => IsActive("Form_Main"), 5, "the main form");
         }
     }
 }
