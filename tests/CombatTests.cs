@@ -12,6 +12,11 @@ namespace Tests
             return Object.FindObjectsOfType(typeof(BaseUnit)).Cast<BaseUnit>().Where(u => u.GetAliveState && u.CompareTag(tag)).ToArray();
         }
 
+        static bool Shows(BaseUnit unit, string effect)
+        {
+            return unit.GetComponentsInChildren<Transform>(true).Any(t => t.name == effect + "(Clone)" && t.gameObject.activeInHierarchy);
+        }
+
         /// <summary>Form_Main -> Form_Stage -> Form_StageItem of stage 1 -> start, as a player would (the stage map's buttons are the stage job's).</summary>
         void StartStage1()
         {
@@ -60,6 +65,73 @@ namespace Tests
             Assert.DoesNotContain(goblin, Alive("Enemy"));
             if (goblin is Mon_Boss_GoblinShaman)
                 Assert.Equal(GameManager.StageState.END, GameDataManager.Instance.m_cGameManager.GetStageState);
+        }
+
+        [Fact]
+        public void ConditionsTakeEffectAndWearOff_DamageFollowsStatsAndBuffs_AnArcherShootsAndHits_TheFallenTowerLosesTheStage()
+        {
+            StartInMain();
+            SLDatabase db = MonoSingleton<SLDatabase>.Instance;
+            db.tbUnit.AddUnitInfo("U0000301");
+            Assert.True(db.tbSlot.SetSlot("SWORD", GameDataManager.Instance.HaveUnitInfoList.First(u => u.sUnitNo == "U0000001").ID));
+            Assert.True(db.tbSlot.SetSlot("BOW", GameDataManager.Instance.HaveUnitInfoList.First(u => u.sUnitNo == "U0000301").ID));
+            StartStage1();
+            GameManager game = GameDataManager.Instance.m_cGameManager;
+            game.AddElementalValue(GameManager.Elemental.SWORD, 30);
+            game.AddElementalValue(GameManager.Elemental.ARROW, 30);
+            WaitUntil(() => Alive("Ally").Any(u => u is LongDistanceUnit && u.GetAnimator.GetBool("UnitTargetState")), 20, "an archer aiming");
+            BaseUnit archer = Alive("Ally").First(u => u is LongDistanceUnit);
+
+            // The archer throws its arrow at its target, the boss; the arrow lands and hurts it (25 attack - 10 defence).
+            BaseUnit boss = Alive("Enemy").Single(u => u is Mon_Boss_GoblinShaman);
+            float hp = boss.GetHp;
+            Engine.FireEvent(archer.GetAnimationScripts.gameObject, "AttackActionEvent");
+            UnitProjectlleBase arrow = Object.FindObjectsOfType(typeof(Unit_Projectle_Archer_Arrow)).Cast<UnitProjectlleBase>().Single();
+            Assert.True(arrow.gameObject.activeSelf, "the arrow flies");
+            WaitUntil(() => boss.GetHp < hp, 3, "the arrow to hit");
+            Assert.Equal(hp - 15, boss.GetHp);
+
+            // A damage buff on the attacker and a defence buff on the target change the blow: 25 * 1.5 - 10 * 2 = 17.5.
+            hp = boss.GetHp;
+            archer.SetBuffState(BaseUnit.CreateBuffState(gClass.Unit_Buff_Type.DAMAGEUP, 30, 50, gClass.Unit_Buff_Code.UNIT_BARD, 1));
+            boss.SetBuffState(BaseUnit.CreateBuffState(gClass.Unit_Buff_Type.DEFENCEUP, 30, 100, gClass.Unit_Buff_Code.UNIT_BARD, 1));
+            Engine.FireEvent(archer.GetAnimationScripts.gameObject, "AttackActionEvent");
+            WaitUntil(() => boss.GetHp < hp, 3, "the second arrow to hit");
+            Assert.Equal(hp - 17.5f, boss.GetHp);
+
+            WaitUntil(() => Alive("Enemy").Any(u => u is Mon_Goblin), 20, "a goblin");
+            BaseUnit goblin = Alive("Enemy").First(u => u is Mon_Goblin);
+            // Stun and freezing stop a unit and slow halves it, each for its time; the effect shows while it lasts.
+            float speed = goblin.GetUnitSpeed;
+            foreach (var state in new[] { gConstant.ConditionState.Sturn, gConstant.ConditionState.Freezing, gConstant.ConditionState.Slow })
+            {
+                goblin.SetConditionState(BaseUnit.CreateConditionState(state, 1f, state.ToString(), 100));
+                Wait(0.1f);
+                Assert.Equal(state == gConstant.ConditionState.Slow ? speed / 2 : 0, goblin.GetUnitSpeed);
+                Assert.True(Shows(goblin, state == gConstant.ConditionState.Freezing ? "Icing" : state.ToString()), state + " shows");
+                Wait(1f);
+                Assert.Equal(speed, goblin.GetUnitSpeed);
+            }
+            // Bleeding, flame and poison hurt every tick past defence, then wear off.
+            foreach (var state in new[] { gConstant.ConditionState.Bleeding, gConstant.ConditionState.Flame, gConstant.ConditionState.Poison })
+            {
+                hp = goblin.GetHp;
+                goblin.SetConditionState(BaseUnit.CreateConditionState(state, 0.9f, state.ToString(), 100, 0.25f, 2));
+                Wait(0.3f);
+                Assert.Equal(hp - 2, goblin.GetHp);
+                Wait(1.5f);
+                Assert.Equal(hp - 8, goblin.GetHp);
+                Assert.False(Shows(goblin, state.ToString()), state + " wore off");
+            }
+
+            // The ally tower falls and plays its death clip: the stage is lost.
+            BaseUnit tower = GameDataManager.Instance.m_cDefenceControl.GetAllyBoss;
+            tower.SetHp(tower.GetMaxHp * 10, goblin);
+            Assert.Equal("UnitDeathState", Engine.Triggers(tower.GetAnimator).Last());
+            Engine.FireEvent(tower.GetAnimationScripts.gameObject, "UnitDeathEvent");
+            WaitUntil(() => game.GetStageState == GameManager.StageState.END, 3, "the stage to end");
+            Assert.False(tower.GetAliveState);
+            Assert.True(game.GameFinished);
         }
     }
 }

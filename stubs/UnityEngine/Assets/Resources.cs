@@ -86,7 +86,8 @@ namespace UnityEngine
             {
                 GameObject go = Engine.NewAsset(name);
                 if (!Engine.PrefabScripts.TryGetValue(path, out Type script)) script = Engine.FindType(name, typeof(MonoBehaviour));
-                if (script != null) go.AddComponent(script);
+                Engine.s_FillPrefab = path;   // a field of abstract type gets the script the table names for "PATH/field"
+                try { if (script != null) go.AddComponent(script); } finally { Engine.s_FillPrefab = null; }
                 return kind == typeof(GameObject) ? go : (Object)go.GetComponent(kind);
             }
             if (kind.IsAbstract || !typeof(Object).IsAssignableFrom(kind)) return null;

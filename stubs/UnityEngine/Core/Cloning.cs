@@ -203,6 +203,7 @@ namespace UnityEngine.StandIn
             if (typeof(Component).IsAssignableFrom(ft))
             {
                 Type ct = ft == typeof(Collider) ? typeof(BoxCollider) : ft;
+                if (Generic(ct) && s_FillPrefab != null && PrefabScripts.TryGetValue(s_FillPrefab + "/" + name, out Type held)) ct = held;
                 if (Generic(ct) || s_FillDepth >= 4) return null;
                 GameObject go = prefab || ct.Name == "UIAtlas" || ct.Name == "UIFont" ? NewAsset(name) : NewChild(owner, name);
                 if (!go.m_Asset && StartsHidden(ct)) go.m_ActiveSelf = false;

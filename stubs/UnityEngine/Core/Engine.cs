@@ -13,6 +13,7 @@ namespace UnityEngine.StandIn
         public static Dictionary<string, Type> PrefabScripts = new Dictionary<string, Type>();
         // Scripts that a prefab holds on a hidden child until the code shows it (set by the Player); a blank child made for one starts inactive.
         public static Func<Type, bool> StartsHidden = t => false;
+        internal static string s_FillPrefab;   // the Resources path of the placeholder prefab whose fields are being filled
         public static bool QuitRequested { get; internal set; }
 
         internal static readonly List<GameObject> s_Roots = new List<GameObject>();
