@@ -133,5 +133,59 @@ namespace Tests
             Assert.False(tower.GetAliveState);
             Assert.True(game.GameFinished);
         }
+
+        /// <summary>Each hero the data can equip, bought, raised to level 2 and equipped through the game's own table, goes into battle with its level's values, its aura and its skill.</summary>
+        [Theory]
+        [InlineData("CHAR0001", 70)]
+        [InlineData("CHAR0002", 12)]
+        [InlineData("CHAR0003", 12)]
+        public void TheEquippedHeroEntersWithItsValues_ItsAuraBuffsTheAllies_ItsSkillEventDoesItsEffect(string hero, int value1)
+        {
+            StartInMain();
+            SLDatabase db = MonoSingleton<SLDatabase>.Instance;
+            gStruct.CharacterShopInfo shop = GameDataManager.Instance.CharacterShopInfoList.Find(c => c.sCharacterNo == hero);
+            if (!db.tbCharacter.HasKey(hero)) db.tbCharacter.BuyCharacter(shop);
+            db.tbCharacter.UpgradeCharacter(shop, 0);
+            db.tbCharacter.EquipCharacter(shop);
+            db.tbUnit.AddUnitInfo("U0000301");
+            Assert.True(db.tbSlot.SetSlot("SWORD", GameDataManager.Instance.HaveUnitInfoList.First(u => u.sUnitNo == "U0000001").ID));
+            Assert.True(db.tbSlot.SetSlot("BOW", GameDataManager.Instance.HaveUnitInfoList.First(u => u.sUnitNo == "U0000301").ID));
+            StartStage1();
+
+            MainCharacterBase main = GameDataManager.Instance.m_cDefenceControl.GetCharacter;
+            Assert.Equal(PlayerPrefabScript(hero), main.GetType());
+            Assert.Equal(value1, main.m_iValue1);
+            GameObject clip = main.m_Animator.gameObject;
+            if (main is Main_Base)
+            {
+                // The captain strikes the first enemy that comes within reach (70 - 3 defence).
+                WaitUntil(() => Engine.Triggers(clip.GetComponent<Animator>()).Contains("Action"), 60, "the captain to act");
+                BaseUnit[] enemies = Alive("Enemy");
+                float[] hp = enemies.Select(u => u.GetHp).ToArray();
+                Engine.FireEvent(clip, "UsedSkill");
+                Assert.Single(enemies.Where((u, i) => hp[i] - u.GetHp == 67));
+                return;
+            }
+            // The leader's aura raises its units' attack by its value; its skill event fields one more of them.
+            GameManager.Elemental kind = main is Main_SwordMan ? GameManager.Elemental.SWORD : GameManager.Elemental.ARROW;
+            GameDataManager.Instance.m_cGameManager.AddElementalValue(kind, 30);
+            WaitUntil(() => Troops().Length == 1, 10, "a unit to enter");
+            BaseUnit unit = Troops()[0];
+            Assert.Equal((kind == GameManager.Elemental.SWORD ? 30 : 25) * (1 + value1 / 100f), unit.GetDamage, 3);
+            Engine.FireEvent(clip, "UsedSkill");
+            WaitUntil(() => Troops().Length == 2, 5, "the summoned unit");
+            Assert.All(Troops(), u => Assert.Equal(unit.GetUnitCode, u.GetUnitCode));
+        }
+
+        /// <summary>The ally units on the field, without the tower.</summary>
+        static BaseUnit[] Troops()
+        {
+            return Alive("Ally").Where(u => !(u is StageTargetUnit)).ToArray();
+        }
+
+        static System.Type PlayerPrefabScript(string hero)
+        {
+            return Engine.PrefabScripts["Unit/" + hero];
+        }
     }
 }
