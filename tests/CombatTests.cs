@@ -12,6 +12,11 @@ namespace Tests
             return Object.FindObjectsOfType(typeof(BaseUnit)).Cast<BaseUnit>().Where(u => u.GetAliveState && u.CompareTag(tag)).ToArray();
         }
 
+        static int Cash()
+        {
+            return int.Parse(gFunction.DescriptionMD5(GameDataManager.Instance.UserInfo.sCashMoney));
+        }
+
         static bool Shows(BaseUnit unit, string effect)
         {
             return unit.GetComponentsInChildren<Transform>(true).Any(t => t.name == effect + "(Clone)" && t.gameObject.activeInHierarchy);
@@ -186,6 +191,63 @@ namespace Tests
         static System.Type PlayerPrefabScript(string hero)
         {
             return Engine.PrefabScripts["Unit/" + hero];
+        }
+
+        [Fact]
+        public void InfinityMode_OpensAfterStage10_StartSpendsAKey_WavesGrow_ALostWaveOffersReviveThenEndsWithItsRecord()
+        {
+            StartInMain();
+            MonoSingleton<SLDatabase>.Instance.tbAttendance.ResetLastClearStage(10);
+            MonoSingleton<SLDatabase>.Instance.tbAttendance.Save();
+            MonoSingleton<SLDatabase>.Instance.tbUser.HandleGameCash(true, 100);
+            Restart();
+            StartGame();
+            WaitUntil(() => IsActive("Form_Main"), 30, "the main form");
+            Wait(3);
+            int keys = GameDataManager.Instance.UserInfo.iHeart2;
+            InventoryTable bag = MonoSingleton<SLDatabase>.Instance.tbInventory;
+            int drops = bag.GetInt("IGB00001") + bag.GetInt("IMTL0101"), cash = Cash();
+            Click("bt_Infinite");
+            WaitUntil(() => Form<Form_Infinity>() != null, 5, "the infinity form");
+            Wait(1);
+            Click("Form_Infinity/bt_Start");
+            WaitUntil(() => GameDataManager.Instance.m_cGameManager != null && GameDataManager.Instance.m_cGameManager.GetStageState == GameManager.StageState.PLAY, 15, "the first wave");
+            Assert.True(GameDataManager.Instance.m_bInfinityStageState);
+            Assert.Equal(keys - 1, GameDataManager.Instance.UserInfo.iHeart2);
+
+            // Wave 1 (no boss) ends when its enemies are out; wave 2 is the next row, its enemies stronger, with its boss.
+            DefenceGameControl defence = GameDataManager.Instance.m_cDefenceControl;
+            float attack1 = float.Parse(GameDataManager.Instance.StageEnemyInfos[0].m_sAttackPower);
+            WaitUntil(() => defence.GetInfinityWave() == 2, 60, "wave 2");
+            Assert.True(float.Parse(GameDataManager.Instance.StageEnemyInfos[0].m_sAttackPower) > attack1);
+            WaitUntil(() => Alive("Enemy").Any(u => u is Mon_Boss_GoblinShaman), 30, "the wave 2 boss");
+            BaseUnit boss = Alive("Enemy").First(u => u is Mon_Boss_GoblinShaman);
+            boss.SetHp(boss.GetMaxHp * 10);
+            Engine.FireEvent(boss.GetAnimationScripts.gameObject, "UnitDeathEvent");
+            WaitUntil(() => defence.GetInfinityWave() == 3, 10, "wave 3");
+
+            // The tower falls: the revive is offered for cash, and taken.
+            BaseUnit tower = defence.GetAllyBoss;
+            tower.SetHp(tower.GetMaxHp * 10);
+            Engine.FireEvent(tower.GetAnimationScripts.gameObject, "UnitDeathEvent");
+            WaitUntil(() => IsActive("Recovery/InfoBox/bt_Recovery"), 10, "the revive offer");
+            Click("Recovery/InfoBox/bt_Recovery");
+            WaitUntil(() => tower.GetAliveState && GameDataManager.Instance.m_cGameManager.GetStageState == GameManager.StageState.PLAY, 10, "the revived tower");
+
+            // It falls again: the run ends with its result, its drops and its record.
+            tower.SetHp(tower.GetMaxHp * 10);
+            Engine.FireEvent(tower.GetAnimationScripts.gameObject, "UnitDeathEvent");
+            WaitUntil(() => Form<InfinityResultControl>() != null || IsActive("InfinityResult"), 10, "the infinity result");
+            Assert.Equal(3, MonoSingleton<SLDatabase>.Instance.tbInfinity.GetInt("iLastLevel", 0));
+            Assert.Equal(drops + 3 * 2, bag.GetInt("IGB00001") + bag.GetInt("IMTL0101"));
+            Assert.Equal(cash - 10, Cash());
+            // The record: row 1's score, wave 1 (row 1) and wave 2 (the last row, 200, with its second-pass bonus of row 1 x 5),
+            // each with its speed bonus, the game score and 100000 per pass begun.
+            GameManager game = GameDataManager.Instance.m_cGameManager;
+            System.Func<int, int, int> fast = (score, time) => time >= 90 ? 0 : (int)(score - score * Mathf.Max(0, (time - 30) / 60f));
+            int expected = 100 + 100 + fast(100, game.m_ElapsedStageList[0]) + 200 + fast(200, game.m_ElapsedStageList[1]) + 500
+                + int.Parse(game.GetScore) + 2 * 100000;
+            Assert.Equal(expected, MonoSingleton<SLDatabase>.Instance.tbInfinity.GetInt("iScore", 0));
         }
     }
 }
