@@ -15,6 +15,7 @@ namespace UnityEngine.StandIn
         public static Func<Type, bool> StartsHidden = t => false;
         // Resources path -> what the missing prefab's inspector held, set on its placeholder once made
         public static Dictionary<string, Action<GameObject>> PrefabSetup = new Dictionary<string, Action<GameObject>>();
+        internal static string s_FillPrefab;   // the Resources path of the placeholder prefab whose fields are being filled
         public static bool QuitRequested { get; internal set; }
 
         internal static readonly List<GameObject> s_Roots = new List<GameObject>();
