@@ -1,4 +1,5 @@
-// The project script that each unit, hero, tower and tutorial prefab path of the shipped data (Resources/Xml) carries.
+// The project script that each unit, hero, tower and tutorial prefab path of the shipped data (Resources/Xml) carries, and the inspector lists a form prefab needs.
+using UnityEngine;
 using UnityEngine.StandIn;
 
 namespace Player
@@ -39,6 +40,31 @@ namespace Player
                 p["Tower/AllyTower" + i] = typeof(StageTargetUnit);
             p["Tutorial/T_Devil"] = typeof(Mon_Boss_Devil);
             p["Tutorial/T_Princess"] = typeof(StageTargetUnit);
+            // Form_Main's inspector list of main-button tweens: the first one's end starts the notice and attendance check.
+            Engine.PrefabSetup["Form/Form_Main"] = go => go.AddComponent<MainFormAnimationControl>().m_MainBtn.Add(go.transform.Find("bt_Stage").gameObject.AddComponent<TweenPosition>());
+            Engine.PrefabSetup["Form/Form_Stage"] = StageMap;
+            Engine.PrefabSetup["Form/Bolt"] = BoltTweens;
+        }
+
+        // Form_Stage: its 18 maps are saved hidden (ScrollCheck shows them), and no stage item form is set: SetStageNumber sets it.
+        static void StageMap(GameObject go)
+        {
+            Form_Stage stage = go.GetComponent<Form_Stage>();
+            Object.DestroyImmediate(stage.m_NowOpenStageForm.gameObject);
+            stage.m_NowOpenStageForm = null;
+            for (int i = 0; i < 18; i++)
+                go.transform.Find("StageScroll/StageMap_" + i).gameObject.SetActive(false);
+        }
+
+        // The bolt's five flight tweens, one per element (sword, fist, spear, arrow, magic), saved disabled.
+        static void BoltTweens(GameObject go)
+        {
+            for (int i = 0; i < 5; i++)
+            {
+                TweenPosition tp = go.AddComponent<TweenPosition>();
+                tp.enabled = false;
+                go.GetComponent<Bolt>().m_TPList.Add(tp);
+            }
         }
     }
 }

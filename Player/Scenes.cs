@@ -13,7 +13,7 @@ namespace Player
         {
             Engine.RegisterScene("Login", BuildLogin);
             Engine.RegisterScene("Loading", () => { MainCamera(); Root<Loading>("Loading"); });
-            Engine.RegisterScene("Lobby", () => { MainCamera(); Root<LobbySceneControl>("LobbySceneControl"); });
+            Engine.RegisterScene("Lobby", () => { MainCamera(); MainButtonTween(); Root<LobbySceneControl>("LobbySceneControl"); });
             Engine.RegisterScene("Game", BuildGame);
             Engine.RegisterScene("MultiGame", BuildGame);
             PrefabTable.Register();
@@ -35,9 +35,37 @@ namespace Player
             MainCamera();
             Engine.CreatePlaceholder("UI Root");
             Root<GameManager>("GameManager");
-            Root<DefenceGameControl>("DefenceGameControl");
+            DefenceGameControl defence = Root<DefenceGameControl>("DefenceGameControl");
+            // The battlefield is laid out in NGUI pixels under a 1280-high UI root: units move in world units, placed in pixels.
+            defence.transform.localScale = Vector3.one * (2f / 1280f);
+            // The condition effects the scene's inspector list holds, by the names the code looks them up by.
+            foreach (string name in new[] { "Icing", "Poison", "Sturn", "Bleeding", "Flame", "Slow" })
+            {
+                GameObject effect = Engine.CreatePlaceholder(name);
+                effect.SetActive(false);
+                defence.OriConditionState.Add(effect);
+            }
             Root<ItemControl>("ItemControl");
             Root<UnitEffectControl>("UnitEffectControl");
+            StageItemHidden();
+        }
+
+        // The in-game stage item form is saved hidden: restart shows it once its stage is set.
+        static void StageItemHidden()
+        {
+            InGameUIControl ui = ((GameManager)Object.FindObjectOfType(typeof(GameManager))).OriIngameUiControl;
+            Object.DestroyImmediate(ui.m_StageItem.gameObject);
+            ui.m_StageItem = ui.transform.Find("Form_StageItem").GetComponent<Form_StageItem>();
+            ui.m_StageItem.gameObject.SetActive(false);
+        }
+
+        // The one inspector list the lobby cannot open without: Form_Main's main-button tweens, whose first end releases the lobby's buttons.
+        static void MainButtonTween()
+        {
+            GameObject main = Resources.Load<GameObject>("Form/Form_Main");
+            var ani = main.GetComponent<MainFormAnimationControl>();
+            if (ani.m_MainBtn.Count == 0)
+                ani.m_MainBtn.Add(main.transform.Find("Btns_Main").gameObject.AddComponent<TweenPosition>());
         }
 
         static void MainCamera()

@@ -309,12 +309,13 @@ public class StageTable : BaseTable
         if (stageInfo["spendCash"] != "0")
             MonoSingleton<SLDatabase>.Instance.tbUser.HandleGameCash(false, int.Parse(stageInfo["spendCash"]));
 
-        MonoSingleton<SLDatabase>.Instance.tbUser.SetUserInfo("iHeart", (MonoSingleton<SLDatabase>.Instance.tbUser.GetInt("iHeart") - 1).ToString());
-
-        // The regen timestamp is reset only while hearts stay at or above the default count, e.g.
-        // 6 going down to 5 with a default of 5.
+        // The regen timestamp is reset when the heart is spent from a full stock, e.g. 5 going
+        // down to 4 with a default of 5. It is written first: saving the heart restarts the
+        // lobby's refill timer, which reads it.
         if (MonoSingleton<SLDatabase>.Instance.tbUser.GetInt("iHeart") >= int.Parse(GameDataManager.Instance.GameConfig.DEFAULT_HEART_COUNT))
             MonoSingleton<SLDatabase>.Instance.tbUser.SetUserInfo("dtLastHeartGen", System.DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"));
+
+        MonoSingleton<SLDatabase>.Instance.tbUser.SetUserInfo("iHeart", (MonoSingleton<SLDatabase>.Instance.tbUser.GetInt("iHeart") - 1).ToString());
     }
 
     /// <summary>

@@ -87,6 +87,7 @@ namespace UnityEngine
                 GameObject go = Engine.NewAsset(name);
                 if (!Engine.PrefabScripts.TryGetValue(path, out Type script)) script = Engine.FindType(name, typeof(MonoBehaviour));
                 if (script != null) go.AddComponent(script);
+                if (Engine.PrefabSetup.TryGetValue(path, out Action<GameObject> setup)) setup(go);
                 return kind == typeof(GameObject) ? go : (Object)go.GetComponent(kind);
             }
             if (kind.IsAbstract || !typeof(Object).IsAssignableFrom(kind)) return null;

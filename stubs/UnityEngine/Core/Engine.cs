@@ -11,6 +11,8 @@ namespace UnityEngine.StandIn
     {
         public const float FrameTime = 1f / 60f;
         public static Dictionary<string, Type> PrefabScripts = new Dictionary<string, Type>();
+        // Resources path -> what the missing prefab's inspector held, set on its placeholder once made
+        public static Dictionary<string, Action<GameObject>> PrefabSetup = new Dictionary<string, Action<GameObject>>();
         public static bool QuitRequested { get; internal set; }
 
         internal static readonly List<GameObject> s_Roots = new List<GameObject>();

@@ -81,12 +81,12 @@ namespace UnityEngine
             foreach (Component c in m_Components) if (!c.m_Destroyed && c is T x) list.Add(x);
             return list.ToArray();
         }
-        // On a placeholder root (a blank prefab instance) a missing component is added to the root itself.
+        // On a placeholder root (a blank prefab instance) a missing component is added on a blank child named after its type.
         public T GetComponentInChildren<T>()
         {
             T[] all = GetComponentsInChildren<T>(false);
             if (all.Length > 0) return all[0];
-            return m_Placeholder && m_Transform.m_Parent == null && activeInHierarchy ? (T)(object)Engine.PlaceholderComponent(this, typeof(T)) : default(T);
+            return m_Placeholder && m_Transform.m_Parent == null && activeInHierarchy ? (T)(object)Engine.PlaceholderComponent(Engine.NewChild(this, typeof(T).Name), typeof(T)) : default(T);
         }
         public T[] GetComponentsInChildren<T>() { return GetComponentsInChildren<T>(false); }
         public T[] GetComponentsInChildren<T>(bool includeInactive)

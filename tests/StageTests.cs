@@ -1,0 +1,130 @@
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.StandIn;
+using Xunit;
+
+namespace Tests
+{
+    /// <summary>Issue 9: a stage from the map to its result and back.</summary>
+    public class StageTests : GameTest
+    {
+        const string StageItem = "Form_StageItem";
+        const string UI = "GameManager/OriIngameUiControl(Clone)/";
+
+        static SLDatabase Db { get { return MonoSingleton<SLDatabase>.Instance; } }
+        static GameManager Game { get { return GameDataManager.Instance.m_cGameManager; } }
+        static DefenceGameControl Defence { get { return GameDataManager.Instance.m_cDefenceControl; } }
+        static PuzzleGameControl Puzzle { get { return GameDataManager.Instance.m_cPuzzleGameControl; } }
+        static int Gold { get { return int.Parse(gFunction.DescriptionMD5(GameDataManager.Instance.UserInfo.sGameMoney)); } }
+        static int Hearts { get { return Db.tbUser.GetInt("iHeart"); } }
+
+        /// <summary>Form_Main of a saved player with GOLD gold and the default sword unit in its slot; stage 1 cleared with STARS when given.</summary>
+        void StartInMainWith(int gold, int stars = 0)
+        {
+            StartInMain();
+            Db.tbUser.HandleGameMoney(true, gold);
+            Db.tbSlot.SetSlot("SWORD", GameDataManager.Instance.HaveUnitInfoList.First(u => u.sUnitNo == "U0000001").ID);
+            if (stars > 0)
+                Db.tbStage.UpdateStageInfo(1, 1000, stars);
+        }
+
+        void OpenStage(int n = 1)
+        {
+            Click("bt_Stage");
+            WaitUntil(() => IsActive("StageMap_0/" + n + "/" + n), 5, "the stage map's button");
+            Click("StageMap_0/" + n + "/" + n);
+            WaitUntil(() => IsActive(StageItem + "/bt_StartGame"), 5, "the stage item form");
+            Wait(1);
+        }
+
+        /// <summary>The stage map to the Game scene in PLAY, past the door tweens.</summary>
+        void PlayStage(int stage = 1, int gold = 0, int stars = 0, bool auto = false)
+        {
+            StartInMainWith(gold, stars);
+            PlayerPrefs.SetInt("AutoCheck", auto ? 1 : 0);
+            OpenStage(stage);
+            Click(StageItem + "/bt_StartGame");
+            WaitUntil(() => Game != null && Game.GetStageState == GameManager.StageState.PLAY && Time.timeScale > 0, 20, "the doors to open");
+        }
+
+        static BaseUnit[] Enemies { get { return Defence.GetAliveUnitList(DefenceGameControl.BaseCamp.Enemy).Where(u => u != Defence.GetEnemyBoss).ToArray(); } }
+
+        [Fact]
+        public void StageMapShowsStarsAndLocks_StageOneOpensItsItemForm()
+        {
+            StartInMainWith(0, stars: 2);
+            Click("bt_Stage");
+            WaitUntil(() => IsActive("StageMap_0/3/3"), 5, "the stage map");
+            Assert.Equal("2/3", Find("Form_Stage/Menu/StarCount/lb_Count").GetComponent<UILabel>().text);
+            Assert.Equal("stage_clear", Find("StageMap_0/1/1/ChangeList/Background").GetComponent<UISprite>().spriteName);
+            Assert.True(IsActive("StageMap_0/1/1/ChangeList/sp_Stars/sp_Star_1"));
+            Assert.False(IsActive("StageMap_0/1/1/ChangeList/sp_Stars/sp_Star_2"));
+            Assert.Equal("stage_clear", Find("StageMap_0/2/2/ChangeList/Background").GetComponent<UISprite>().spriteName);
+            Assert.Equal("stage_lock", Find("StageMap_0/3/3/ChangeList/Background").GetComponent<UISprite>().spriteName);
+            Assert.True(IsActive("StageMap_0/3/3/ChangeList/sp_Lock"));
+
+            Click("StageMap_0/1/1");
+            WaitUntil(() => IsActive(StageItem + "/bt_StartGame"), 5, "the stage item form");
+            Wait(1);
+            Assert.Equal("infinite_1", Find(StageItem + "/Title/StageNumber/sp_Num0").GetComponent<UISprite>().spriteName);
+            Assert.Equal("[eeaa00]LV.1[-] Goblin Shaman", Find(StageItem + "/Wanted/Name/lb_Name").GetComponent<UILabel>().text);
+        }
+
+        [Fact]
+        public void StartSpendsAHeartAndTheBoughtItems_SetsTheStageAndLoadsTheGame()
+        {
+            StartInMainWith(1000);
+            OpenStage();
+            Click(StageItem + "/Items_Buff/ItemButtons/m_pfItemButton");   // P0000021, 200 gold
+            Click(StageItem + "/bt_StartGame");
+            Assert.Equal(800, Gold);
+            Assert.Equal(4, Hearts);
+            Assert.Equal(1, GameDataManager.Instance.OpenStageInfo.iArea);
+            Assert.Equal("P0000021", GameDataManager.Instance.StageItemBuyInfo);
+            Assert.Equal(0, PlayerPrefs.GetInt("12345_LastStageNumber"));
+            WaitUntil(() => Object.FindObjectOfType(typeof(Loading)) != null, 5, "the loading scene");
+            WaitUntil(() => Game != null, 10, "the game scene");
+        }
+
+        [Fact]
+        public void StartIsRefusedWithoutGoldForTheItems_AndOpensTheHeartPackageWithNoHeartLeft()
+        {
+            StartInMainWith(50);
+            OpenStage();
+            Click(StageItem + "/Items_Buff/ItemButtons/m_pfItemButton");
+            Click(StageItem + "/bt_StartGame");
+            Wait(1);
+            Assert.Equal(50, Gold);
+            Assert.Equal(5, Hearts);
+            Assert.Null(Object.FindObjectOfType(typeof(Loading)));
+
+            Click(StageItem + "/Items_Buff/ItemButtons/m_pfItemButton");   // unticked again
+            Db.tbUser.SetUserInfo("iHeart", "0");
+            Click(StageItem + "/bt_StartGame");
+            Wait(1);
+            Assert.True(IsActive("LobbySceneControl/m_FormPakageYouMeng"));
+            Assert.Equal(50, Gold);
+            Assert.Null(Object.FindObjectOfType(typeof(Loading)));
+        }
+
+        [Fact]
+        public void EnemiesComeByTheStageScriptAtTheirLevels_TheBossTowerIsTheStageBoss()
+        {
+            PlayStage(2, stars: 1);
+            Assert.Equal("UE000011", Defence.GetEnemyBoss.GetUnitCode);
+            Assert.Equal(float.Parse(gFunction.CalcEnemyLevel("UE000011", 2, false).m_sVitalPower), Defence.GetEnemyBoss.GetMaxHp);
+            float start = Time.time;
+            WaitUntil(() => Enemies.Length > 0, 5, "the first enemy");
+            Assert.InRange(Time.time - start, 2.5f, 4f);
+            start = Time.time;
+            Assert.Equal("UE000001", Enemies[0].GetUnitCode);
+            // TB_Stage gives stage 2's enemies level 2; the unit formulas turn it into their stats
+            Assert.Equal(float.Parse(gFunction.CalcEnemyLevel("UE000001", 2, false).m_sVitalPower), Enemies[0].GetMaxHp);
+            Assert.NotEqual(float.Parse(gFunction.CalcEnemyLevel("UE000001", 1, false).m_sVitalPower), Enemies[0].GetMaxHp);
+            WaitUntil(() => Enemies.Length > 1, 8, "the second enemy");
+            Assert.InRange(Time.time - start, 5.5f, 6.5f);
+            Assert.Equal("UE000002", Enemies[1].GetUnitCode);
+        }
+    }
+}
