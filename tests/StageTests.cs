@@ -24,7 +24,11 @@ namespace Tests
         {
             StartInMain();
             Db.tbUser.HandleGameMoney(true, gold);
-            Db.tbSlot.SetSlot("SWORD", GameDataManager.Instance.HaveUnitInfoList.First(u => u.sUnitNo == "U0000001").ID);
+            // the squad: the default unit and the four tutorial rewards, one in each element's slot
+            foreach (string unit in new[] { "U0000101", "U0000201", "U0000301", "U0000401" })
+                Db.tbUnit.AddUnitInfo(unit);
+            foreach (gStruct.HaveUnitInfo u in GameDataManager.Instance.HaveUnitInfoList.ToArray())
+                Db.tbSlot.SetSlot(u.sSlotTypeString, u.ID);
             if (stars > 0)
                 Db.tbStage.UpdateStageInfo(1, 1000, stars);
         }
@@ -125,6 +129,75 @@ namespace Tests
             WaitUntil(() => Enemies.Length > 1, 8, "the second enemy");
             Assert.InRange(Time.time - start, 5.5f, 6.5f);
             Assert.Equal("UE000002", Enemies[1].GetUnitCode);
+        }
+    
+        List<Block_Base> FindChain()
+        {
+            Puzzle.CheckAllBlockFamily();
+            foreach (Block_Base b in Puzzle.BlockList.SelectMany(l => l).Where(b => b.gameObject.activeInHierarchy && !b.SpecialBlock))
+            {
+                List<Block_Base> chain = new List<Block_Base>();
+                b.CreateChainList(ref chain);
+                if (chain.Count >= 3)
+                    return chain;
+            }
+            throw new Xunit.Sdk.XunitException("no chain on the board");
+        }
+
+        /// <summary>Releases a traced chain, as the touch loop does when the finger lifts.</summary>
+        static void Release(IEnumerable<Block_Base> chain)
+        {
+            Puzzle.TouchChainList.AddRange(chain);
+            Puzzle.TouchFlag = false;
+            Puzzle.StartCheckTouchBlock();
+        }
+
+        [Fact]
+        public void AChainOfThreeThrowsBoltsAndFillsItsGauge_AShorterOneDoesNothing_AutoPlaysItself()
+        {
+            PlayStage(1, stars: 1);
+            List<Block_Base> chain = FindChain();
+            GameManager.Elemental kind = chain[0].Elemental;
+            Release(chain.Take(2));
+            Wait(2);
+            Assert.Equal(0, Game.GetElementalValue(kind));
+            Assert.Equal("0", Game.GetScore);
+
+            Release(chain);
+            Engine.Step();
+            Assert.True(Object.FindObjectsOfType(typeof(Bolt)).Cast<Bolt>().Count(b => b.transform.Find("sp_Bolt").gameObject.activeSelf) >= chain.Count);
+            Wait(2);
+            Assert.True(Game.GetElementalValue(kind) > 0);
+            Assert.True(int.Parse(Game.GetScore) > 0);
+
+            // with AutoCheck 1, on a stage already cleared, the board plays itself: pause, restart, start
+            PlayerPrefs.SetInt("AutoCheck", 1);
+            Click(UI + "bt_Pause");
+            Click(UI + "Pause/bt_Restart");
+            WaitUntil(() => IsActive(UI + "Form_StageItem/bt_StartGame"), 5, "the stage item form");
+            Wait(1);
+            Click(UI + "Form_StageItem/bt_StartGame");
+            WaitUntil(() => Game == null, 5, "the game to close");
+            WaitUntil(() => Game != null && Game.GetStageState == GameManager.StageState.PLAY && Time.timeScale > 0, 20, "the doors to open");
+            Assert.Equal(0, Puzzle.UsedBlockCountList.Sum());
+            Wait(5);
+            Assert.True(Puzzle.UsedBlockCountList.Sum() > 0);
+        }
+
+        [Fact]
+        public void AFullGaugeFieldsTheSlotsUnit_UpToTheElementsLimit()
+        {
+            PlayStage(2, stars: 1);
+            BaseUnit sword = Defence.GetElementalUnitInfo(GameManager.Elemental.SWORD);
+            Assert.Equal(0, Defence.GetCreateUnitCount((int)GameManager.Elemental.SWORD));
+            Game.AddElementalValue(GameManager.Elemental.SWORD, sword.GetCreateCost - 1);
+            Wait(1);
+            Assert.Equal(0, Defence.GetCreateUnitCount((int)GameManager.Elemental.SWORD));
+            Game.AddElementalValue(GameManager.Elemental.SWORD, 1 + sword.GetCreateCost * (DefenceGameControl.CreateMaxUnitCount + 1));
+            WaitUntil(() => Defence.GetCreateUnitCount((int)GameManager.Elemental.SWORD) == 1, 1, "the sword unit");
+            Assert.Contains(Defence.GetAliveUnitList(DefenceGameControl.BaseCamp.Ally), u => u.GetUnitCode == "U0000001");
+            Wait(2 * DefenceGameControl.CreateMaxUnitCount + 4);
+            Assert.Equal(DefenceGameControl.CreateMaxUnitCount, Defence.GetCreateUnitCount((int)GameManager.Elemental.SWORD));
         }
     }
 }
