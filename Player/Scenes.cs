@@ -50,13 +50,14 @@ namespace Player
             StageItemHidden();
         }
 
-        // The in-game stage item form is saved hidden: restart shows it once its stage is set.
+        // The in-game stage item form and the infinity revive panel are saved hidden: restart and a lost wave show them.
         static void StageItemHidden()
         {
             InGameUIControl ui = ((GameManager)Object.FindObjectOfType(typeof(GameManager))).OriIngameUiControl;
             Object.DestroyImmediate(ui.m_StageItem.gameObject);
             ui.m_StageItem = ui.transform.Find("Form_StageItem").GetComponent<Form_StageItem>();
             ui.m_StageItem.gameObject.SetActive(false);
+            ui.transform.Find("Recovery").gameObject.SetActive(false);
         }
 
         // The one inspector list the lobby cannot open without: Form_Main's main-button tweens, whose first end releases the lobby's buttons.

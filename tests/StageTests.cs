@@ -199,5 +199,97 @@ namespace Tests
             Wait(2 * DefenceGameControl.CreateMaxUnitCount + 4);
             Assert.Equal(DefenceGameControl.CreateMaxUnitCount, Defence.GetCreateUnitCount((int)GameManager.Elemental.SWORD));
         }
+    
+        [Fact]
+        public void ChainsAddUpTheScore_AFullFeverGaugeStartsTenSecondsOfFever()
+        {
+            PlayStage(1, stars: 1);
+            Release(FindChain());
+            Wait(2);
+            int score = int.Parse(Game.GetScore);
+            Release(FindChain());
+            Wait(2);
+            Assert.True(int.Parse(Game.GetScore) > score);
+            Assert.Equal(Game.GetScore, Find(UI + "m_tInfomation/lb_Score").GetComponent<UILabel>().text.Replace(",", ""));
+
+            Assert.False(Game.AddFeverGage(10000 - Game.GetFeverGage - 1));
+            Assert.True(Game.AddFeverGage(1));
+            Assert.True(Puzzle.FeverMode);
+            Assert.Equal(1, Game.GetFeverCount);
+            Wait(9.5f);
+            Assert.True(Game.GetFeverMode);
+            Wait(1);
+            Assert.False(Game.GetFeverMode);
+        }
+
+        [Fact]
+        public void InGameItemsSpendStockElseGold_PauseStopsTheGame_ResumeAndQuit()
+        {
+            PlayStage(1, gold: 250, stars: 1);
+            Db.tbShop.HandleShopItem("P0000002", true, 1);
+            Click(UI + "m_tItemButtons/bt_Item_1");   // lightning, from stock
+            Assert.Equal(0, Db.tbShop.GetShopItemCount("P0000002"));
+            Assert.Equal(250, Gold);
+            Wait(3);
+            Click(UI + "m_tItemButtons/bt_Item_0");   // block crush, 100 gold
+            Assert.Equal(150, Gold);
+            Wait(3);
+            Click(UI + "m_tItemButtons/bt_Item_2");   // time stop, 200 gold: not enough, the gold package opens
+            Assert.Equal(150, Gold);
+            Assert.True(IsActive(UI + "Form_PakageYouMeng"));
+            Click(UI + "Form_PakageYouMeng/bt_Close");
+            Wait(1);
+
+            Click(UI + "bt_Pause");
+            Assert.Equal(GameManager.StageState.PAUSE, Game.GetStageState);
+            float t = Time.time;
+            Wait(2);
+            Assert.Equal(t, Time.time);
+            Click(UI + "Pause/bt_Resume");
+            Assert.Equal(GameManager.StageState.PLAY, Game.GetStageState);
+            Wait(1);
+            Assert.True(Time.time > t);
+
+            Click(UI + "bt_Pause");
+            Click(UI + "Pause/bt_Quit");
+            WaitUntil(() => Object.FindObjectOfType(typeof(LobbySceneControl)) != null, 10, "the lobby");
+        }
+
+        [Fact]
+        public void At180SecondsTheStageIsLost_TheFailResultShows()
+        {
+            PlayStage(1, stars: 1);
+            Defence.GetEnemyBoss.SetHp(-1000000, null, false);   // a boss no unit gets through
+            WaitUntil(() => Game.GameFinished, 185, "the time to run out");
+            Assert.True(Game.GetGamePlayTime >= 180);
+            Wait(8);
+            Assert.False(GameDataManager.Instance.m_bStageClear);
+            Assert.Equal("1,1000", Db.tbStage.GetValue("1"));
+            Click(UI + "Result/bt_Close");
+            WaitUntil(() => Object.FindObjectOfType(typeof(LobbySceneControl)) != null, 10, "the lobby");
+        }
+
+        [Fact]
+        public void ABossKillSavesStarsScoreGoldAndDrops_ShowsTheResult_CloseReturnsToTheLobby()
+        {
+            PlayStage(1, gold: 0);
+            int items = GameDataManager.Instance.InventoryInfoList.Count;
+            Release(FindChain());
+            Wait(2);
+            BaseUnit boss = Defence.GetEnemyBoss;
+            boss.SetHp(boss.GetMaxHp * 100, null, false);
+            Engine.FireEvent(boss.GetAnimationScripts.gameObject, "UnitDeathEvent");
+            WaitUntil(() => Db.tbStage.HasKey("1") && Db.tbStage.GetValue("1") != "0,0", 20, "the stage record");
+            string[] record = Db.tbStage.GetValue("1").Split(',');
+            Assert.True(int.Parse(record[0]) >= 1);
+            Assert.True(int.Parse(record[1]) > 0);
+            Assert.True(Gold >= GameDataManager.Instance.OpenStageInfo.iDefaultGold);
+            Assert.True(GameDataManager.Instance.UserInfo.iAccountExp > 0 || GameDataManager.Instance.UserInfo.iAccountLevel > 1);
+            Assert.True(GameDataManager.Instance.InventoryInfoList.Count >= items);   // drops are rolled: none on some runs
+            Wait(3);
+            Click(UI + "Result/bt_Close");
+            WaitUntil(() => Object.FindObjectOfType(typeof(LobbySceneControl)) != null, 10, "the lobby");
+            WaitUntil(() => IsActive("StageMap_0/2/2"), 10, "the stage map again");
+        }
     }
 }
