@@ -68,6 +68,8 @@ namespace Player
             }
             // Form_Main's inspector list of main-button tweens: the first one's end starts the notice and attendance check.
             Engine.PrefabSetup["Form/Form_Main"] = go => go.AddComponent<MainFormAnimationControl>().m_MainBtn.Add(go.transform.Find("bt_Stage").gameObject.AddComponent<TweenPosition>());
+            Engine.PrefabSetup["Form/Form_Stage"] = StageMap;
+            Engine.PrefabSetup["Form/Bolt"] = BoltTweens;
         }
 
         static void Pages(GameObject prefab, int count)
@@ -86,6 +88,27 @@ namespace Player
                     T form = (T)Object.FindObjectOfType(typeof(T));
                     handler(form, form.transform.Find(prefix + name).GetComponent<UIToggle>());
                 }));
+        }
+
+        // Form_Stage: its 18 maps are saved hidden (ScrollCheck shows them), and no stage item form is set: SetStageNumber sets it.
+        static void StageMap(GameObject go)
+        {
+            Form_Stage stage = go.GetComponent<Form_Stage>();
+            Object.DestroyImmediate(stage.m_NowOpenStageForm.gameObject);
+            stage.m_NowOpenStageForm = null;
+            for (int i = 0; i < 18; i++)
+                go.transform.Find("StageScroll/StageMap_" + i).gameObject.SetActive(false);
+        }
+
+        // The bolt's five flight tweens, one per element (sword, fist, spear, arrow, magic), saved disabled.
+        static void BoltTweens(GameObject go)
+        {
+            for (int i = 0; i < 5; i++)
+            {
+                TweenPosition tp = go.AddComponent<TweenPosition>();
+                tp.enabled = false;
+                go.GetComponent<Bolt>().m_TPList.Add(tp);
+            }
         }
     }
 }

@@ -30,7 +30,7 @@ namespace UnityEngine.StandIn
 
         static GameObject CopyTree(GameObject src, Transform parent, Dictionary<object, object> map)
         {
-            var go = new GameObject(src.m_Name, true) { m_Asset = false, m_Placeholder = src.m_Placeholder, m_ActiveSelf = src.m_ActiveSelf };
+            var go = new GameObject(src.m_Name, true) { m_Asset = false, m_Placeholder = src.m_Placeholder, m_Blank = src.m_Blank, m_ActiveSelf = src.m_ActiveSelf };
             go.tag = src.tag;
             Transform t = go.m_Transform, st = src.m_Transform;
             map[src] = go;
@@ -137,7 +137,7 @@ namespace UnityEngine.StandIn
         // ---- placeholders ----
         internal static GameObject NewChild(GameObject parent, string name)
         {
-            var go = new GameObject(name, true) { m_Asset = false, m_Placeholder = true };
+            var go = new GameObject(name, true) { m_Asset = false, m_Placeholder = true, m_Blank = true };
             go.m_Transform.m_Parent = parent.m_Transform;
             parent.m_Transform.m_Children.Add(go.m_Transform);
             return go;
@@ -155,7 +155,7 @@ namespace UnityEngine.StandIn
         {
             if (type == typeof(Collider)) type = typeof(BoxCollider);
             if (!typeof(Component).IsAssignableFrom(type) || Generic(type)) return null;
-            if (!go.m_Asset && go.m_Transform.m_Parent != null && go.m_Components.Count == 1 && StartsHidden(type)) go.m_ActiveSelf = false;
+            if (go.m_Blank && go.m_Components.Count == 1 && StartsHidden(type)) go.m_ActiveSelf = false;
             return AddComponent(go, type);
         }
 

@@ -12,6 +12,7 @@ namespace UnityEngine
         internal bool m_ActiveSelf = true;
         internal bool m_Asset;          // a root that is an asset (not in the scene)
         internal bool m_Placeholder;    // blank stand-in for missing scene/prefab content
+        internal bool m_Blank;          // a blank child that a placeholder rule made under a placeholder
         internal bool m_DontDestroy;
         string m_Tag = "Untagged";
 

@@ -1,0 +1,295 @@
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.StandIn;
+using Xunit;
+
+namespace Tests
+{
+    /// <summary>Issue 9: a stage from the map to its result and back.</summary>
+    public class StageTests : GameTest
+    {
+        const string StageItem = "Form_StageItem";
+        const string UI = "GameManager/OriIngameUiControl(Clone)/";
+
+        static SLDatabase Db { get { return MonoSingleton<SLDatabase>.Instance; } }
+        static GameManager Game { get { return GameDataManager.Instance.m_cGameManager; } }
+        static DefenceGameControl Defence { get { return GameDataManager.Instance.m_cDefenceControl; } }
+        static PuzzleGameControl Puzzle { get { return GameDataManager.Instance.m_cPuzzleGameControl; } }
+        static int Gold { get { return int.Parse(gFunction.DescriptionMD5(GameDataManager.Instance.UserInfo.sGameMoney)); } }
+        static int Hearts { get { return Db.tbUser.GetInt("iHeart"); } }
+
+        /// <summary>Form_Main of a saved player with GOLD gold and the default sword unit in its slot; stage 1 cleared with STARS when given.</summary>
+        void StartInMainWith(int gold, int stars = 0)
+        {
+            StartInMain();
+            Db.tbUser.HandleGameMoney(true, gold);
+            // the squad: the default unit and the four tutorial rewards, one in each element's slot
+            foreach (string unit in new[] { "U0000101", "U0000201", "U0000301", "U0000401" })
+                Db.tbUnit.AddUnitInfo(unit);
+            foreach (gStruct.HaveUnitInfo u in GameDataManager.Instance.HaveUnitInfoList.ToArray())
+                Db.tbSlot.SetSlot(u.sSlotTypeString, u.ID);
+            if (stars > 0)
+                Db.tbStage.UpdateStageInfo(1, 1000, stars);
+        }
+
+        void OpenStage(int n = 1)
+        {
+            Click("bt_Stage");
+            WaitUntil(() => IsActive("StageMap_0/" + n + "/" + n), 5, "the stage map's button");
+            Click("StageMap_0/" + n + "/" + n);
+            WaitUntil(() => IsActive(StageItem + "/bt_StartGame"), 5, "the stage item form");
+            Wait(1);
+        }
+
+        /// <summary>The stage map to the Game scene in PLAY, past the door tweens.</summary>
+        void PlayStage(int stage = 1, int gold = 0, int stars = 0, bool auto = false)
+        {
+            StartInMainWith(gold, stars);
+            PlayerPrefs.SetInt("AutoCheck", auto ? 1 : 0);
+            OpenStage(stage);
+            Click(StageItem + "/bt_StartGame");
+            WaitUntil(() => Game != null && Game.GetStageState == GameManager.StageState.PLAY && Time.timeScale > 0, 20, "the doors to open");
+        }
+
+        static BaseUnit[] Enemies { get { return Defence.GetAliveUnitList(DefenceGameControl.BaseCamp.Enemy).Where(u => u != Defence.GetEnemyBoss).ToArray(); } }
+
+        [Fact]
+        public void StageMapShowsStarsAndLocks_StageOneOpensItsItemForm()
+        {
+            StartInMainWith(0, stars: 2);
+            Click("bt_Stage");
+            WaitUntil(() => IsActive("StageMap_0/3/3"), 5, "the stage map");
+            Assert.Equal("2/3", Find("Form_Stage/Menu/StarCount/lb_Count").GetComponent<UILabel>().text);
+            Assert.Equal("stage_clear", Find("StageMap_0/1/1/ChangeList/Background").GetComponent<UISprite>().spriteName);
+            Assert.True(IsActive("StageMap_0/1/1/ChangeList/sp_Stars/sp_Star_1"));
+            Assert.False(IsActive("StageMap_0/1/1/ChangeList/sp_Stars/sp_Star_2"));
+            Assert.Equal("stage_clear", Find("StageMap_0/2/2/ChangeList/Background").GetComponent<UISprite>().spriteName);
+            Assert.Equal("stage_lock", Find("StageMap_0/3/3/ChangeList/Background").GetComponent<UISprite>().spriteName);
+            Assert.True(IsActive("StageMap_0/3/3/ChangeList/sp_Lock"));
+
+            Click("StageMap_0/1/1");
+            WaitUntil(() => IsActive(StageItem + "/bt_StartGame"), 5, "the stage item form");
+            Wait(1);
+            Assert.Equal("infinite_1", Find(StageItem + "/Title/StageNumber/sp_Num0").GetComponent<UISprite>().spriteName);
+            Assert.Equal("[eeaa00]LV.1[-] Goblin Shaman", Find(StageItem + "/Wanted/Name/lb_Name").GetComponent<UILabel>().text);
+        }
+
+        [Fact]
+        public void StartSpendsAHeartAndTheBoughtItems_SetsTheStageAndLoadsTheGame()
+        {
+            StartInMainWith(1000);
+            OpenStage();
+            Click(StageItem + "/Items_Buff/ItemButtons/m_pfItemButton");   // P0000021, 200 gold
+            Click(StageItem + "/bt_StartGame");
+            Assert.Equal(800, Gold);
+            Assert.Equal(4, Hearts);
+            Assert.Equal(1, GameDataManager.Instance.OpenStageInfo.iArea);
+            Assert.Equal("P0000021", GameDataManager.Instance.StageItemBuyInfo);
+            Assert.Equal(0, PlayerPrefs.GetInt("12345_LastStageNumber"));
+            WaitUntil(() => Object.FindObjectOfType(typeof(Loading)) != null, 5, "the loading scene");
+            WaitUntil(() => Game != null, 10, "the game scene");
+        }
+
+        [Fact]
+        public void StartIsRefusedWithoutGoldForTheItems_AndOpensTheHeartPackageWithNoHeartLeft()
+        {
+            StartInMainWith(50);
+            OpenStage();
+            Click(StageItem + "/Items_Buff/ItemButtons/m_pfItemButton");
+            Click(StageItem + "/bt_StartGame");
+            Wait(1);
+            Assert.Equal(50, Gold);
+            Assert.Equal(5, Hearts);
+            Assert.Null(Object.FindObjectOfType(typeof(Loading)));
+
+            Click(StageItem + "/Items_Buff/ItemButtons/m_pfItemButton");   // unticked again
+            Db.tbUser.SetUserInfo("iHeart", "0");
+            Click(StageItem + "/bt_StartGame");
+            Wait(1);
+            Assert.True(IsActive("LobbySceneControl/m_FormPakageYouMeng"));
+            Assert.Equal(50, Gold);
+            Assert.Null(Object.FindObjectOfType(typeof(Loading)));
+        }
+
+        [Fact]
+        public void EnemiesComeByTheStageScriptAtTheirLevels_TheBossTowerIsTheStageBoss()
+        {
+            PlayStage(2, stars: 1);
+            Assert.Equal("UE000011", Defence.GetEnemyBoss.GetUnitCode);
+            Assert.Equal(float.Parse(gFunction.CalcEnemyLevel("UE000011", 2, false).m_sVitalPower), Defence.GetEnemyBoss.GetMaxHp);
+            float start = Time.time;
+            WaitUntil(() => Enemies.Length > 0, 5, "the first enemy");
+            Assert.InRange(Time.time - start, 2.5f, 4f);
+            start = Time.time;
+            Assert.Equal("UE000001", Enemies[0].GetUnitCode);
+            // TB_Stage gives stage 2's enemies level 2; the unit formulas turn it into their stats
+            Assert.Equal(float.Parse(gFunction.CalcEnemyLevel("UE000001", 2, false).m_sVitalPower), Enemies[0].GetMaxHp);
+            Assert.NotEqual(float.Parse(gFunction.CalcEnemyLevel("UE000001", 1, false).m_sVitalPower), Enemies[0].GetMaxHp);
+            WaitUntil(() => Enemies.Length > 1, 8, "the second enemy");
+            Assert.InRange(Time.time - start, 5.5f, 6.5f);
+            Assert.Equal("UE000002", Enemies[1].GetUnitCode);
+        }
+    
+        List<Block_Base> FindChain()
+        {
+            Puzzle.CheckAllBlockFamily();
+            foreach (Block_Base b in Puzzle.BlockList.SelectMany(l => l).Where(b => b.gameObject.activeInHierarchy && !b.SpecialBlock))
+            {
+                List<Block_Base> chain = new List<Block_Base>();
+                b.CreateChainList(ref chain);
+                if (chain.Count >= 3)
+                    return chain;
+            }
+            throw new Xunit.Sdk.XunitException("no chain on the board");
+        }
+
+        /// <summary>Releases a traced chain, as the touch loop does when the finger lifts.</summary>
+        static void Release(IEnumerable<Block_Base> chain)
+        {
+            Puzzle.TouchChainList.AddRange(chain);
+            Puzzle.TouchFlag = false;
+            Puzzle.StartCheckTouchBlock();
+        }
+
+        [Fact]
+        public void AChainOfThreeThrowsBoltsAndFillsItsGauge_AShorterOneDoesNothing_AutoPlaysItself()
+        {
+            PlayStage(1, stars: 1);
+            List<Block_Base> chain = FindChain();
+            GameManager.Elemental kind = chain[0].Elemental;
+            Release(chain.Take(2));
+            Wait(2);
+            Assert.Equal(0, Game.GetElementalValue(kind));
+            Assert.Equal("0", Game.GetScore);
+
+            Release(chain);
+            Engine.Step();
+            Assert.True(Object.FindObjectsOfType(typeof(Bolt)).Cast<Bolt>().Count(b => b.transform.Find("sp_Bolt").gameObject.activeSelf) >= chain.Count);
+            Wait(2);
+            Assert.True(Game.GetElementalValue(kind) > 0);
+            Assert.True(int.Parse(Game.GetScore) > 0);
+
+            // with AutoCheck 1, on a stage already cleared, the board plays itself: pause, restart, start
+            PlayerPrefs.SetInt("AutoCheck", 1);
+            Click(UI + "bt_Pause");
+            Click(UI + "Pause/bt_Restart");
+            WaitUntil(() => IsActive(UI + "Form_StageItem/bt_StartGame"), 5, "the stage item form");
+            Wait(1);
+            Click(UI + "Form_StageItem/bt_StartGame");
+            WaitUntil(() => Game == null, 5, "the game to close");
+            WaitUntil(() => Game != null && Game.GetStageState == GameManager.StageState.PLAY && Time.timeScale > 0, 20, "the doors to open");
+            Assert.Equal(0, Puzzle.UsedBlockCountList.Sum());
+            Wait(5);
+            Assert.True(Puzzle.UsedBlockCountList.Sum() > 0);
+        }
+
+        [Fact]
+        public void AFullGaugeFieldsTheSlotsUnit_UpToTheElementsLimit()
+        {
+            PlayStage(2, stars: 1);
+            BaseUnit sword = Defence.GetElementalUnitInfo(GameManager.Elemental.SWORD);
+            Assert.Equal(0, Defence.GetCreateUnitCount((int)GameManager.Elemental.SWORD));
+            Game.AddElementalValue(GameManager.Elemental.SWORD, sword.GetCreateCost - 1);
+            Wait(1);
+            Assert.Equal(0, Defence.GetCreateUnitCount((int)GameManager.Elemental.SWORD));
+            Game.AddElementalValue(GameManager.Elemental.SWORD, 1 + sword.GetCreateCost * (DefenceGameControl.CreateMaxUnitCount + 1));
+            WaitUntil(() => Defence.GetCreateUnitCount((int)GameManager.Elemental.SWORD) == 1, 1, "the sword unit");
+            Assert.Contains(Defence.GetAliveUnitList(DefenceGameControl.BaseCamp.Ally), u => u.GetUnitCode == "U0000001");
+            Wait(2 * DefenceGameControl.CreateMaxUnitCount + 4);
+            Assert.Equal(DefenceGameControl.CreateMaxUnitCount, Defence.GetCreateUnitCount((int)GameManager.Elemental.SWORD));
+        }
+    
+        [Fact]
+        public void ChainsAddUpTheScore_AFullFeverGaugeStartsTenSecondsOfFever()
+        {
+            PlayStage(1, stars: 1);
+            Release(FindChain());
+            Wait(2);
+            int score = int.Parse(Game.GetScore);
+            Release(FindChain());
+            Wait(2);
+            Assert.True(int.Parse(Game.GetScore) > score);
+            Assert.Equal(Game.GetScore, Find(UI + "m_tInfomation/lb_Score").GetComponent<UILabel>().text.Replace(",", ""));
+
+            Assert.False(Game.AddFeverGage(10000 - Game.GetFeverGage - 1));
+            Assert.True(Game.AddFeverGage(1));
+            Assert.True(Puzzle.FeverMode);
+            Assert.Equal(1, Game.GetFeverCount);
+            Wait(9.5f);
+            Assert.True(Game.GetFeverMode);
+            Wait(1);
+            Assert.False(Game.GetFeverMode);
+        }
+
+        [Fact]
+        public void InGameItemsSpendStockElseGold_PauseStopsTheGame_ResumeAndQuit()
+        {
+            PlayStage(1, gold: 250, stars: 1);
+            Db.tbShop.HandleShopItem("P0000002", true, 1);
+            Click(UI + "m_tItemButtons/bt_Item_1");   // lightning, from stock
+            Assert.Equal(0, Db.tbShop.GetShopItemCount("P0000002"));
+            Assert.Equal(250, Gold);
+            Wait(3);
+            Click(UI + "m_tItemButtons/bt_Item_0");   // block crush, 100 gold
+            Assert.Equal(150, Gold);
+            Wait(3);
+            Click(UI + "m_tItemButtons/bt_Item_2");   // time stop, 200 gold: not enough, the gold package opens
+            Assert.Equal(150, Gold);
+            Assert.True(IsActive(UI + "Form_PakageYouMeng"));
+            Click(UI + "Form_PakageYouMeng/bt_Close");
+            Wait(1);
+
+            Click(UI + "bt_Pause");
+            Assert.Equal(GameManager.StageState.PAUSE, Game.GetStageState);
+            float t = Time.time;
+            Wait(2);
+            Assert.Equal(t, Time.time);
+            Click(UI + "Pause/bt_Resume");
+            Assert.Equal(GameManager.StageState.PLAY, Game.GetStageState);
+            Wait(1);
+            Assert.True(Time.time > t);
+
+            Click(UI + "bt_Pause");
+            Click(UI + "Pause/bt_Quit");
+            WaitUntil(() => Object.FindObjectOfType(typeof(LobbySceneControl)) != null, 10, "the lobby");
+        }
+
+        [Fact]
+        public void At180SecondsTheStageIsLost_TheFailResultShows()
+        {
+            PlayStage(1, stars: 1);
+            Defence.GetEnemyBoss.SetHp(-1000000, null, false);   // a boss no unit gets through
+            WaitUntil(() => Game.GameFinished, 185, "the time to run out");
+            Assert.True(Game.GetGamePlayTime >= 180);
+            Wait(8);
+            Assert.False(GameDataManager.Instance.m_bStageClear);
+            Assert.Equal("1,1000", Db.tbStage.GetValue("1"));
+            Click(UI + "Result/bt_Close");
+            WaitUntil(() => Object.FindObjectOfType(typeof(LobbySceneControl)) != null, 10, "the lobby");
+        }
+
+        [Fact]
+        public void ABossKillSavesStarsScoreGoldAndDrops_ShowsTheResult_CloseReturnsToTheLobby()
+        {
+            PlayStage(1, gold: 0);
+            int items = GameDataManager.Instance.InventoryInfoList.Count;
+            Release(FindChain());
+            Wait(2);
+            BaseUnit boss = Defence.GetEnemyBoss;
+            boss.SetHp(boss.GetMaxHp * 100, null, false);
+            Engine.FireEvent(boss.GetAnimationScripts.gameObject, "UnitDeathEvent");
+            WaitUntil(() => Db.tbStage.HasKey("1") && Db.tbStage.GetValue("1") != "0,0", 20, "the stage record");
+            string[] record = Db.tbStage.GetValue("1").Split(',');
+            Assert.True(int.Parse(record[0]) >= 1);
+            Assert.True(int.Parse(record[1]) > 0);
+            Assert.True(Gold >= GameDataManager.Instance.OpenStageInfo.iDefaultGold);
+            Assert.True(GameDataManager.Instance.UserInfo.iAccountExp > 0 || GameDataManager.Instance.UserInfo.iAccountLevel > 1);
+            Assert.True(GameDataManager.Instance.InventoryInfoList.Count >= items);   // drops are rolled: none on some runs
+            Wait(3);
+            Click(UI + "Result/bt_Close");
+            WaitUntil(() => Object.FindObjectOfType(typeof(LobbySceneControl)) != null, 10, "the lobby");
+            WaitUntil(() => IsActive("StageMap_0/2/2"), 10, "the stage map again");
+        }
+    }
+}
