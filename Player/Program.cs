@@ -14,6 +14,9 @@ namespace Player
             System.Globalization.CultureInfo.DefaultThreadCurrentCulture = System.Globalization.CultureInfo.InvariantCulture;
             System.Globalization.CultureInfo.CurrentCulture = System.Globalization.CultureInfo.InvariantCulture;
             Scenes.Register();
+            // Unset, requests go to a loopback port where nothing listens, so no run reaches an address that the code names.
+            if (string.IsNullOrEmpty(Environment.GetEnvironmentVariable("GAME_HTTP_HOST")))
+                Environment.SetEnvironmentVariable("GAME_HTTP_HOST", "127.0.0.1:9");
             string serverUrl = Environment.GetEnvironmentVariable("GAME_SERVER_URL");
             if (!string.IsNullOrEmpty(serverUrl))
                 gConstant.LocalUrl = serverUrl;

@@ -38,6 +38,8 @@ namespace Tests
         {
             DataDir = Path.Combine(Path.GetTempPath(), "gametest-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(DataDir);
+            // no test reaches an address that the code names: requests go to a loopback port where nothing listens
+            Environment.SetEnvironmentVariable("GAME_HTTP_HOST", "127.0.0.1:9");
             Restart();
         }
 
