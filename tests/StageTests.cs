@@ -222,6 +222,63 @@ namespace Tests
             Assert.False(Game.GetFeverMode);
         }
 
+        /// <summary>Stage 4 (specials keep their kind past stage 3), a single press on a special block made as the board makes it.</summary>
+        [Theory]
+        [InlineData(Block_Base.Special.MINE)]
+        [InlineData(Block_Base.Special.HEAL)]
+        [InlineData(Block_Base.Special.PAINT)]
+        [InlineData(Block_Base.Special.SUMMON)]
+        public void APressOnASpecialBlockDoesItsEffect(Block_Base.Special kind)
+        {
+            StartInMainWith(0, stars: 1);
+            for (int n = 2; n <= 3; n++)
+                Db.tbStage.UpdateStageInfo(n, 1000, 1);
+            // the paid multi slot, with the sword unit in it
+            Db.tbUser.SetValue("bOpenMultislot", true);
+            Db.tbUser.SetValue("dtMultislotExpire", System.DateTime.Now.AddDays(7).ToString("yyyy-MM-dd HH:mm:ss"));
+            Db.tbUser.SetUserInfo();
+            Db.tbSlot.SetSlot("MULTI", GameDataManager.Instance.HaveUnitInfoList[0].ID);
+            PlayerPrefs.SetInt("AutoCheck", 0);
+            OpenStage(4);
+            Click(StageItem + "/bt_StartGame");
+            WaitUntil(() => Game != null && Game.GetStageState == GameManager.StageState.PLAY && Time.timeScale > 0, 20, "the doors to open");
+
+            Block_Base block = Puzzle.BlockList[3][3];
+            block.SetSpecialBlock(kind);   // as RebuildBlockLine gives a special back its kind
+            Assert.Equal(kind, block.SpecialBlockState);
+            Assert.Equal("Block_GIFT", block.transform.Find("sp_Image").GetComponent<UISprite>().spriteName);
+            BaseUnit tower = Defence.GetAllyBoss;
+            tower.SetHp(tower.GetMaxHp * 0.8f, null, false);
+            float hp = tower.GetHp;
+            int refills = Puzzle.n_count;
+            int allies = Defence.GetAllyUnitCount;
+
+            Release(new[] { block });
+            Wait(3);
+            switch (kind)
+            {
+                case Block_Base.Special.MINE:   // more than 20 blocks blow up and score
+                    Assert.True(Puzzle.n_count - refills > Puzzle.MineBlockAddCount);
+                    Assert.True(int.Parse(Game.GetScore) > 0);
+                    break;
+                case Block_Base.Special.HEAL:   // half the tower's HP back
+                    Assert.Equal(System.Math.Min(tower.GetMaxHp, hp + tower.GetMaxHp * 0.5f), tower.GetHp, 1);
+                    break;
+                case Block_Base.Special.PAINT:  // the block and its six neighbours take one colour
+                    Puzzle.CheckAllBlockFamily();
+                    List<Block_Base> chain = new List<Block_Base>();
+                    block.CreateChainList(ref chain);
+                    Assert.True(chain.Count >= 7);
+                    Assert.All(chain, b => Assert.Equal("Block_" + block.Elemental, b.transform.Find("sp_Image").GetComponent<UISprite>().spriteName));
+                    Assert.False(block.SpecialBlock);
+                    break;
+                case Block_Base.Special.SUMMON: // the multi slot's unit joins the fight
+                    Assert.Equal(allies + 1, Defence.GetAllyUnitCount);
+                    Assert.Equal(1, Defence.GetCreateUnitCount((int)BaseUnit.SlotType.MULTI));
+                    break;
+            }
+        }
+
         [Fact]
         public void InGameItemsSpendStockElseGold_PauseStopsTheGame_ResumeAndQuit()
         {
