@@ -1,4 +1,4 @@
-// Stand-in for Unity's Android bridge and the game's Java activity (skeleton, filled by the WWW/device work).
+// Stand-in for Unity's Android bridge (AndroidJNI, AndroidJavaClass, AndroidJavaObject) and the game's Java activity behind it.
 using System;
 using System.Collections.Generic;
 

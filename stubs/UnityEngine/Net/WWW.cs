@@ -1,4 +1,4 @@
-// Stand-in for Unity's WWW, WWWForm and AssetBundle: real HTTP through System.Net.Http (skeleton, filled by the WWW/device work).
+// Stand-in for Unity's WWW, WWWForm and AssetBundle: real HTTP through System.Net.Http, redirected by GAME_HTTP_HOST.
 using System;
 using System.Collections.Generic;
 using System.IO;
