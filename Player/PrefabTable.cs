@@ -1,4 +1,4 @@
-// The project script that each unit, hero, tower and tutorial prefab path of the shipped data (Resources/Xml) carries, and the inspector lists a form prefab needs.
+// What the missing prefabs held that the code cannot run without: the project script each prefab path carries, and the inspector content its callers rely on.
 using UnityEngine;
 using UnityEngine.StandIn;
 

@@ -200,9 +200,7 @@ namespace Tests
             MonoSingleton<SLDatabase>.Instance.tbAttendance.ResetLastClearStage(10);
             MonoSingleton<SLDatabase>.Instance.tbAttendance.Save();
             MonoSingleton<SLDatabase>.Instance.tbUser.HandleGameCash(true, 100);
-            Restart();
-            StartGame();
-            WaitUntil(() => IsActive("Form_Main"), 30, "the main form");
+            RestartInMain();
             Wait(3);
             int keys = GameDataManager.Instance.UserInfo.iHeart2;
             InventoryTable bag = MonoSingleton<SLDatabase>.Instance.tbInventory;

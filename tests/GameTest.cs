@@ -67,20 +67,34 @@ namespace Tests
             Engine.Step();
         }
 
-        /// <summary>
-        /// A player past the tutorial with a nickname: a first start writes the save, the save gets its nickname
-        /// through the game's own table, and a second start opens Form_Main.
-        /// </summary>
-        protected void StartInMain()
+        /// <summary>A second start on a save that a first start wrote and SEED then changed through the game's own tables.</summary>
+        protected void StartSaved(Action<SLDatabase> seed)
         {
             StartGame();
             WaitUntil(() => IsActive("Cartoon_0_0"), 30, "the first start");
-            MonoSingleton<SLDatabase>.Instance.tbUser.SetUserInfo("sNickName", "Tester");
-            MonoSingleton<SLDatabase>.Instance.tbUser.SetUserInfo("iTutorialState", "2");
+            seed(MonoSingleton<SLDatabase>.Instance);
+            Restart();
+            StartGame();
+        }
+
+        /// <summary>A player past the tutorial with a nickname: the second start opens Form_Main.</summary>
+        protected void StartInMain()
+        {
+            StartSaved(db =>
+            {
+                db.tbUser.SetUserInfo("sNickName", "Tester");
+                db.tbUser.SetUserInfo("iTutorialState", "2");
+            });
+            WaitUntil(() => IsActive("Form_Main"), 30, "the main form");
+            Wait(3);
+        }
+
+        /// <summary>Quits and starts again on the same save, up to Form_Main.</summary>
+        protected void RestartInMain()
+        {
             Restart();
             StartGame();
             WaitUntil(() => IsActive("Form_Main"), 30, "the main form");
-            Wait(3);
         }
 
         /// <summary>Runs frames until the condition holds; fails after maxSeconds of game time.</summary>

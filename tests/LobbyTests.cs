@@ -118,9 +118,7 @@ namespace Tests
             Assert.Equal("Welcome", Label("Form_Notice/Title/lb_MessageTitle"));
 
             // kept across a restart: no notice, and attendance was taken today
-            Restart();
-            StartGame();
-            WaitUntil(() => IsActive("Form_Main"), 30, "the main form");
+            RestartInMain();
             Wait(6);
             Assert.False(IsActive("Form_Notice"));
             Assert.False(IsActive("Form_Attendance"));
@@ -273,9 +271,7 @@ namespace Tests
             // a player who had one heart left 650 s ago (refresh 300 s, maximum 5)
             Db.tbUser.SetUserInfo("iHeart", "1");
             Db.tbUser.SetUserInfo("dtLastHeartGen", DateTime.Now.AddSeconds(-650).ToString("yyyy-MM-dd HH:mm:ss"));
-            Restart();
-            StartGame();
-            WaitUntil(() => IsActive("Form_Main"), 30, "the main form");
+            RestartInMain();
             Wait(1);
             Assert.Equal("3", Label("Form_Main/lb_Heart"));
             Assert.Equal(3, Db.tbUser.GetInt("iHeart"));

@@ -176,9 +176,7 @@ namespace Tests
             Assert.Single(log.ToString().Split('\n'), l => l.Contains("/Login/CheckHeart2"));
             Assert.Equal(2, GameDataManager.Instance.UserInfo.iHeart2);
 
-            Restart();
-            StartGame();
-            WaitUntil(() => IsActive("Form_Main"), 30, "the main form");
+            RestartInMain();
             Wait(3);
             Assert.Equal(3, GameDataManager.Instance.UserInfo.iHeart2);
         }

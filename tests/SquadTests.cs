@@ -70,9 +70,7 @@ namespace Tests
             Assert.Equal(50, Gold);
             Assert.Equal("10p/56p", Text("TotalCost/lb_TotalCost"));
 
-            Restart();
-            StartGame();
-            WaitUntil(() => IsActive("Form_Main"), 30, "the main form");
+            RestartInMain();
             Assert.Equal(sword.ID, Slot("SWORD").iUnitID);
             Assert.Equal(2, TowerLevel);
             Assert.Equal(56, GameDataManager.Instance.UserInfo.iMaxSlotPoint);

@@ -47,11 +47,7 @@ namespace Tests
         [Fact]
         public void GuideShowsItsPagesClosesOnTheLastAndIsNotShownAgain_TheLastGuideGrantsAUnit()
         {
-            StartGame();
-            WaitUntil(() => IsActive("Cartoon_0_0"), 30, "the first start");
-            Db.tbUser.SetUserInfo("iTutorialState", "1");
-            Restart();
-            StartGame();
+            StartSaved(db => db.tbUser.SetUserInfo("iTutorialState", "1"));
             WaitUntil(() => IsActive("Tutorial_1/Pages/Page_0"), 30, "the stage map's guide");
             LanguageManager text = GameDataManager.Instance.m_LanguageControl;
             Assert.Equal(text.XMLGetText("Tutorial1_0"), Find("Tutorial_1/Pages/Page_0/Label").GetComponent<UILabel>().text);
@@ -94,12 +90,11 @@ namespace Tests
         [Fact]
         public void NicknameAfterStageThree_RefusesEmptyAndProhibitedNames_RandomFillsOne_CreateSavesIt()
         {
-            StartGame();
-            WaitUntil(() => IsActive("Cartoon_0_0"), 30, "the first start");
-            Db.tbUser.SetUserInfo("iTutorialState", "1");
-            Db.tbStage.UpdateStageInfo(3, 100, 3);
-            Restart();
-            StartGame();
+            StartSaved(db =>
+            {
+                db.tbUser.SetUserInfo("iTutorialState", "1");
+                db.tbStage.UpdateStageInfo(3, 100, 3);
+            });
             WaitUntil(() => IsActive("Form_Nickname"), 30, "the nickname form");
             Engine.Step();
             LanguageManager text = GameDataManager.Instance.m_LanguageControl;

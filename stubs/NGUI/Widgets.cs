@@ -78,7 +78,7 @@ public class UIAtlas : MonoBehaviour { }
 
 public class UIPanel : MonoBehaviour
 {
-    public enum RenderQueue { Automatic, StartAt, Explicit }
+    public enum RenderQueue { Automatic }
 
     public int depth;
     public int sortingOrder;

@@ -14,9 +14,7 @@ namespace UnityEngine
             get { return m_Material ?? (m_Material = new Material { m_Name = "Default-Material (Instance)" }); }
             set { m_Material = value; }
         }
-        public Material sharedMaterial { get { return material; } set { m_Material = value; } }
         public int sortingOrder { get; set; }
-        public string sortingLayerName { get; set; } = "Default";
     }
 
     public sealed class SpriteRenderer : Renderer
@@ -34,7 +32,6 @@ namespace UnityEngine
     public abstract class Collider : Component
     {
         public bool enabled { get; set; } = true;
-        public bool isTrigger { get; set; }
     }
 
     public sealed class BoxCollider : Collider
@@ -61,7 +58,6 @@ namespace UnityEngine
     public sealed class Camera : Behaviour
     {
         public float aspect { get; set; } = Screen.width / (float)Screen.height;
-        public bool orthographic { get; set; } = true;
         public float orthographicSize { get; set; } = 1f;
         public float depth { get; set; }
 
@@ -104,13 +100,11 @@ namespace UnityEngine
         public float speed { get; set; } = 1f;
 
         public void SetTrigger(string name) { m_Triggers.Add(name); }
-        public void ResetTrigger(string name) { }
         public void SetBool(string name, bool value) { m_Params[name] = value; }
         public void SetInteger(string name, int value) { m_Params[name] = value; }
         public void SetFloat(string name, float value) { m_Params[name] = value; }
         public bool GetBool(string name) { return m_Params.TryGetValue(name, out object v) && v is bool b && b; }
         public int GetInteger(string name) { return m_Params.TryGetValue(name, out object v) && v is int i ? i : 0; }
-        public float GetFloat(string name) { return m_Params.TryGetValue(name, out object v) && v is float f ? f : 0f; }
         public AnimationInfo[] GetCurrentAnimationClipState(int layerIndex)
         {
             if (m_Clip == null) return new AnimationInfo[0];
@@ -118,14 +112,13 @@ namespace UnityEngine
         }
     }
 
-    public enum AudioRolloffMode { Logarithmic, Linear, Custom }
+    public enum AudioRolloffMode { Logarithmic, Linear }
 
     public sealed class AudioSource : Behaviour
     {
         public AudioClip clip { get; set; }
         public bool loop { get; set; }
         public float volume { get; set; } = 1f;
-        public float pitch { get; set; } = 1f;
         public bool mute { get; set; }
         public bool playOnAwake { get; set; } = true;
         public float minDistance { get; set; } = 1f;
@@ -135,8 +128,6 @@ namespace UnityEngine
         public void Play() { isPlaying = true; }
         public void Stop() { isPlaying = false; }
         public void Pause() { isPlaying = false; }
-        public void PlayOneShot(AudioClip clip) { }
-        public void PlayOneShot(AudioClip clip, float volumeScale) { }
     }
 
     public static class Gizmos

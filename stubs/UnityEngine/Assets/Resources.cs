@@ -114,7 +114,7 @@ namespace UnityEngine
         public override string ToString() { return m_Text; }
     }
 
-    public enum TextureFormat { Alpha8 = 1, ARGB4444 = 2, RGB24 = 3, RGBA32 = 4, ARGB32 = 5 }
+    public enum TextureFormat { Alpha8 = 1, ARGB32 = 5 }
 
     public class Texture : Object
     {

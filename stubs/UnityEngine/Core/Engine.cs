@@ -56,7 +56,6 @@ namespace UnityEngine.StandIn
             s_PendingScene = null; s_PendingOp = null; s_InFrame = false;
             QuitRequested = false;
             s_FillDepth = 0;
-            Application.s_LoadedLevel = "";
             Resources.Clear();
             Time.Reset();
             Input.Reset();
@@ -91,7 +90,6 @@ namespace UnityEngine.StandIn
             }
             foreach (GameObject go in s_Roots.ToArray())
                 if (!go.m_DontDestroy) DestroyNow(go);
-            Application.s_LoadedLevel = name;
             Time.LevelLoaded();
             build();
             if (op != null) op.m_Done = true;
@@ -191,10 +189,10 @@ namespace UnityEngine.StandIn
                 Debug.LogWarning("Click on an inactive or missing object");
                 return;
             }
-            Input.s_MouseDown = Input.s_MouseHeld = true;
+            Input.s_MouseDown = true;
             SendMessage(go, "OnPress", true, true, SendMessageOptions.DontRequireReceiver);
             SendMessage(go, "OnClick", null, false, SendMessageOptions.DontRequireReceiver);
-            Input.s_MouseDown = Input.s_MouseHeld = false;
+            Input.s_MouseDown = false;
             Input.s_MouseUp = true;
             SendMessage(go, "OnPress", false, true, SendMessageOptions.DontRequireReceiver);
             Input.s_MouseUp = false;
@@ -211,16 +209,7 @@ namespace UnityEngine.StandIn
                 Debug.LogWarning("FireEvent: '" + (Object.Alive(go) ? go.name : "null") + "' holds no Animator");
                 return;
             }
-            bool found = false;
-            foreach (Component c in go.m_Components.ToArray())
-            {
-                if (!(c is MonoBehaviour mb) || mb.m_Destroyed) continue;
-                MethodInfo m = FindMethod(mb.GetType(), method, false);
-                if (m == null) continue;
-                found = true;
-                Invoke(m, mb, null, false);
-            }
-            if (!found) Debug.LogError("AnimationEvent '" + method + "' has no receiver!");
+            SendMessage(go, method, null, false, SendMessageOptions.RequireReceiver);
         }
 
         // ---- messages ----

@@ -7,7 +7,7 @@ using UnityEngine.StandIn;
 
 namespace UnityEngine
 {
-    public enum RuntimePlatform { OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11 }
+    public enum RuntimePlatform { IPhonePlayer = 8, Android = 11 }
 
     public static class SleepTimeout
     {
@@ -36,24 +36,19 @@ namespace UnityEngine
         public static float deltaTime { get { return s_Delta; } }
         public static float timeScale { get { return s_Scale; } set { s_Scale = Math.Max(0f, value); } }
         public static float unscaledDeltaTime { get { return s_Frame == 0 ? 0f : Engine.FrameTime; } }
-        public static float unscaledTime { get { return (float)s_Real; } }
         public static float realtimeSinceStartup { get { return (float)s_Real; } }
         public static float timeSinceLevelLoad { get { return (float)(s_Time - s_LevelStart); } }
-        public static int frameCount { get { return s_Frame; } }
+        internal static int frameCount { get { return s_Frame; } }
     }
 
     public static class Application
     {
-        internal static string s_LoadedLevel = "";
         public static bool isEditor { get { return false; } }
-        public static bool isPlaying { get { return true; } }
         public static RuntimePlatform platform { get { return RuntimePlatform.Android; } }
         public static string persistentDataPath { get { Directory.CreateDirectory(Engine.DataDir); return Engine.DataDir; } }
         public static string dataPath { get { return persistentDataPath; } }
-        public static string loadedLevelName { get { return s_LoadedLevel; } }
         public static int targetFrameRate { get; set; } = -1;
         public static AsyncOperation LoadLevelAsync(string levelName) { return Engine.RequestLoad(levelName); }
-        public static void LoadLevel(string levelName) { Engine.LoadScene(levelName); }
         public static void Quit() { Engine.QuitRequested = true; }
         public static void OpenURL(string url) { }
         public static void CaptureScreenshot(string filename) { }
@@ -68,12 +63,8 @@ namespace UnityEngine
 
     public enum KeyCode
     {
-        None = 0, Backspace = 8, Tab = 9, Return = 13, Escape = 27, Space = 32,
-        Alpha0 = 48, Alpha1, Alpha2, Alpha3, Alpha4, Alpha5, Alpha6, Alpha7, Alpha8, Alpha9,
-        A = 97, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
-        Delete = 127, UpArrow = 273, DownArrow, RightArrow, LeftArrow,
-        F1 = 282, F2, F3, F4, F5, F6, F7, F8, F9, F10, F11, F12,
-        Mouse0 = 323, Mouse1, Mouse2
+        None = 0, Escape = 27,
+        A = 97, D = 100, F = 102, G = 103, Q = 113, S = 115, W = 119, X = 120, Z = 122
     }
 
     // Scripted input: keys held by Engine.HoldKey for one frame, mouse button 0 set by Engine.Click.
@@ -81,17 +72,15 @@ namespace UnityEngine
     {
         internal static readonly HashSet<KeyCode> s_Pending = new HashSet<KeyCode>();
         static readonly HashSet<KeyCode> s_Down = new HashSet<KeyCode>();
-        internal static bool s_MouseDown, s_MouseUp, s_MouseHeld;
+        internal static bool s_MouseDown, s_MouseUp;
 
-        internal static void Reset() { s_Pending.Clear(); s_Down.Clear(); s_MouseDown = s_MouseUp = s_MouseHeld = false; mousePosition = Vector3.zero; }
+        internal static void Reset() { s_Pending.Clear(); s_Down.Clear(); s_MouseDown = s_MouseUp = false; mousePosition = Vector3.zero; }
         internal static void BeginFrame() { s_Down.Clear(); s_Down.UnionWith(s_Pending); s_Pending.Clear(); }
         internal static void EndFrame() { s_Down.Clear(); }
 
         public static bool GetKeyDown(KeyCode key) { return s_Down.Contains(key); }
-        public static bool GetKey(KeyCode key) { return s_Down.Contains(key); }
         public static bool GetMouseButtonDown(int button) { return button == 0 && s_MouseDown; }
         public static bool GetMouseButtonUp(int button) { return button == 0 && s_MouseUp; }
-        public static bool GetMouseButton(int button) { return button == 0 && s_MouseHeld; }
         public static Vector3 mousePosition { get; internal set; }
     }
 
