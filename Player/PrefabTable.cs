@@ -59,12 +59,15 @@ namespace Player
             Engine.PrefabSetup["Form/Form_Quest"] = go => Toggles<Form_Quest>(go, "Toggle_", (f, t) => f.CheckButton(t), "CONTINUE", "DAILY", "WEEKLY");
             // The notice list's cell prefab is kept inactive; the list shows the cells it fills.
             Engine.PrefabSetup["Form/Form_NoticeList"] = go => go.GetComponent<Form_NoticeList>().m_pf_Grid_NoticeList.SetActive(false);
-            // A guide's pages, Pages/Page_0 on, one for each Tutorial{n}_{page} text; the guide shows them in turn.
+            // A guide carries TutorialControl and its pages, Pages/Page_0 on, one for each Tutorial{n}_{page} text; the guide shows them in turn.
             for (int n = 0; n <= 203; n++)
             {
                 int pages = n == 0 ? 7 : 3;
                 if (n <= 14 || (n >= 100 && n <= 102) || n >= 200)
+                {
+                    p["Tutorial/Tutorial_" + n] = typeof(TutorialControl);
                     Engine.PrefabSetup["Tutorial/Tutorial_" + n] = go => Pages(go, pages);
+                }
             }
             // Form_Main's inspector list of main-button tweens: the first one's end starts the notice and attendance check.
             Engine.PrefabSetup["Form/Form_Main"] = go => go.AddComponent<MainFormAnimationControl>().m_MainBtn.Add(go.transform.Find("bt_Stage").gameObject.AddComponent<TweenPosition>());

@@ -77,13 +77,14 @@ namespace Tests
             StartGame();
         }
 
-        /// <summary>A player past the tutorial with a nickname: the second start opens Form_Main.</summary>
+        /// <summary>A player past the tutorial and the first battle's guide (3) with a nickname: the second start opens Form_Main.</summary>
         protected void StartInMain()
         {
             StartSaved(db =>
             {
                 db.tbUser.SetUserInfo("sNickName", "Tester");
                 db.tbUser.SetUserInfo("iTutorialState", "2");
+                db.tbUser.SetUserInfo("sCustomString", "Tuto_3/");
             });
             WaitUntil(() => IsActive("Form_Main"), 30, "the main form");
             Wait(3);

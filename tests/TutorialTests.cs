@@ -88,6 +88,30 @@ namespace Tests
         }
 
         [Fact]
+        public void TheFirstBattleShowsGuideThreeAndPausesUntilItsLastPage()
+        {
+            StartInMain();
+            Db.tbUser.SetUserInfo("sCustomString", "");
+            Click("bt_Stage");
+            WaitUntil(() => IsActive("StageMap_0/1/1"), 5, "the stage map");
+            Click("StageMap_0/1/1");
+            WaitUntil(() => IsActive("Form_StageItem/bt_StartGame"), 5, "the stage item form");
+            Wait(1);
+            Click("Form_StageItem/bt_StartGame");
+            WaitUntil(() => IsActive("Tutorial_3/Pages/Page_0"), 20, "the battle's guide");
+            Assert.Equal(GameDataManager.Instance.m_LanguageControl.XMLGetText("Tutorial3_0"), Find("Tutorial_3/Pages/Page_0/Label").GetComponent<UILabel>().text);
+            Assert.Equal(0f, Time.timeScale);
+            for (int page = 0; page < 3; page++)
+            {
+                Click("Tutorial_3/Pages/Page_" + page);
+                Wait(1);
+            }
+            Assert.Equal(1f, Time.timeScale);
+            Assert.False(IsActive("Tutorial_3"));
+            Assert.Contains("Tuto_3/", Db.tbUser.GetValue("sCustomString"));
+        }
+
+        [Fact]
         public void NicknameAfterStageThree_RefusesEmptyAndProhibitedNames_RandomFillsOne_CreateSavesIt()
         {
             StartSaved(db =>
