@@ -57,6 +57,7 @@ namespace Player
             // their toggles call the form's handler with the toggle, as wired in the inspector.
             Engine.PrefabSetup["Form/Form_SettingChina"] = go => Toggles<Form_SettingChina>(go, "CheckList/tg_", (f, t) => f.Check(t), "Bgm", "EffectSound");
             Engine.PrefabSetup["Form/Form_Quest"] = go => Toggles<Form_Quest>(go, "Toggle_", (f, t) => f.CheckButton(t), "CONTINUE", "DAILY", "WEEKLY");
+            Engine.PrefabSetup["Form/Form_Book"] = go => Toggles<Form_Book>(go, "Tabs/tg_", (f, t) => f.ResetGrid(t), "1", "2", "3", "4", "5", "E");
             // The notice list's cell prefab is kept inactive; the list shows the cells it fills.
             Engine.PrefabSetup["Form/Form_NoticeList"] = go => go.GetComponent<Form_NoticeList>().m_pf_Grid_NoticeList.SetActive(false);
             // A guide carries TutorialControl and its pages, Pages/Page_0 on, one for each Tutorial{n}_{page} text; the guide shows them in turn.

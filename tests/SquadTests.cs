@@ -203,13 +203,21 @@ namespace Tests
         }
 
         [Fact]
-        public void BookListsBaseUnitsWithCollectedOnesMarked_AUnitOpensItsInfo()
+        public void BookListsBaseUnitsWithCollectedOnesMarked_ATabListsItsGrade_AUnitOpensItsInfo()
         {
             StartSquad();
             // The guide's reward unit, which a player past the tutorial holds.
             Db.tbUnit.AddUnitInfo("U0000101");
             Press("InfoBox/bt_Book");
             WaitUntil(() => IsActive("Form_Book"), 5, "the book");
+            // A tab lists its grade under its title.
+            Press("Form_Book/Tabs/tg_2");
+            Assert.True(IsActive("Form_Book/Lines/Line_2"));
+            Assert.False(IsActive("Form_Book/Lines/Line_1"));
+            var grade2 = Engine.AllObjects().Where(go => go.activeInHierarchy && go.GetComponents<Grid_Book>().Length > 0).ToList();
+            Assert.Equal(5, grade2.Count);
+            Assert.All(grade2, c => Assert.Equal(2, gFunction.SearchUnitInfo(c.transform.FindChild("sp_Unit").GetComponent<UISprite>().spriteName).sGrade));
+            Press("Form_Book/Tabs/tg_1");
             var cells = Engine.AllObjects().Where(go => go.activeInHierarchy && go.GetComponents<Grid_Book>().Length > 0).ToList();
             Assert.NotEmpty(cells);
             GameObject owned = cells.Single(c => c.transform.FindChild("sp_Unit").GetComponent<UISprite>().spriteName == "U0000101");
