@@ -71,6 +71,8 @@ namespace Player
                 }
             }
             // Form_Main's inspector list of main-button tweens: the first one's end starts the notice and attendance check.
+            // Form_UserInfo's comment label is the label of the UIInput on it, where the player types the comment.
+            Engine.PrefabSetup["Form/Form_UserInfo"] = go => InputOn(go.transform.Find("BaseInfo/Comment/lb_Comment").gameObject);
             Engine.PrefabSetup["Form/Form_Main"] = go => go.AddComponent<MainFormAnimationControl>().m_MainBtn.Add(go.transform.Find("bt_Stage").gameObject.AddComponent<TweenPosition>());
             Engine.PrefabSetup["Form/Form_Stage"] = StageMap;
             Engine.PrefabSetup["Form/Bolt"] = BoltTweens;
@@ -92,6 +94,14 @@ namespace Player
                     T form = (T)Object.FindObjectOfType(typeof(T));
                     handler(form, form.transform.Find(prefix + name).GetComponent<UIToggle>());
                 }));
+        }
+
+        // A UIInput whose label is the UILabel on its own object (not a child of its own).
+        static void InputOn(GameObject go)
+        {
+            UIInput input = go.AddComponent<UIInput>();
+            Object.DestroyImmediate(input.label.gameObject);
+            input.label = go.GetComponent<UILabel>();
         }
 
         // Form_Stage: its 18 maps are saved hidden (ScrollCheck shows them), and no stage item form is set: SetStageNumber sets it.

@@ -71,15 +71,26 @@ namespace Tests
         static void Run(string command) { Player.Program.Run(command); }
 
         [Fact]
-        public void Profile_TheOwnCommentIsUploaded()
+        public void Profile_TheTypedCommentIsUploaded_AProhibitedWordIsRefused()
         {
             StartInMainWithServer();
             Click("Form_Main/tx_UserProfile");
             Wait(1);
             Assert.Equal(Text("Form_UserInfo11") + "Tester", Label("Form_UserInfo/BaseInfo/Comment/lb_Comment"));
+            Run("input Form_UserInfo/BaseInfo/Comment/lb_Comment Hello from Tester");
             Click("Form_UserInfo/BaseInfo/Comment/bt_Comment");
             WaitUntil(() => IsActive("m_Prefab_MessageBox"), 5, "the comment upload");
             Assert.Equal(Text("Form_UserInfo1"), Label("m_Prefab_MessageBox/lb_Message"));
+            Assert.Equal("Hello from Tester", m_Server.Received("/Message/SetComment", "comment"));
+
+            Click("m_Prefab_MessageBox/bt_OK");
+            Wait(1);
+            Assert.False(IsActive("m_Prefab_MessageBox"));
+            Run("input Form_UserInfo/BaseInfo/Comment/lb_Comment FUCK off");
+            Click("Form_UserInfo/BaseInfo/Comment/bt_Comment");
+            Assert.Equal(Text("Form_UserInfo2"), Label("m_Prefab_MessageBox/lb_Message"));
+            Wait(1);
+            Assert.Equal("Hello from Tester", m_Server.Received("/Message/SetComment", "comment"));
         }
 
         [Fact]

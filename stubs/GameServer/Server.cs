@@ -1,5 +1,6 @@
 // Stand-in for the game server and the coupon service: a plain loopback HTTP server, no accounts, answers from the request and the shipped tables.
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -27,6 +28,8 @@ namespace GameServer
 
         HttpListener m_Listener;
         internal bool Verbose;
+        // The fields of the last request to each path, as they came.
+        readonly ConcurrentDictionary<string, Dictionary<string, string>> m_Received = new ConcurrentDictionary<string, Dictionary<string, string>>();
 
         public int Port { get; private set; }
 
@@ -74,6 +77,7 @@ namespace GameServer
             try
             {
                 Dictionary<string, string> form = ReadForm(ctx.Request);
+                m_Received[path] = form;
                 body = Answer(path, form);
                 if (body == null) { status = 404; body = "Not Found"; }
             }
@@ -86,6 +90,15 @@ namespace GameServer
             ctx.Response.ContentLength64 = data.Length;
             ctx.Response.OutputStream.Write(data, 0, data.Length);
             ctx.Response.Close();
+        }
+
+        // A field of the last request to PATH, deciphered as the answer reads it; null when none came.
+        public string Received(string path, string key)
+        {
+            Dictionary<string, string> form;
+            string v;
+            if (!m_Received.TryGetValue(path, out form) || !form.TryGetValue(key, out v)) return null;
+            return path == CouponPath ? v : Cipher(v, false);
         }
 
         // Query string and url-encoded form body together; the last value of a repeated key wins.
