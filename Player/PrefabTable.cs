@@ -73,6 +73,8 @@ namespace Player
             // Form_Main's inspector list of main-button tweens: the first one's end starts the notice and attendance check.
             // Form_UserInfo's comment label is the label of the UIInput on it, where the player types the comment.
             Engine.PrefabSetup["Form/Form_UserInfo"] = go => InputOn(go.transform.Find("BaseInfo/Comment/lb_Comment").gameObject);
+            // The stage item form's item button holds its UIToggle before ItemButton, whose OnClick reads the value the click flipped.
+            Engine.PrefabSetup["Form/Form_StageItem"] = go => ItemButtonPrefab(go.GetComponent<Form_StageItem>());
             Engine.PrefabSetup["Form/Form_Main"] = go => go.AddComponent<MainFormAnimationControl>().m_MainBtn.Add(go.transform.Find("bt_Stage").gameObject.AddComponent<TweenPosition>());
             Engine.PrefabSetup["Form/Form_Stage"] = StageMap;
             Engine.PrefabSetup["Form/Bolt"] = BoltTweens;
@@ -102,6 +104,13 @@ namespace Player
             UIInput input = go.AddComponent<UIInput>();
             Object.DestroyImmediate(input.label.gameObject);
             input.label = go.GetComponent<UILabel>();
+        }
+
+        // Also the in-game UI's stage item form (Scenes).
+        public static void ItemButtonPrefab(Form_StageItem form)
+        {
+            form.m_pfItemButton.AddComponent<UIToggle>();
+            form.m_pfItemButton.AddComponent<ItemButton>();
         }
 
         // Form_Stage: its 18 maps are saved hidden (ScrollCheck shows them), and no stage item form is set: SetStageNumber sets it.

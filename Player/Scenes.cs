@@ -39,6 +39,7 @@ namespace Player
             Engine.CreatePlaceholder("UI Root").transform.localScale = Vector3.one / 640f;
             GameManager game = Root<GameManager>("GameManager");
             DefenceGameControl defence = Root<DefenceGameControl>("DefenceGameControl");
+            PrefabTable.ItemButtonPrefab(game.OriIngameUiControl.transform.Find("Form_StageItem").GetComponent<Form_StageItem>());
             foreach (MonoBehaviour root in new MonoBehaviour[] { game, defence, Root<ItemControl>("ItemControl"), Root<UnitEffectControl>("UnitEffectControl") })
                 root.transform.localScale = Vector3.one / 640f;
             // The condition effects the scene's inspector list holds, by the names the code looks them up by.

@@ -76,11 +76,13 @@ namespace Tests
         }
 
         [Fact]
-        public void StartSpendsAHeartAndTheBoughtItems_SetsTheStageAndLoadsTheGame()
+        public void ATickedItemLowersThePreviewGold_StartSpendsAHeartAndTheBoughtItems_SetsTheStageAndLoadsTheGame()
         {
             StartInMainWith(1000);
             OpenStage();
+            Assert.Equal("1,000", Find("Form_Stage/lb_Gold").GetComponent<UILabel>().text);
             Click(StageItem + "/Items_Buff/ItemButtons/m_pfItemButton");   // P0000021, 200 gold
+            Assert.Equal("800", Find("Form_Stage/lb_Gold").GetComponent<UILabel>().text);
             Click(StageItem + "/bt_StartGame");
             Assert.Equal(800, Gold);
             Assert.Equal(4, Hearts);
