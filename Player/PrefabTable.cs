@@ -70,11 +70,11 @@ namespace Player
                     Engine.PrefabSetup["Tutorial/Tutorial_" + n] = go => Pages(go, pages);
                 }
             }
-            // Form_Main's inspector list of main-button tweens: the first one's end starts the notice and attendance check.
             // Form_UserInfo's comment label is the label of the UIInput on it, where the player types the comment.
             Engine.PrefabSetup["Form/Form_UserInfo"] = go => InputOn(go.transform.Find("BaseInfo/Comment/lb_Comment").gameObject);
             // The stage item form's item button holds its UIToggle before ItemButton, whose OnClick reads the value the click flipped.
             Engine.PrefabSetup["Form/Form_StageItem"] = go => ItemButtonPrefab(go.GetComponent<Form_StageItem>());
+            // Form_Main's inspector list of main-button tweens: the first one's end starts the notice and attendance check.
             Engine.PrefabSetup["Form/Form_Main"] = go => go.AddComponent<MainFormAnimationControl>().m_MainBtn.Add(go.transform.Find("bt_Stage").gameObject.AddComponent<TweenPosition>());
             Engine.PrefabSetup["Form/Form_Stage"] = StageMap;
             Engine.PrefabSetup["Form/Bolt"] = BoltTweens;
