@@ -106,7 +106,7 @@ namespace Player
             input.label = go.GetComponent<UILabel>();
         }
 
-        // Also the in-game UI's stage item form (Scenes).
+        // A stage item form's item button prefab, the lobby's and the in-game UI's (Scenes): its UIToggle first, then ItemButton.
         public static void ItemButtonPrefab(Form_StageItem form)
         {
             form.m_pfItemButton.AddComponent<UIToggle>();
