@@ -57,15 +57,23 @@ namespace Player
             // their toggles call the form's handler with the toggle, as wired in the inspector.
             Engine.PrefabSetup["Form/Form_SettingChina"] = go => Toggles<Form_SettingChina>(go, "CheckList/tg_", (f, t) => f.Check(t), "Bgm", "EffectSound");
             Engine.PrefabSetup["Form/Form_Quest"] = go => Toggles<Form_Quest>(go, "Toggle_", (f, t) => f.CheckButton(t), "CONTINUE", "DAILY", "WEEKLY");
+            Engine.PrefabSetup["Form/Form_Book"] = go => Toggles<Form_Book>(go, "Tabs/tg_", (f, t) => f.ResetGrid(t), "1", "2", "3", "4", "5", "E");
             // The notice list's cell prefab is kept inactive; the list shows the cells it fills.
             Engine.PrefabSetup["Form/Form_NoticeList"] = go => go.GetComponent<Form_NoticeList>().m_pf_Grid_NoticeList.SetActive(false);
-            // A guide's pages, Pages/Page_0 on, one for each Tutorial{n}_{page} text; the guide shows them in turn.
+            // A guide carries TutorialControl and its pages, Pages/Page_0 on, one for each Tutorial{n}_{page} text; the guide shows them in turn.
             for (int n = 0; n <= 203; n++)
             {
                 int pages = n == 0 ? 7 : 3;
                 if (n <= 14 || (n >= 100 && n <= 102) || n >= 200)
+                {
+                    p["Tutorial/Tutorial_" + n] = typeof(TutorialControl);
                     Engine.PrefabSetup["Tutorial/Tutorial_" + n] = go => Pages(go, pages);
+                }
             }
+            // Form_UserInfo's comment label is the label of the UIInput on it, where the player types the comment.
+            Engine.PrefabSetup["Form/Form_UserInfo"] = go => InputOn(go.transform.Find("BaseInfo/Comment/lb_Comment").gameObject);
+            // The stage item form's item button holds its UIToggle before ItemButton, whose OnClick reads the value the click flipped.
+            Engine.PrefabSetup["Form/Form_StageItem"] = go => ItemButtonPrefab(go.GetComponent<Form_StageItem>());
             // Form_Main's inspector list of main-button tweens: the first one's end starts the notice and attendance check.
             Engine.PrefabSetup["Form/Form_Main"] = go => go.AddComponent<MainFormAnimationControl>().m_MainBtn.Add(go.transform.Find("bt_Stage").gameObject.AddComponent<TweenPosition>());
             Engine.PrefabSetup["Form/Form_Stage"] = StageMap;
@@ -88,6 +96,21 @@ namespace Player
                     T form = (T)Object.FindObjectOfType(typeof(T));
                     handler(form, form.transform.Find(prefix + name).GetComponent<UIToggle>());
                 }));
+        }
+
+        // A UIInput whose label is the UILabel on its own object (not a child of its own).
+        static void InputOn(GameObject go)
+        {
+            UIInput input = go.AddComponent<UIInput>();
+            Object.DestroyImmediate(input.label.gameObject);
+            input.label = go.GetComponent<UILabel>();
+        }
+
+        // A stage item form's item button prefab, the lobby's and the in-game UI's (Scenes): its UIToggle first, then ItemButton.
+        public static void ItemButtonPrefab(Form_StageItem form)
+        {
+            form.m_pfItemButton.AddComponent<UIToggle>();
+            form.m_pfItemButton.AddComponent<ItemButton>();
         }
 
         // Form_Stage: its 18 maps are saved hidden (ScrollCheck shows them), and no stage item form is set: SetStageNumber sets it.
