@@ -40,6 +40,7 @@ namespace Player
                     Console.Error.WriteLine("command failed: " + line + ": " + e.Message);
                 }
             }
+            Engine.Quit();
             return 0;
         }
 

@@ -46,6 +46,7 @@ namespace Tests
         /// <summary>Quits the program and puts the world back; the data folder stays, as on a device.</summary>
         protected void Restart()
         {
+            Engine.Quit();
             System.Globalization.CultureInfo.CurrentCulture = System.Globalization.CultureInfo.InvariantCulture;
             Engine.DataDir = DataDir;
             Engine.Reset();

@@ -28,6 +28,7 @@ namespace UnityEngine.StandIn
         static string s_PendingScene;
         static AsyncOperation s_PendingOp;
         static bool s_InFrame;
+        static bool s_HasQuit;
 
         sealed class Invocation { public MonoBehaviour Target; public string Method; public double At; public int Frame; }
 
@@ -54,7 +55,7 @@ namespace UnityEngine.StandIn
             s_Roots.Clear(); s_Behaviours.Clear(); s_Coroutines.Clear(); s_DestroyQueue.Clear();
             s_Delayed.Clear(); s_Invokes.Clear();
             s_PendingScene = null; s_PendingOp = null; s_InFrame = false;
-            QuitRequested = false;
+            QuitRequested = false; s_HasQuit = false;
             s_FillDepth = 0;
             Resources.Clear();
             Time.Reset();
@@ -104,6 +105,7 @@ namespace UnityEngine.StandIn
         public static void Step()
         {
             if (s_InFrame) throw new InvalidOperationException("Engine.Step called inside a frame");
+            if (s_HasQuit) return;   // no frame runs after the quit
             s_InFrame = true;
             try
             {
@@ -141,6 +143,11 @@ namespace UnityEngine.StandIn
                     s_DestroyQueue.Clear();
                     foreach (Object o in q) DestroyNow(o);
                 }
+                if (QuitRequested)
+                {
+                    Quit();   // Application.Quit ends the program after the frame in which it was called
+                    return;
+                }
                 if (s_PendingScene != null)
                 {
                     string n = s_PendingScene; AsyncOperation op = s_PendingOp;
@@ -155,6 +162,17 @@ namespace UnityEngine.StandIn
                 Input.EndFrame();
                 s_InFrame = false;
             }
+        }
+
+        // Unity's quit: OnApplicationQuit on the active behaviours, then every object destroyed (OnDisable, OnDestroy).
+        public static void Quit()
+        {
+            if (s_HasQuit) return;
+            s_HasQuit = true;
+            QuitRequested = true;
+            foreach (MonoBehaviour mb in s_Behaviours.ToArray())
+                if (!mb.m_Destroyed && mb.m_EnableCalled) Call(mb, "OnApplicationQuit");
+            foreach (GameObject go in s_Roots.ToArray()) DestroyNow(go);
         }
 
         // Every live scene object, depth-first in hierarchy order.
