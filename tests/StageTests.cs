@@ -348,5 +348,31 @@ namespace Tests
             WaitUntil(() => Object.FindObjectOfType(typeof(LobbySceneControl)) != null, 10, "the lobby");
             WaitUntil(() => IsActive("StageMap_0/2/2"), 10, "the stage map again");
         }
+
+        [Fact]
+        public void ClearingStageTenOpensInfinityMode_WhichTheNextStartKeeps()
+        {
+            StartInMainWith(0, stars: 1);
+            for (int n = 2; n <= 9; n++)
+                Db.tbStage.UpdateStageInfo(n, 1000, 1);
+            Assert.Equal("lobby_mode_2_off", Find("Form_Main/bt_Infinite/Background").GetComponent<UISprite>().spriteName);
+            OpenStage(10);
+            Click(StageItem + "/bt_StartGame");
+            WaitUntil(() => Game != null && Game.GetStageState == GameManager.StageState.PLAY && Time.timeScale > 0, 20, "the doors to open");
+            BaseUnit boss = Defence.GetEnemyBoss;
+            boss.SetHp(boss.GetMaxHp * 100, null, false);
+            Engine.FireEvent(boss.GetAnimationScripts.gameObject, "UnitDeathEvent");
+            WaitUntil(() => Db.tbStage.HasKey("10"), 20, "the stage record");
+            Wait(3);
+            Click(UI + "Result/bt_Close");
+            WaitUntil(() => IsActive("Form_Main/bt_Infinite"), 10, "the main form");
+            Assert.Equal("lobby_mode_2", Find("Form_Main/bt_Infinite/Background").GetComponent<UISprite>().spriteName);
+
+            // the last cleared stage is saved when the program quits
+            RestartInMain();
+            Wait(3);
+            Assert.Equal(10, Db.tbAttendance.GetInt("LastClearStage"));
+            Assert.Equal("lobby_mode_2", Find("Form_Main/bt_Infinite/Background").GetComponent<UISprite>().spriteName);
+        }
     }
 }
