@@ -45,14 +45,38 @@ namespace UnityEngine
         public Collider collider { get; internal set; }
         public Vector3 point { get; internal set; }
         public float distance { get; internal set; }
-        public Transform transform { get { return collider != null ? collider.transform : null; } }
     }
 
-    // No physics world: nothing is ever hit.
+    // The nearest enabled BoxCollider on an active object that the ray passes through; its box is center +- size/2 in the object's own space.
     public static class Physics
     {
-        public static bool Raycast(Ray ray, out RaycastHit hitInfo) { hitInfo = default(RaycastHit); return false; }
-        public static bool Raycast(Ray ray, out RaycastHit hitInfo, float distance) { return Raycast(ray, out hitInfo); }
+        public static bool Raycast(Ray ray, out RaycastHit hitInfo)
+        {
+            hitInfo = default(RaycastHit);
+            foreach (GameObject go in Engine.AllObjects())
+            {
+                if (!go.activeInHierarchy || !(go.Find(typeof(BoxCollider)) is BoxCollider box) || !box.enabled) continue;
+                Transform t = go.transform;
+                Vector3 o = t.InverseTransformPoint(ray.origin), d = t.InverseTransformPoint(ray.origin + ray.direction) - o;
+                Vector3 min = box.center - box.size * 0.5f, max = box.center + box.size * 0.5f;
+                float enter = 0f, exit = float.PositiveInfinity;
+                for (int i = 0; i < 3 && enter <= exit; i++)
+                {
+                    if (d[i] == 0f)
+                    {
+                        if (o[i] < min[i] || o[i] > max[i]) exit = -1f;
+                        continue;
+                    }
+                    float a = (min[i] - o[i]) / d[i], b = (max[i] - o[i]) / d[i];
+                    enter = Math.Max(enter, Math.Min(a, b));
+                    exit = Math.Min(exit, Math.Max(a, b));
+                }
+                // the ray's parameter is the world distance, as the direction is a unit vector
+                if (enter > exit || hitInfo.collider != null && enter >= hitInfo.distance) continue;
+                hitInfo = new RaycastHit { collider = box, point = ray.origin + ray.direction * enter, distance = enter };
+            }
+            return hitInfo.collider != null;
+        }
     }
 
     public sealed class Camera : Behaviour
@@ -82,6 +106,15 @@ namespace UnityEngine
             float dx = (position.x / Screen.width - 0.5f) * 2f * orthographicSize * aspect;
             float dy = (position.y / Screen.height - 0.5f) * 2f * orthographicSize;
             return new Ray(t.position + t.right * dx + t.up * dy, t.forward);
+        }
+
+        // Where a world position shows on the screen, the inverse of ScreenPointToRay (z is its depth); Engine.Click puts the finger there.
+        internal Vector3 WorldToScreenPoint(Vector3 position)
+        {
+            Transform t = transform;
+            Vector3 d = position - t.position;
+            return new Vector3((Vector3.Dot(d, t.right) / (2f * orthographicSize * aspect) + 0.5f) * Screen.width,
+                (Vector3.Dot(d, t.up) / (2f * orthographicSize) + 0.5f) * Screen.height, Vector3.Dot(d, t.forward));
         }
     }
 

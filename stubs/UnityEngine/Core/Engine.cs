@@ -184,15 +184,37 @@ namespace UnityEngine.StandIn
 
         public static void Click(GameObject go)
         {
+            if (!Press(go)) return;
+            SendMessage(go, "OnClick", null, false, SendMessageOptions.DontRequireReceiver);
+            Lift(go);
+        }
+
+        // A finger down on the object's screen point: its OnPress(true). NGUI sends no touch to an inactive object or a disabled collider.
+        public static bool Press(GameObject go)
+        {
             if (!Object.Alive(go) || !go.activeInHierarchy)
             {
                 Debug.LogWarning("Click on an inactive or missing object");
-                return;
+                return false;
             }
+            if (go.Find(typeof(Collider)) is Collider collider && !collider.enabled)
+            {
+                Debug.LogWarning("Click on '" + go.name + "', whose collider is disabled");
+                return false;
+            }
+            MoveTo(go);
             Input.s_MouseDown = true;
             SendMessage(go, "OnPress", true, true, SendMessageOptions.DontRequireReceiver);
-            SendMessage(go, "OnClick", null, false, SendMessageOptions.DontRequireReceiver);
             Input.s_MouseDown = false;
+            return true;
+        }
+
+        // The finger over the object's screen point, as the main camera shows it.
+        public static void MoveTo(GameObject go) { Input.mousePosition = Camera.main.WorldToScreenPoint(go.transform.position); }
+
+        // The finger lifted: OnPress(false) to the object pressed.
+        public static void Lift(GameObject go)
+        {
             Input.s_MouseUp = true;
             SendMessage(go, "OnPress", false, true, SendMessageOptions.DontRequireReceiver);
             Input.s_MouseUp = false;
