@@ -70,6 +70,8 @@ namespace Player
             Engine.PrefabSetup["Form/Form_Main"] = go => go.AddComponent<MainFormAnimationControl>().m_MainBtn.Add(go.transform.Find("bt_Stage").gameObject.AddComponent<TweenPosition>());
             Engine.PrefabSetup["Form/Form_Stage"] = StageMap;
             Engine.PrefabSetup["Form/Bolt"] = BoltTweens;
+            // The board's block, saved with its fall tween disabled: MoveBlock starts it.
+            Engine.PrefabSetup["Form/Block"] = go => go.AddComponent<TweenPosition>().enabled = false;
         }
 
         static void Pages(GameObject prefab, int count)
@@ -90,17 +92,19 @@ namespace Player
                 }));
         }
 
-        // Form_Stage: its 18 maps are saved hidden (ScrollCheck shows them), and no stage item form is set: SetStageNumber sets it.
+        // Form_Stage: its 18 maps are saved hidden (ScrollCheck shows them), no stage item form is set (SetStageNumber sets it), and its stage buttons take no touch until Init opens them.
         static void StageMap(GameObject go)
         {
             Form_Stage stage = go.GetComponent<Form_Stage>();
             Object.DestroyImmediate(stage.m_NowOpenStageForm.gameObject);
             stage.m_NowOpenStageForm = null;
+            stage.m_pfStageButton.AddComponent<BoxCollider>().enabled = false;
             for (int i = 0; i < 18; i++)
                 go.transform.Find("StageScroll/StageMap_" + i).gameObject.SetActive(false);
         }
 
-        // The bolt's five flight tweens, one per element (sword, fist, spear, arrow, magic), saved disabled.
+        // The bolt's five flight tweens, one per element (sword, fist, spear, arrow, magic), saved disabled, and its five trail textures;
+        // the bolt is saved inactive, as the pool hands out only inactive bolts.
         static void BoltTweens(GameObject go)
         {
             for (int i = 0; i < 5; i++)
@@ -108,7 +112,9 @@ namespace Player
                 TweenPosition tp = go.AddComponent<TweenPosition>();
                 tp.enabled = false;
                 go.GetComponent<Bolt>().m_TPList.Add(tp);
+                go.GetComponent<Bolt>().TrailTextureList.Add(new Texture2D(2, 2));
             }
+            go.SetActive(false);
         }
     }
 }

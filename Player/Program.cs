@@ -57,6 +57,20 @@ namespace Player
                     Engine.Click(Find(arg));
                     Engine.Step();
                     return "";
+                case "drag":
+                    // the finger goes down on the first object, a frame over each next one, and lifts: the release goes to the first
+                    GameObject[] path = line.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries).Skip(1).Select(Find).ToArray();
+                    if (Engine.Press(path[0]))
+                    {
+                        foreach (GameObject next in path.Skip(1))
+                        {
+                            Engine.MoveTo(next);
+                            Engine.Step();
+                        }
+                        Engine.Lift(path[0]);
+                    }
+                    Engine.Step();
+                    return "";
                 case "key":
                     Engine.HoldKey((KeyCode)Enum.Parse(typeof(KeyCode), arg));
                     Engine.Step();
