@@ -55,7 +55,7 @@ namespace Tests
         static BaseUnit[] Enemies { get { return Defence.GetAliveUnitList(DefenceGameControl.BaseCamp.Enemy).Where(u => u != Defence.GetEnemyBoss).ToArray(); } }
 
         [Fact]
-        public void StageMapShowsStarsAndLocks_StageOneOpensItsItemForm()
+        public void StageMapShowsStarsAndLocks_ALockedStageStaysClosed_StageOneOpensItsItemForm()
         {
             StartInMainWith(0, stars: 2);
             Click("bt_Stage");
@@ -68,6 +68,9 @@ namespace Tests
             Assert.Equal("stage_lock", Find("StageMap_0/3/3/ChangeList/Background").GetComponent<UISprite>().spriteName);
             Assert.True(IsActive("StageMap_0/3/3/ChangeList/sp_Lock"));
 
+            Click("StageMap_0/3/3");   // its collider stays disabled, so it takes no touch
+            Wait(1);
+            Assert.False(IsActive(StageItem));
             Click("StageMap_0/1/1");
             WaitUntil(() => IsActive(StageItem + "/bt_StartGame"), 5, "the stage item form");
             Wait(1);
@@ -131,41 +134,47 @@ namespace Tests
             Assert.Equal("UE000002", Enemies[1].GetUnitCode);
         }
     
-        List<Block_Base> FindChain()
+        /// <summary>Three blocks of one element, each touching the one before, as a finger would trace them.</summary>
+        static Block_Base[] FindPath()
         {
-            Puzzle.CheckAllBlockFamily();
-            foreach (Block_Base b in Puzzle.BlockList.SelectMany(l => l).Where(b => b.gameObject.activeInHierarchy && !b.SpecialBlock))
+            Block_Base[] blocks = Blocks;
+            foreach (Block_Base mid in blocks)
             {
-                List<Block_Base> chain = new List<Block_Base>();
-                b.CreateChainList(ref chain);
-                if (chain.Count >= 3)
-                    return chain;
+                Block_Base[] near = blocks.Where(b => b != mid && b.Elemental == mid.Elemental && Touching(b, mid)).ToArray();
+                if (near.Length >= 2)
+                    return new[] { near[0], mid, near[1] };
             }
             throw new Xunit.Sdk.XunitException("no chain on the board");
         }
 
-        /// <summary>Releases a traced chain, as the touch loop does when the finger lifts.</summary>
-        static void Release(IEnumerable<Block_Base> chain)
+        /// <summary>The board's blocks that a finger can start a chain on.</summary>
+        static Block_Base[] Blocks { get { return Puzzle.BlockList.SelectMany(l => l).Where(b => b.gameObject.activeInHierarchy && !b.SpecialBlock).ToArray(); } }
+
+        /// <summary>Neighbours on the board are one block (94 x 111 at the UI root's 1/640) apart; the next ones are twice as far.</summary>
+        static bool Touching(Block_Base a, Block_Base b) { return Vector3.Distance(a.transform.position, b.transform.position) * 640f < 150f; }
+
+        /// <summary>A finger down on the first block, drawn over the others and lifted: the Player's drag.</summary>
+        static void Drag(params Block_Base[] blocks)
         {
-            Puzzle.TouchChainList.AddRange(chain);
-            Puzzle.TouchFlag = false;
-            Puzzle.StartCheckTouchBlock();
+            Player.Program.Run("drag " + string.Join(" ", blocks.Select(b => Engine.PathOf(b.gameObject))));
         }
 
         [Fact]
-        public void AChainOfThreeThrowsBoltsAndFillsItsGauge_AShorterOneDoesNothing_AutoPlaysItself()
+        public void ADragOverThreeNeighboursThrowsBoltsAndFillsItsGauge_AnotherElementOrAFarBlockDoesNotGrowIt_AutoPlaysItself()
         {
             PlayStage(1, stars: 1);
-            List<Block_Base> chain = FindChain();
-            GameManager.Elemental kind = chain[0].Elemental;
-            Release(chain.Take(2));
+            Block_Base[] path = FindPath();
+            GameManager.Elemental kind = path[0].Elemental;
+            Drag(path[0], path[1], Blocks.First(b => b.Elemental != kind && Touching(b, path[1])));
+            Drag(path[0], path[1], Blocks.First(b => b.Elemental == kind && !Touching(b, path[1]) && b != path[0]));
             Wait(2);
             Assert.Equal(0, Game.GetElementalValue(kind));
             Assert.Equal("0", Game.GetScore);
 
-            Release(chain);
-            Engine.Step();
-            Assert.True(Object.FindObjectsOfType(typeof(Bolt)).Cast<Bolt>().Count(b => b.transform.Find("sp_Bolt").gameObject.activeSelf) >= chain.Count);
+            Drag(path);
+            Bolt[] bolts = Object.FindObjectsOfType(typeof(Bolt)).Cast<Bolt>().ToArray();
+            Assert.Equal(path.Length, bolts.Length);
+            Assert.All(bolts, b => Assert.Equal("Bolt_" + kind, b.transform.Find("sp_Bolt").GetComponent<UISprite>().spriteName));
             Wait(2);
             Assert.True(Game.GetElementalValue(kind) > 0);
             Assert.True(int.Parse(Game.GetScore) > 0);
@@ -204,10 +213,10 @@ namespace Tests
         public void ChainsAddUpTheScore_AFullFeverGaugeStartsTenSecondsOfFever()
         {
             PlayStage(1, stars: 1);
-            Release(FindChain());
+            Drag(FindPath());
             Wait(2);
             int score = int.Parse(Game.GetScore);
-            Release(FindChain());
+            Drag(FindPath());
             Wait(2);
             Assert.True(int.Parse(Game.GetScore) > score);
             Assert.Equal(Game.GetScore, Find(UI + "m_tInfomation/lb_Score").GetComponent<UILabel>().text.Replace(",", ""));
@@ -253,7 +262,7 @@ namespace Tests
             int refills = Puzzle.n_count;
             int allies = Defence.GetAllyUnitCount;
 
-            Release(new[] { block });
+            Click(Engine.PathOf(block.gameObject));
             Wait(3);
             switch (kind)
             {
@@ -331,7 +340,7 @@ namespace Tests
         {
             PlayStage(1, gold: 0);
             int items = GameDataManager.Instance.InventoryInfoList.Count;
-            Release(FindChain());
+            Drag(FindPath());
             Wait(2);
             BaseUnit boss = Defence.GetEnemyBoss;
             boss.SetHp(boss.GetMaxHp * 100, null, false);
