@@ -176,6 +176,8 @@ public class UserTable : BaseTable
 			{
 				int heart = GetInt("iHeart");
 				heart += count;
+				SetValue("iHeart", heart.ToString());
+				SetValue("dtLastHeartGen", DateTime.Parse(GetValue("dtLastHeartGen")).AddSeconds(count * generateTimeSecCount).ToString("yyyy-MM-dd HH:mm:ss"));
 				
 				if(heart > int.Parse(GameDataManager.Instance.GameConfig.DEFAULT_HEART_COUNT))
 				{
@@ -184,8 +186,8 @@ public class UserTable : BaseTable
 					// 45 s with a 30 s period steps back 15 s.
 					DateTime nextGentime = DateTime.Now.AddSeconds(-(t.Seconds%generateTimeSecCount));
 					SetValue("dtLastHeartGen", nextGentime.ToString("yyyy-MM-dd HH:mm:ss"));
-					SetUserInfo();
 				}
+				SetUserInfo();
 			}
 		}
 	}

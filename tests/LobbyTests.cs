@@ -267,15 +267,22 @@ namespace Tests
         [Fact]
         public void HeartsComeBackOnePerRefreshTimeUpToTheMaximumAcrossARestartAndInTheLobby()
         {
-            StartInMain();
-            // a player who had one heart left 650 s ago (refresh 300 s, maximum 5)
-            Db.tbUser.SetUserInfo("iHeart", "1");
-            Db.tbUser.SetUserInfo("dtLastHeartGen", DateTime.Now.AddSeconds(-650).ToString("yyyy-MM-dd HH:mm:ss"));
-            RestartInMain();
+            // a player who had one heart left 730 s ago (refresh 300 s, maximum 5): two periods and 130 s
+            DateTime last = DateTime.Parse(DateTime.Now.AddSeconds(-730).ToString("yyyy-MM-dd HH:mm:ss"));
+            StartSaved(db =>
+            {
+                db.tbUser.SetUserInfo("sNickName", "Tester");
+                db.tbUser.SetUserInfo("iTutorialState", "2");
+                db.tbUser.SetUserInfo("iHeart", "1");
+                db.tbUser.SetUserInfo("dtLastHeartGen", last.ToString("yyyy-MM-dd HH:mm:ss"));
+            });
+            WaitUntil(() => IsActive("Form_Main"), 30, "the main form");
             Wait(1);
+            // two hearts, and the next one counts from the end of the second period
             Assert.Equal("3", Label("Form_Main/lb_Heart"));
             Assert.Equal(3, Db.tbUser.GetInt("iHeart"));
-            Wait(301);
+            Assert.Equal(last.AddSeconds(600).ToString("yyyy-MM-dd HH:mm:ss"), Db.tbUser.GetValue("dtLastHeartGen"));
+            Wait(200);
             Assert.Equal("4", Label("Form_Main/lb_Heart"));
             Wait(301);
             Assert.Equal("5", Label("Form_Main/lb_Heart"));
