@@ -27,10 +27,17 @@ namespace Player
             p["Unit/U0000211"] = typeof(ShotDistanceUnit);
             p["Unit/U0000306"] = typeof(LongDistanceUnit);
             p["Unit/U0000410"] = typeof(Unit_ShieldMagician_1);
+            // The first premium box's units (ShopTable.FirstPremiumBoxArray, grade 3).
+            p["Unit/U000A009"] = typeof(ShotDistanceUnit);
+            p["Unit/U000A111"] = typeof(ShotDistanceUnit);
+            p["Unit/U000A210"] = typeof(ShotDistanceUnit);
+            p["Unit/U000A308"] = typeof(LongDistanceUnit);
+            p["Unit/U000A405"] = typeof(Unit_GreenHeler_2);
             // The projectile prefab that each ranged unit's m_OriProjecttleObject refers to.
             p["Unit/U0000301/m_OriProjecttleObject"] = typeof(Unit_Projectle_Archer_Arrow);
             p["Unit/U0000307/m_OriProjecttleObject"] = typeof(Unit_Projectle_Archer_Arrow2);
             p["Unit/U0000306/m_OriProjecttleObject"] = typeof(Unit_Projectle_Archer_Arrow3);
+            p["Unit/U000A308/m_OriProjecttleObject"] = typeof(Unit_Projectle_Archer_Arrow3);
             p["Unit/U0000401/m_OriProjecttleObject"] = typeof(Unit_Skill_FireMagician_1);
             p["Unit/UE000002/m_OriProjecttleObject"] = typeof(Mon_Projectle_GoblinBA_Arrow);
             // The wolf that U0000107 (Plus_Werewolf_1) turns into.

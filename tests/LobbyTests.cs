@@ -30,7 +30,7 @@ namespace Tests
 
 
         [Fact]
-        public void ShopSellsGoldForCashAndABoxForGoldThatGrantsTheUnitDrawn()
+        public void ShopSellsGoldForCash_EachBoxGrantsWhatItDraws()
         {
             StartInLobby();
             Db.tbUser.HandleGameCash(true, 15);
@@ -53,17 +53,50 @@ namespace Tests
             // A unit box for gold: Form_BoxInfo, then Form_OpenBox draws from TB_Box
             Click("Form_ShopListView/bt_Close");
             Wait(1);
-            var before = GameDataManager.Instance.HaveUnitInfoList.Select(u => u.sUnitNo).ToList();
-            Click("Form_Shop/Buttons/bt_NormalBox");
+            Assert.Equal("500", Label("Form_Shop/Buttons/bt_NormalBox/Label/lb_Price"));
+            OpenUnitBox("bt_NormalBox");
+            Assert.Equal(1000, Gold);
+
+            // the piece box for gold grants pieces; the first premium box one of its first-box units, the next a two star unit; the special box a three star unit
+            Assert.Equal("300", Label("Form_Shop/Buttons/bt_PieceBox/Label/lb_Price"));
+            OpenBox("bt_PieceBox");
+            Assert.Equal(700, Gold);
+            var piece = Assert.Single(GameDataManager.Instance.InventoryInfoList, i => i.sItemCode.StartsWith("IPIECE"));
+            Assert.Equal(piece.iCount.ToString(), Label("Form_OpenBox/ItemBox/Label"));
+            Assert.StartsWith("[d5aaff]Unit Piece", Label("Form_OpenBox/Result/lb_Info"));
+            Db.tbUser.HandleGameCash(true, 105);
+            Assert.Equal("30", Label("Form_Shop/Buttons/bt_PremiumBox/Label/lb_Price"));
+            Assert.Contains(OpenUnitBox("bt_PremiumBox"), new[] { "U000A009", "U000A111", "U000A210", "U000A308", "U000A405" });
+            Assert.Contains(OpenUnitBox("bt_PremiumBox"), new[] { "U0000007", "U0000107", "U0000206", "U0000307", "U0000409" });
+            Assert.Equal("50", Label("Form_Shop/Buttons/bt_SpecialBox/Label/lb_Price"));
+            Assert.Contains(OpenUnitBox("bt_SpecialBox"), new[] { "U0000010", "U0000108", "U0000211", "U0000306", "U0000410" });
+            Assert.Equal(0, Cash);
+        }
+
+        /// <summary>Buys a box of Form_Shop: its Form_BoxInfo, OK, then Form_OpenBox shows what it drew.</summary>
+        void OpenBox(string button)
+        {
+            if (IsActive("Form_OpenBox"))
+            {
+                Click("Form_OpenBox/Result/bt_Close");
+                Wait(1);
+            }
+            Click("Form_Shop/Buttons/" + button);
             Wait(1);
             Click("Form_BoxInfo/bt_Check");
-            WaitUntil(() => IsActive("Form_OpenBox"), 3, "the opened box");
-            Wait(1);
-            Assert.Equal(1000, Gold);
+            WaitUntil(() => IsActive("Form_OpenBox/Result"), 5, "the opened box");
+        }
+
+        /// <summary>Buys a unit box; the one unit it granted is the one the card names.</summary>
+        string OpenUnitBox(string button)
+        {
+            var before = GameDataManager.Instance.HaveUnitInfoList.Select(u => u.sUnitNo).ToList();
+            OpenBox(button);
             var now = GameDataManager.Instance.HaveUnitInfoList.Select(u => u.sUnitNo).ToList();
             foreach (string u in before)
                 now.Remove(u);
             Assert.Equal(Db.tbUnit.baseUnitList.Find(b => b.sUnitNo == Assert.Single(now)).sUnitName, Label("Form_OpenBox/UnitCard/lb_Unit"));
+            return now[0];
         }
 
         [Fact]
