@@ -77,7 +77,7 @@ namespace Tests
         }
 
         [Fact]
-        public void SlotUpgradeSpendsGoldAndMaterialAndRaisesTheSlot_RefusedWithoutGold()
+        public void SlotUpgradeSpendsGoldAndMaterialAndRaisesTheSlotToMax_AFailedTryKeepsTheLevel_RefusedWithoutGold()
         {
             StartSquad();
             Db.tbInventory.HandleItemInfo("IMTL0101", true, 1);
@@ -92,13 +92,42 @@ namespace Tests
             Assert.Equal(1, Items("IMTL0101"));
 
             Db.tbUser.HandleGameMoney(true, 200);
+            Db.tbInventory.HandleItemInfo("IMTL0101", true, 1000);
             Press("Form_SlotUpgrade/bt_Upgrade");
             WaitUntil(() => !IsActive("UpgradeResult/Waiting/Slider"), 5, "the upgrade result");
             Assert.Equal(1, Slot("SWORD").iSlotLevel);
             Assert.Equal(0, Gold);
-            Assert.Equal(0, Items("IMTL0101"));
+            Assert.Equal(1000, Items("IMTL0101"));
             Assert.Equal("+1", Text("Form_SlotUpgrade/SlotInfo/lb_Level"));
             Assert.StartsWith("[eeaa00]LV1[-]", Text("Form_UnitListView/TypeInfo/lb_Type"));
+
+            // On to +10, each try costing level x 200 gold and level x IMTL0101; a failed try (chances fall by 10 a level) keeps the level.
+            Press("UpgradeResult/Result/MessageBox/bt_Check");
+            Db.tbUser.HandleGameMoney(true, 500000);
+            UnityEngine.Random.seed = 19;
+            int fails = 0;
+            for (int level = 1; level < 10; )
+            {
+                int gold = Gold, stones = Items("IMTL0101");
+                Assert.Equal(((level + 1) * 200).ToString("#,##"), Text("Form_SlotUpgrade/bt_Upgrade/Label"));
+                Press("Form_SlotUpgrade/bt_Upgrade");
+                WaitUntil(() => !IsActive("UpgradeResult/Waiting/Slider"), 5, "the upgrade result");
+                Assert.Equal(gold - (level + 1) * 200, Gold);
+                Assert.Equal(stones - (level + 1), Items("IMTL0101"));
+                if (IsActive("Result/Title/lb_Title_Fail"))
+                {
+                    fails++;
+                    Assert.Equal(level, Slot("SWORD").iSlotLevel);
+                }
+                else
+                    Assert.Equal(++level, Slot("SWORD").iSlotLevel);
+                Assert.Equal("+" + level, Text("Form_SlotUpgrade/SlotInfo/lb_Level"));
+                Press("UpgradeResult/Result/MessageBox/bt_Check");
+            }
+            Assert.True(fails > 0);
+            Assert.Equal("MAX", Text("Form_SlotUpgrade/MaterialInfo/lb_Percent"));
+            Assert.Equal("MAX", Text("Form_SlotUpgrade/bt_Upgrade/Label"));
+            Assert.False(Find("Form_SlotUpgrade/bt_Upgrade").collider.enabled);
         }
 
         [Fact]
