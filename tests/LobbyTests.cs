@@ -226,13 +226,18 @@ namespace Tests
         public void InventorySellsJunkUsesAPotionOpensABoxAndResetsAttendance()
         {
             StartInLobby();
-            foreach (string item in new[] { "IMTL0101", "IGB00001", "IUSE0011", "IBOX1001", "IUSE0009" })
+            foreach (string item in new[] { "IMTL0101", "IGB00001", "IUSE0011", "IBOX1001", "IUSE0009", "IMTL0301" })
                 Db.tbInventory.HandleItemInfo(item, true, 2);
             var unit = GameDataManager.Instance.HaveUnitInfoList.Find(u => u.sSlotTypeString.Contains("SWORD"));
             Db.tbSlot.SetSlot("SWORD", unit.ID);
             int level = unit.iUnitLevel;
             Click("bt_Bag");
             Wait(2);
+
+            // an evolution stone is a material that the bag names
+            ChooseItem("IMTL0301");
+            Assert.Equal("Sword Evolution Stone", Label("Form_Inventory/InfoBox/lb_Name"));
+            Assert.Equal("2", Label("Form_Inventory/Item/lb_Count"));
 
             ChooseItem("IMTL0101");
             Click("Form_Inventory/InfoBox/bt_Sell");

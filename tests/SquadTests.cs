@@ -160,7 +160,7 @@ namespace Tests
         }
 
         [Fact]
-        public void DisassembleGrantsMaterials_MixCombinesTwoUnitsForGold()
+        public void DisassembleGrantsMaterials_EvolutionNamesItsStone_MixCombinesTwoUnitsForGold()
         {
             StartSquad();
             Db.tbUser.HandleGameMoney(true, 1000);
@@ -186,8 +186,14 @@ namespace Tests
                     .Sum(i => int.Parse(Text("Disassemble/Result/Item_" + i + "/lb_Count"))), Items(code));
             Press("Disassemble/Result/MessageBox/bt_Check");
 
-            // Mix two level-5 units: 500 + 500 gold (TB_GradeTable); success gives a new unit, failure keeps the first.
+            // Evolution of a level-5 unit names the stone of its slot type and the count its grade needs (TB_GradeTable).
             Press(Cell("LV5"));
+            Press("UnitInfo/bt_Evolution");
+            Assert.Equal("Sword Evolution Stone", Text("Form_Evolution/Elemental/lb_Name"));
+            Assert.Equal("10", Text("Form_Evolution/Elemental/lb_Count"));
+            Press("Form_Evolution/bt_Close");
+
+            // Mix two level-5 units: 500 + 500 gold (TB_GradeTable); success gives a new unit, failure keeps the first.
             Press("UnitInfo/bt_Mix");
             Press("Unit_2/Empty");
             // The mix list is the unit list opened last: the other level-5 unit, not in a slot.
