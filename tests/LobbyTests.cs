@@ -30,7 +30,7 @@ namespace Tests
 
 
         [Fact]
-        public void ShopSellsGoldForCashAndABoxForGoldThatGrantsTheUnitDrawn()
+        public void ShopSellsGoldForCash_EachBoxGrantsWhatItDraws()
         {
             StartInLobby();
             Db.tbUser.HandleGameCash(true, 15);
@@ -53,17 +53,50 @@ namespace Tests
             // A unit box for gold: Form_BoxInfo, then Form_OpenBox draws from TB_Box
             Click("Form_ShopListView/bt_Close");
             Wait(1);
-            var before = GameDataManager.Instance.HaveUnitInfoList.Select(u => u.sUnitNo).ToList();
-            Click("Form_Shop/Buttons/bt_NormalBox");
+            Assert.Equal("500", Label("Form_Shop/Buttons/bt_NormalBox/Label/lb_Price"));
+            OpenUnitBox("bt_NormalBox");
+            Assert.Equal(1000, Gold);
+
+            // the piece box for gold grants pieces; the first premium box one of its first-box units, the next a two star unit; the special box a three star unit
+            Assert.Equal("300", Label("Form_Shop/Buttons/bt_PieceBox/Label/lb_Price"));
+            OpenBox("bt_PieceBox");
+            Assert.Equal(700, Gold);
+            var piece = Assert.Single(GameDataManager.Instance.InventoryInfoList, i => i.sItemCode.StartsWith("IPIECE"));
+            Assert.Equal(piece.iCount.ToString(), Label("Form_OpenBox/ItemBox/Label"));
+            Assert.StartsWith("[d5aaff]Unit Piece", Label("Form_OpenBox/Result/lb_Info"));
+            Db.tbUser.HandleGameCash(true, 105);
+            Assert.Equal("30", Label("Form_Shop/Buttons/bt_PremiumBox/Label/lb_Price"));
+            Assert.Contains(OpenUnitBox("bt_PremiumBox"), new[] { "U000A009", "U000A111", "U000A210", "U000A308", "U000A405" });
+            Assert.Contains(OpenUnitBox("bt_PremiumBox"), new[] { "U0000007", "U0000107", "U0000206", "U0000307", "U0000409" });
+            Assert.Equal("50", Label("Form_Shop/Buttons/bt_SpecialBox/Label/lb_Price"));
+            Assert.Contains(OpenUnitBox("bt_SpecialBox"), new[] { "U0000010", "U0000108", "U0000211", "U0000306", "U0000410" });
+            Assert.Equal(0, Cash);
+        }
+
+        /// <summary>Buys a box of Form_Shop: its Form_BoxInfo, OK, then Form_OpenBox shows what it drew.</summary>
+        void OpenBox(string button)
+        {
+            if (IsActive("Form_OpenBox"))
+            {
+                Click("Form_OpenBox/Result/bt_Close");
+                Wait(1);
+            }
+            Click("Form_Shop/Buttons/" + button);
             Wait(1);
             Click("Form_BoxInfo/bt_Check");
-            WaitUntil(() => IsActive("Form_OpenBox"), 3, "the opened box");
-            Wait(1);
-            Assert.Equal(1000, Gold);
+            WaitUntil(() => IsActive("Form_OpenBox/Result"), 5, "the opened box");
+        }
+
+        /// <summary>Buys a unit box; the one unit it granted is the one the card names.</summary>
+        string OpenUnitBox(string button)
+        {
+            var before = GameDataManager.Instance.HaveUnitInfoList.Select(u => u.sUnitNo).ToList();
+            OpenBox(button);
             var now = GameDataManager.Instance.HaveUnitInfoList.Select(u => u.sUnitNo).ToList();
             foreach (string u in before)
                 now.Remove(u);
             Assert.Equal(Db.tbUnit.baseUnitList.Find(b => b.sUnitNo == Assert.Single(now)).sUnitName, Label("Form_OpenBox/UnitCard/lb_Unit"));
+            return now[0];
         }
 
         [Fact]
@@ -193,13 +226,18 @@ namespace Tests
         public void InventorySellsJunkUsesAPotionOpensABoxAndResetsAttendance()
         {
             StartInLobby();
-            foreach (string item in new[] { "IMTL0101", "IGB00001", "IUSE0011", "IBOX1001", "IUSE0009" })
+            foreach (string item in new[] { "IMTL0101", "IGB00001", "IUSE0011", "IBOX1001", "IUSE0009", "IMTL0301" })
                 Db.tbInventory.HandleItemInfo(item, true, 2);
             var unit = GameDataManager.Instance.HaveUnitInfoList.Find(u => u.sSlotTypeString.Contains("SWORD"));
             Db.tbSlot.SetSlot("SWORD", unit.ID);
             int level = unit.iUnitLevel;
             Click("bt_Bag");
             Wait(2);
+
+            // an evolution stone is a material that the bag names
+            ChooseItem("IMTL0301");
+            Assert.Equal("Sword Evolution Stone", Label("Form_Inventory/InfoBox/lb_Name"));
+            Assert.Equal("2", Label("Form_Inventory/Item/lb_Count"));
 
             ChooseItem("IMTL0101");
             Click("Form_Inventory/InfoBox/bt_Sell");
@@ -267,15 +305,22 @@ namespace Tests
         [Fact]
         public void HeartsComeBackOnePerRefreshTimeUpToTheMaximumAcrossARestartAndInTheLobby()
         {
-            StartInMain();
-            // a player who had one heart left 650 s ago (refresh 300 s, maximum 5)
-            Db.tbUser.SetUserInfo("iHeart", "1");
-            Db.tbUser.SetUserInfo("dtLastHeartGen", DateTime.Now.AddSeconds(-650).ToString("yyyy-MM-dd HH:mm:ss"));
-            RestartInMain();
+            // a player who had one heart left 730 s ago (refresh 300 s, maximum 5): two periods and 130 s
+            DateTime last = DateTime.Parse(DateTime.Now.AddSeconds(-730).ToString("yyyy-MM-dd HH:mm:ss"));
+            StartSaved(db =>
+            {
+                db.tbUser.SetUserInfo("sNickName", "Tester");
+                db.tbUser.SetUserInfo("iTutorialState", "2");
+                db.tbUser.SetUserInfo("iHeart", "1");
+                db.tbUser.SetUserInfo("dtLastHeartGen", last.ToString("yyyy-MM-dd HH:mm:ss"));
+            });
+            WaitUntil(() => IsActive("Form_Main"), 30, "the main form");
             Wait(1);
+            // two hearts, and the next one counts from the end of the second period
             Assert.Equal("3", Label("Form_Main/lb_Heart"));
             Assert.Equal(3, Db.tbUser.GetInt("iHeart"));
-            Wait(301);
+            Assert.Equal(last.AddSeconds(600).ToString("yyyy-MM-dd HH:mm:ss"), Db.tbUser.GetValue("dtLastHeartGen"));
+            Wait(200);
             Assert.Equal("4", Label("Form_Main/lb_Heart"));
             Wait(301);
             Assert.Equal("5", Label("Form_Main/lb_Heart"));

@@ -77,7 +77,7 @@ namespace Tests
         }
 
         [Fact]
-        public void SlotUpgradeSpendsGoldAndMaterialAndRaisesTheSlot_RefusedWithoutGold()
+        public void SlotUpgradeSpendsGoldAndMaterialAndRaisesTheSlotToMax_AFailedTryKeepsTheLevel_RefusedWithoutGold()
         {
             StartSquad();
             Db.tbInventory.HandleItemInfo("IMTL0101", true, 1);
@@ -92,13 +92,42 @@ namespace Tests
             Assert.Equal(1, Items("IMTL0101"));
 
             Db.tbUser.HandleGameMoney(true, 200);
+            Db.tbInventory.HandleItemInfo("IMTL0101", true, 1000);
             Press("Form_SlotUpgrade/bt_Upgrade");
             WaitUntil(() => !IsActive("UpgradeResult/Waiting/Slider"), 5, "the upgrade result");
             Assert.Equal(1, Slot("SWORD").iSlotLevel);
             Assert.Equal(0, Gold);
-            Assert.Equal(0, Items("IMTL0101"));
+            Assert.Equal(1000, Items("IMTL0101"));
             Assert.Equal("+1", Text("Form_SlotUpgrade/SlotInfo/lb_Level"));
             Assert.StartsWith("[eeaa00]LV1[-]", Text("Form_UnitListView/TypeInfo/lb_Type"));
+
+            // On to +10, each try costing level x 200 gold and level x IMTL0101; a failed try (chances fall by 10 a level) keeps the level.
+            Press("UpgradeResult/Result/MessageBox/bt_Check");
+            Db.tbUser.HandleGameMoney(true, 500000);
+            UnityEngine.Random.seed = 19;
+            int fails = 0;
+            for (int level = 1; level < 10; )
+            {
+                int gold = Gold, stones = Items("IMTL0101");
+                Assert.Equal(((level + 1) * 200).ToString("#,##"), Text("Form_SlotUpgrade/bt_Upgrade/Label"));
+                Press("Form_SlotUpgrade/bt_Upgrade");
+                WaitUntil(() => !IsActive("UpgradeResult/Waiting/Slider"), 5, "the upgrade result");
+                Assert.Equal(gold - (level + 1) * 200, Gold);
+                Assert.Equal(stones - (level + 1), Items("IMTL0101"));
+                if (IsActive("Result/Title/lb_Title_Fail"))
+                {
+                    fails++;
+                    Assert.Equal(level, Slot("SWORD").iSlotLevel);
+                }
+                else
+                    Assert.Equal(++level, Slot("SWORD").iSlotLevel);
+                Assert.Equal("+" + level, Text("Form_SlotUpgrade/SlotInfo/lb_Level"));
+                Press("UpgradeResult/Result/MessageBox/bt_Check");
+            }
+            Assert.True(fails > 0);
+            Assert.Equal("MAX", Text("Form_SlotUpgrade/MaterialInfo/lb_Percent"));
+            Assert.Equal("MAX", Text("Form_SlotUpgrade/bt_Upgrade/Label"));
+            Assert.False(Find("Form_SlotUpgrade/bt_Upgrade").collider.enabled);
         }
 
         [Fact]
@@ -131,7 +160,7 @@ namespace Tests
         }
 
         [Fact]
-        public void DisassembleGrantsMaterials_MixCombinesTwoUnitsForGold()
+        public void DisassembleGrantsMaterials_EvolutionNamesItsStone_MixCombinesTwoUnitsForGold()
         {
             StartSquad();
             Db.tbUser.HandleGameMoney(true, 1000);
@@ -157,8 +186,14 @@ namespace Tests
                     .Sum(i => int.Parse(Text("Disassemble/Result/Item_" + i + "/lb_Count"))), Items(code));
             Press("Disassemble/Result/MessageBox/bt_Check");
 
-            // Mix two level-5 units: 500 + 500 gold (TB_GradeTable); success gives a new unit, failure keeps the first.
+            // Evolution of a level-5 unit names the stone of its slot type and the count its grade needs (TB_GradeTable).
             Press(Cell("LV5"));
+            Press("UnitInfo/bt_Evolution");
+            Assert.Equal("Sword Evolution Stone", Text("Form_Evolution/Elemental/lb_Name"));
+            Assert.Equal("10", Text("Form_Evolution/Elemental/lb_Count"));
+            Press("Form_Evolution/bt_Close");
+
+            // Mix two level-5 units: 500 + 500 gold (TB_GradeTable); success gives a new unit, failure keeps the first.
             Press("UnitInfo/bt_Mix");
             Press("Unit_2/Empty");
             // The mix list is the unit list opened last: the other level-5 unit, not in a slot.
