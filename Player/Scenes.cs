@@ -13,7 +13,7 @@ namespace Player
         {
             Engine.RegisterScene("Login", BuildLogin);
             Engine.RegisterScene("Loading", () => { MainCamera(); Root<Loading>("Loading"); });
-            Engine.RegisterScene("Lobby", () => { MainCamera(); Root<LobbySceneControl>("LobbySceneControl"); });
+            Engine.RegisterScene("Lobby", BuildLobby);
             Engine.RegisterScene("Game", BuildGame);
             Engine.RegisterScene("MultiGame", BuildGame);
             PrefabTable.Register();
@@ -30,6 +30,15 @@ namespace Player
             Root<SDKManager>("SDKManager");
             Root<EffectControl>("EffectControl");
             Root<LoginSceneControl>("LoginSceneControl");
+        }
+
+        static void BuildLobby()
+        {
+            MainCamera();
+            // The heart and gold package offer: a scene object saved hidden, holding its Form_PakageYouMeng.
+            GameObject offer = Root<LobbySceneControl>("LobbySceneControl").m_FormPakageYouMeng;
+            offer.SetActive(false);
+            offer.AddComponent<Form_PakageYouMeng>();
         }
 
         static void BuildGame()

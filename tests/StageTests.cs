@@ -103,11 +103,15 @@ namespace Tests
             Assert.Equal(5, Hearts);
             Assert.Null(Object.FindObjectOfType(typeof(Loading)));
 
-            Click(StageItem + "/Items_Buff/ItemButtons/m_pfItemButton");   // unticked again
+            // No heart left, the last spent just now; a new lobby, as the stage item guide holds the game time (and the start button's lock).
+            Db.tbUser.SetValue("dtLastHeartGen", System.DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"));
             Db.tbUser.SetUserInfo("iHeart", "0");
+            RestartInMain();
+            Wait(3);
+            OpenStage();
             Click(StageItem + "/bt_StartGame");
             Wait(1);
-            Assert.True(IsActive("LobbySceneControl/m_FormPakageYouMeng"));
+            Assert.Equal("title_pakage_heart", Find("LobbySceneControl/m_FormPakageYouMeng/sp_Title").GetComponent<UISprite>().spriteName);
             Assert.Equal(50, Gold);
             Assert.Null(Object.FindObjectOfType(typeof(Loading)));
         }
