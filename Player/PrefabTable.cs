@@ -51,12 +51,12 @@ namespace Player
             // The event stage boss, which Form_EventStage shows.
             p["Unit/US000001"] = typeof(Mon_Boss_Magpie);
             // Forms whose callers act once the close tween ends (Close(); FormClosed += ...) have one.
-            foreach (string form in new[] { "Form_Notice", "Form_BoxInfo", "Form_Nickname" })
-                Engine.PrefabSetup["Form/" + form] = go => go.GetComponent<Form_Base>().CloseAnimation = Form_Base.FormAnimation.Scale;
+            foreach (string form in new[] { "Form_Notice", "Form_BoxInfo", "Form_Nickname", "Form_Stage", "Form_UnitListView", "Form_ShopListView", "Form_Shop", "Form_Inventory", "Form_Message", "Form_Quest", "Form_SettingChina" })
+                Setup("Form/" + form, go => go.GetComponent<Form_Base>().CloseAnimation = Form_Base.FormAnimation.Scale);
             // Forms that listen for their own FormOpened in Start open with a tween, so it comes after Start;
             // their toggles call the form's handler with the toggle, as wired in the inspector.
-            Engine.PrefabSetup["Form/Form_SettingChina"] = go => Toggles<Form_SettingChina>(go, "CheckList/tg_", (f, t) => f.Check(t), "Bgm", "EffectSound");
-            Engine.PrefabSetup["Form/Form_Quest"] = go => Toggles<Form_Quest>(go, "Toggle_", (f, t) => f.CheckButton(t), "CONTINUE", "DAILY", "WEEKLY");
+            Setup("Form/Form_SettingChina", go => Toggles<Form_SettingChina>(go, "CheckList/tg_", (f, t) => f.Check(t), "Bgm", "EffectSound"));
+            Setup("Form/Form_Quest", go => Toggles<Form_Quest>(go, "Toggle_", (f, t) => f.CheckButton(t), "CONTINUE", "DAILY", "WEEKLY"));
             // The notice list's cell prefab is kept inactive; the list shows the cells it fills.
             Engine.PrefabSetup["Form/Form_NoticeList"] = go => go.GetComponent<Form_NoticeList>().m_pf_Grid_NoticeList.SetActive(false);
             // A guide's pages, Pages/Page_0 on, one for each Tutorial{n}_{page} text; the guide shows them in turn.
@@ -68,8 +68,16 @@ namespace Player
             }
             // Form_Main's inspector list of main-button tweens: the first one's end starts the notice and attendance check.
             Engine.PrefabSetup["Form/Form_Main"] = go => go.AddComponent<MainFormAnimationControl>().m_MainBtn.Add(go.transform.Find("bt_Stage").gameObject.AddComponent<TweenPosition>());
-            Engine.PrefabSetup["Form/Form_Stage"] = StageMap;
+            Setup("Form/Form_Stage", StageMap);
             Engine.PrefabSetup["Form/Bolt"] = BoltTweens;
+        }
+
+        // Adds to what the table already gives the prefab.
+        static void Setup(string prefab, System.Action<GameObject> setup)
+        {
+            System.Action<GameObject> before;
+            Engine.PrefabSetup.TryGetValue(prefab, out before);
+            Engine.PrefabSetup[prefab] = before + setup;
         }
 
         static void Pages(GameObject prefab, int count)

@@ -73,6 +73,16 @@ namespace Tests
             Wait(1);
             Assert.Equal("infinite_1", Find(StageItem + "/Title/StageNumber/sp_Num0").GetComponent<UISprite>().spriteName);
             Assert.Equal("[eeaa00]LV.1[-] Goblin Shaman", Find(StageItem + "/Wanted/Name/lb_Name").GetComponent<UILabel>().text);
+
+            // Closing the map gives Form_Main its buttons back: the infinity button (open after stage 10) then opens its form.
+            Click(StageItem + "/bt_Close");
+            Wait(1);
+            Click("Form_Stage/Menu/bt_Close");
+            WaitUntil(() => !IsActive("Form_Stage"), 5, "the stage map to close");
+            WaitUntil(() => !GameDataManager.Instance.m_bMoveCharacter, 5, "the hero to walk back");
+            GameDataManager.Instance.m_bInfinityOepn = true;
+            Click("bt_Infinite");
+            WaitUntil(() => IsActive("Form_Infinity"), 5, "the infinity form");
         }
 
         [Fact]
