@@ -70,6 +70,23 @@ namespace Player
             Engine.PrefabSetup["Form/Form_Main"] = go => go.AddComponent<MainFormAnimationControl>().m_MainBtn.Add(go.transform.Find("bt_Stage").gameObject.AddComponent<TweenPosition>());
             Setup("Form/Form_Stage", StageMap);
             Engine.PrefabSetup["Form/Bolt"] = BoltTweens;
+            // Overlays and panels saved hidden: the code shows them on an event, some after testing activeSelf (a Close refuses while one is shown).
+            Hidden("Form/Form_UnitInfo", "Disassemble", "Disassemble/Result", "Disassemble/sp_Effect", "Information", "MaterialTab");
+            Hidden("Form/Form_SlotUpgrade", "UpgradeResult", "UpgradeResult/Result", "UpgradeResult/sp_Effect", "Information", "MaterialTab");
+            Hidden("Form/Form_Unit", "TowerUpgrade", "TowerBuyUpgrade_China", "BuySpecial_China", "TowerLevel/UnitCost");
+            Hidden("Form/Form_UnitListView", "ScrollView/NotHave");
+            Hidden("Form/Form_UnitUpgrade", "Information", "ResultElixir");
+            Hidden("Form/Form_Consume", "Result", "Panel_Top/UnitImage/After/lb_UpMark");
+            Hidden("Form/Form_Mix", "Result_Success", "Result_Fail", "Unit_2/Grid_Unit");
+            Hidden("Form/Form_Evolution", "Result_Success");
+            Hidden("Form/Form_OpenBox", "Result", "UnitCard", "ItemBox", "Gold", "Heart", "Box/sp_Effect");
+            Hidden("Form/Form_BoxInfo", "Infomation/lb_First");
+            Hidden("Form/Form_Message", "Message");
+            Hidden("Form/Form_Attendance", "Information");
+            Hidden("Form/Form_StageItem", "GetItemInfo");
+            Hidden("Form/Form_Infinity", "Comment", "KeyInfo/Keys/Add_Count");
+            Hidden("Form/Form_Main", "Btns_Side/HotTimeInfo", "Btns_Side/SpecialInfo", "InfoBox/CostInfo/HeartGen");
+            Setup("Form/Form_Stage", go => Hide(go.GetComponent<Form_Stage>().m_pfStageButton, "sp_Unlock"));
         }
 
         // Adds to what the table already gives the prefab.
@@ -78,6 +95,17 @@ namespace Player
             System.Action<GameObject> before;
             Engine.PrefabSetup.TryGetValue(prefab, out before);
             Engine.PrefabSetup[prefab] = before + setup;
+        }
+
+        static void Hidden(string prefab, params string[] children)
+        {
+            Setup(prefab, go => Hide(go, children));
+        }
+
+        public static void Hide(GameObject go, params string[] children)
+        {
+            foreach (string child in children)
+                go.transform.Find(child).gameObject.SetActive(false);
         }
 
         static void Pages(GameObject prefab, int count)

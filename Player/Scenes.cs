@@ -29,7 +29,10 @@ namespace Player
             Root<LanguageManager>("LanguageManager").m_tAsset = Resources.Load(LanguageAsset) as TextAsset;
             Root<SDKManager>("SDKManager");
             Root<EffectControl>("EffectControl");
-            Root<LoginSceneControl>("LoginSceneControl");
+            LoginSceneControl login = Root<LoginSceneControl>("LoginSceneControl");
+            // The login buttons and the download bar, saved hidden: the code shows them when the loading starts, the SDK signs in or the terms are agreed.
+            foreach (Component c in new Component[] { login.bt_KakaoLogin, login.bt_GameLogin, login.sl_DownloadBar, login.lb_Download })
+                c.gameObject.SetActive(false);
         }
 
         static void BuildLobby()
@@ -57,6 +60,15 @@ namespace Player
                 effect.SetActive(false);
                 defence.OriConditionState.Add(effect);
             }
+            // The in-game UI's overlays, banners and result marks, saved hidden: the code shows them on an event.
+            GameObject ui = game.OriIngameUiControl.gameObject;
+            PrefabTable.Hide(ui, "GuideResult", "Tutorial_0", "Pause", "Gift", "GiftTips", "StartFever", "HurryUp", "LoadingBox", "Combo", "Combo/sp_Effect",
+                "Wave", "m_tInfomation/Wave", "m_tInfomation/Boss", "ItemButtons/ShortageTips", "Form_StageItem/GetItemInfo");
+            for (int i = 0; i < 3; i++)
+                PrefabTable.Hide(ui, "Result/Stars/Star_" + i + "/Star");
+            for (int i = 0; i < 5; i++)
+                foreach (string mark in new[] { "lb_Empty", "lb_LvUp", "lb_Best" })
+                    PrefabTable.Hide(ui, "Result/ResultInfo_Bottom/UnitInfos/UnitInfo_" + i + "/" + mark);
         }
 
         static void MainCamera()

@@ -225,6 +225,7 @@ namespace Tests
             Click("Form_Inventory/InfoBox/bt_Use");
             WaitUntil(() => IsActive("Form_OpenBox"), 3, "the opened box");
             Assert.Equal(1, Count("IBOX1001"));
+            WaitUntil(() => IsActive("Form_OpenBox/Result/bt_Close"), 3, "the box's result");
             Click("Form_OpenBox/Result/bt_Close");
             Wait(1);
 

@@ -112,6 +112,9 @@ namespace Tests
             gStruct.HaveUnitInfo main = GameDataManager.Instance.HaveUnitInfoList[0];
             Assert.Equal("LV1", Text("Form_UnitInfo/UnitImage/lb_Level"));
             Assert.Equal("30 [eeff00](+0)[-]", Text("Form_UnitInfo/UnitStatus/Values/lb_AttackDamage"));
+            Press("Form_UnitInfo/bt_Close");
+            Assert.False(IsActive("Form_UnitInfo"));
+            Press("ScrollView/0");
 
             Press("UnitInfo/bt_Upgrade");
             Press("BottomView/bt_ElixirList");

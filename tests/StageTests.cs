@@ -311,6 +311,8 @@ namespace Tests
             Click(UI + "Form_PakageYouMeng/bt_Close");
             Wait(1);
 
+            Assert.False(IsActive(UI + "Pause"));
+            Assert.False(IsActive(UI + "Tutorial_0"));
             Click(UI + "bt_Pause");
             Assert.Equal(GameManager.StageState.PAUSE, Game.GetStageState);
             float t = Time.time;
@@ -318,6 +320,7 @@ namespace Tests
             Assert.Equal(t, Time.time);
             Click(UI + "Pause/bt_Resume");
             Assert.Equal(GameManager.StageState.PLAY, Game.GetStageState);
+            Assert.False(IsActive(UI + "Pause"));
             Wait(1);
             Assert.True(Time.time > t);
 

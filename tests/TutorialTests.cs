@@ -31,6 +31,7 @@ namespace Tests
             // The doors open, then the game stops at the tutorial's message.
             WaitUntil(() => !IsActive("ReadyStart") && Time.timeScale == 0f, 10, "the tutorial message");
             Click("Tutorial_0");
+            Assert.False(IsActive("GuideResult"));
 
             GameObject devil = Find("T_Devil(Clone)"), princess = Find("T_Princess(Clone)");
             float start = devil.transform.position.x;
