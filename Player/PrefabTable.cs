@@ -58,13 +58,13 @@ namespace Player
             // The event stage boss, which Form_EventStage shows.
             p["Unit/US000001"] = typeof(Mon_Boss_Magpie);
             // Forms whose callers act once the close tween ends (Close(); FormClosed += ...) have one.
-            foreach (string form in new[] { "Form_Notice", "Form_BoxInfo", "Form_Nickname" })
-                Engine.PrefabSetup["Form/" + form] = go => go.GetComponent<Form_Base>().CloseAnimation = Form_Base.FormAnimation.Scale;
+            foreach (string form in new[] { "Form_Notice", "Form_BoxInfo", "Form_Nickname", "Form_Stage", "Form_UnitListView", "Form_ShopListView", "Form_Shop", "Form_Inventory", "Form_Message", "Form_Quest", "Form_SettingChina" })
+                Setup("Form/" + form, go => go.GetComponent<Form_Base>().CloseAnimation = Form_Base.FormAnimation.Scale);
             // Forms that listen for their own FormOpened in Start open with a tween, so it comes after Start;
             // their toggles call the form's handler with the toggle, as wired in the inspector.
-            Engine.PrefabSetup["Form/Form_SettingChina"] = go => Toggles<Form_SettingChina>(go, "CheckList/tg_", (f, t) => f.Check(t), "Bgm", "EffectSound");
-            Engine.PrefabSetup["Form/Form_Quest"] = go => Toggles<Form_Quest>(go, "Toggle_", (f, t) => f.CheckButton(t), "CONTINUE", "DAILY", "WEEKLY");
-            Engine.PrefabSetup["Form/Form_Book"] = go => Toggles<Form_Book>(go, "Tabs/tg_", (f, t) => f.ResetGrid(t), "1", "2", "3", "4", "5", "E");
+            Setup("Form/Form_SettingChina", go => Toggles<Form_SettingChina>(go, "CheckList/tg_", (f, t) => f.Check(t), "Bgm", "EffectSound"));
+            Setup("Form/Form_Quest", go => Toggles<Form_Quest>(go, "Toggle_", (f, t) => f.CheckButton(t), "CONTINUE", "DAILY", "WEEKLY"));
+            Setup("Form/Form_Book", go => Toggles<Form_Book>(go, "Tabs/tg_", (f, t) => f.ResetGrid(t), "1", "2", "3", "4", "5", "E"));
             // The notice list's cell prefab is kept inactive; the list shows the cells it fills.
             Engine.PrefabSetup["Form/Form_NoticeList"] = go => go.GetComponent<Form_NoticeList>().m_pf_Grid_NoticeList.SetActive(false);
             // A guide carries TutorialControl and its pages, Pages/Page_0 on, one for each Tutorial{n}_{page} text; the guide shows them in turn.
@@ -78,15 +78,51 @@ namespace Player
                 }
             }
             // Form_UserInfo's comment label is the label of the UIInput on it, where the player types the comment.
-            Engine.PrefabSetup["Form/Form_UserInfo"] = go => InputOn(go.transform.Find("BaseInfo/Comment/lb_Comment").gameObject);
+            Setup("Form/Form_UserInfo", go => InputOn(go.transform.Find("BaseInfo/Comment/lb_Comment").gameObject));
             // The stage item form's item button holds its UIToggle before ItemButton, whose OnClick reads the value the click flipped.
-            Engine.PrefabSetup["Form/Form_StageItem"] = go => ItemButtonPrefab(go.GetComponent<Form_StageItem>());
+            Setup("Form/Form_StageItem", go => ItemButtonPrefab(go.GetComponent<Form_StageItem>()));
             // Form_Main's inspector list of main-button tweens: the first one's end starts the notice and attendance check.
             Engine.PrefabSetup["Form/Form_Main"] = go => go.AddComponent<MainFormAnimationControl>().m_MainBtn.Add(go.transform.Find("bt_Stage").gameObject.AddComponent<TweenPosition>());
-            Engine.PrefabSetup["Form/Form_Stage"] = StageMap;
+            Setup("Form/Form_Stage", StageMap);
             Engine.PrefabSetup["Form/Bolt"] = BoltTweens;
             // The board's block, saved with its fall tween disabled: MoveBlock starts it.
             Engine.PrefabSetup["Form/Block"] = go => go.AddComponent<TweenPosition>().enabled = false;
+            // Overlays and panels saved hidden: the code shows them on an event, some after testing activeSelf (a Close refuses while one is shown).
+            Hidden("Form/Form_UnitInfo", "Disassemble", "Disassemble/Result", "Disassemble/sp_Effect", "Information", "MaterialTab");
+            Hidden("Form/Form_SlotUpgrade", "UpgradeResult", "UpgradeResult/Result", "UpgradeResult/sp_Effect", "Information", "MaterialTab");
+            Hidden("Form/Form_Unit", "TowerUpgrade", "TowerBuyUpgrade_China", "BuySpecial_China", "TowerLevel/UnitCost");
+            Hidden("Form/Form_UnitListView", "ScrollView/NotHave");
+            Hidden("Form/Form_UnitUpgrade", "Information", "ResultElixir");
+            Hidden("Form/Form_Consume", "Result", "Panel_Top/UnitImage/After/lb_UpMark");
+            Hidden("Form/Form_Mix", "Result_Success", "Result_Fail", "Unit_2/Grid_Unit");
+            Hidden("Form/Form_Evolution", "Result_Success");
+            Hidden("Form/Form_OpenBox", "Result", "UnitCard", "ItemBox", "Gold", "Heart", "Box/sp_Effect");
+            Hidden("Form/Form_BoxInfo", "Infomation/lb_First");
+            Hidden("Form/Form_Message", "Message");
+            Hidden("Form/Form_Attendance", "Information");
+            Hidden("Form/Form_StageItem", "GetItemInfo");
+            Hidden("Form/Form_Infinity", "Comment", "KeyInfo/Keys/Add_Count");
+            Hidden("Form/Form_Main", "Btns_Side/HotTimeInfo", "Btns_Side/SpecialInfo", "InfoBox/CostInfo/HeartGen");
+            Setup("Form/Form_Stage", go => Hide(go.GetComponent<Form_Stage>().m_pfStageButton, "sp_Unlock"));
+        }
+
+        // Adds to what the table already gives the prefab.
+        static void Setup(string prefab, System.Action<GameObject> setup)
+        {
+            System.Action<GameObject> before;
+            Engine.PrefabSetup.TryGetValue(prefab, out before);
+            Engine.PrefabSetup[prefab] = before + setup;
+        }
+
+        static void Hidden(string prefab, params string[] children)
+        {
+            Setup(prefab, go => Hide(go, children));
+        }
+
+        public static void Hide(GameObject go, params string[] children)
+        {
+            foreach (string child in children)
+                go.transform.Find(child).gameObject.SetActive(false);
         }
 
         static void Pages(GameObject prefab, int count)

@@ -13,7 +13,7 @@ namespace Player
         {
             Engine.RegisterScene("Login", BuildLogin);
             Engine.RegisterScene("Loading", () => { MainCamera(); Root<Loading>("Loading"); });
-            Engine.RegisterScene("Lobby", () => { MainCamera(); Root<LobbySceneControl>("LobbySceneControl"); });
+            Engine.RegisterScene("Lobby", BuildLobby);
             Engine.RegisterScene("Game", BuildGame);
             Engine.RegisterScene("MultiGame", BuildGame);
             PrefabTable.Register();
@@ -29,7 +29,19 @@ namespace Player
             Root<LanguageManager>("LanguageManager").m_tAsset = Resources.Load(LanguageAsset) as TextAsset;
             Root<SDKManager>("SDKManager");
             Root<EffectControl>("EffectControl");
-            Root<LoginSceneControl>("LoginSceneControl");
+            LoginSceneControl login = Root<LoginSceneControl>("LoginSceneControl");
+            // The login buttons and the download bar, saved hidden: the code shows them when the loading starts, the SDK signs in or the terms are agreed.
+            foreach (Component c in new Component[] { login.bt_KakaoLogin, login.bt_GameLogin, login.sl_DownloadBar, login.lb_Download })
+                c.gameObject.SetActive(false);
+        }
+
+        static void BuildLobby()
+        {
+            MainCamera();
+            // The heart and gold package offer: a scene object saved hidden, holding its Form_PakageYouMeng.
+            GameObject offer = Root<LobbySceneControl>("LobbySceneControl").m_FormPakageYouMeng;
+            offer.SetActive(false);
+            offer.AddComponent<Form_PakageYouMeng>();
         }
 
         static void BuildGame()
@@ -49,6 +61,15 @@ namespace Player
                 effect.SetActive(false);
                 defence.OriConditionState.Add(effect);
             }
+            // The in-game UI's overlays, banners and result marks, saved hidden: the code shows them on an event.
+            GameObject ui = game.OriIngameUiControl.gameObject;
+            PrefabTable.Hide(ui, "GuideResult", "Tutorial_0", "Pause", "Gift", "GiftTips", "StartFever", "HurryUp", "LoadingBox", "Combo", "Combo/sp_Effect",
+                "Wave", "m_tInfomation/Wave", "m_tInfomation/Boss", "ItemButtons/ShortageTips", "Form_StageItem/GetItemInfo");
+            for (int i = 0; i < 3; i++)
+                PrefabTable.Hide(ui, "Result/Stars/Star_" + i + "/Star");
+            for (int i = 0; i < 5; i++)
+                foreach (string mark in new[] { "lb_Empty", "lb_LvUp", "lb_Best" })
+                    PrefabTable.Hide(ui, "Result/ResultInfo_Bottom/UnitInfos/UnitInfo_" + i + "/" + mark);
         }
 
         static void MainCamera()

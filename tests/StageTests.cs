@@ -76,6 +76,16 @@ namespace Tests
             Wait(1);
             Assert.Equal("infinite_1", Find(StageItem + "/Title/StageNumber/sp_Num0").GetComponent<UISprite>().spriteName);
             Assert.Equal("[eeaa00]LV.1[-] Goblin Shaman", Find(StageItem + "/Wanted/Name/lb_Name").GetComponent<UILabel>().text);
+
+            // Closing the map gives Form_Main its buttons back: the infinity button (open after stage 10) then opens its form.
+            Click(StageItem + "/bt_Close");
+            Wait(1);
+            Click("Form_Stage/Menu/bt_Close");
+            WaitUntil(() => !IsActive("Form_Stage"), 5, "the stage map to close");
+            WaitUntil(() => !GameDataManager.Instance.m_bMoveCharacter, 5, "the hero to walk back");
+            GameDataManager.Instance.m_bInfinityOepn = true;
+            Click("bt_Infinite");
+            WaitUntil(() => IsActive("Form_Infinity"), 5, "the infinity form");
         }
 
         [Fact]
@@ -108,11 +118,15 @@ namespace Tests
             Assert.Equal(5, Hearts);
             Assert.Null(Object.FindObjectOfType(typeof(Loading)));
 
-            Click(StageItem + "/Items_Buff/ItemButtons/m_pfItemButton");   // unticked again
+            // No heart left, the last spent just now; a new lobby, as the stage item guide holds the game time (and the start button's lock).
+            Db.tbUser.SetValue("dtLastHeartGen", System.DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"));
             Db.tbUser.SetUserInfo("iHeart", "0");
+            RestartInMain();
+            Wait(3);
+            OpenStage();
             Click(StageItem + "/bt_StartGame");
             Wait(1);
-            Assert.True(IsActive("LobbySceneControl/m_FormPakageYouMeng"));
+            Assert.Equal("title_pakage_heart", Find("LobbySceneControl/m_FormPakageYouMeng/sp_Title").GetComponent<UISprite>().spriteName);
             Assert.Equal(50, Gold);
             Assert.Null(Object.FindObjectOfType(typeof(Loading)));
         }
@@ -308,6 +322,8 @@ namespace Tests
             Click(UI + "Form_PakageYouMeng/bt_Close");
             Wait(1);
 
+            Assert.False(IsActive(UI + "Pause"));
+            Assert.False(IsActive(UI + "Tutorial_0"));
             Click(UI + "bt_Pause");
             Assert.Equal(GameManager.StageState.PAUSE, Game.GetStageState);
             float t = Time.time;
@@ -315,6 +331,7 @@ namespace Tests
             Assert.Equal(t, Time.time);
             Click(UI + "Pause/bt_Resume");
             Assert.Equal(GameManager.StageState.PLAY, Game.GetStageState);
+            Assert.False(IsActive(UI + "Pause"));
             Wait(1);
             Assert.True(Time.time > t);
 
