@@ -35,8 +35,13 @@ namespace Tests
             StartInLobby();
             Db.tbUser.HandleGameCash(true, 15);
             Db.tbUser.HandleGameMoney(true, 500);
+            // from another bottom tab: the unit form closes, then the shop opens
+            Db.tbUser.SetUserInfo("sCustomString", Db.tbUser.GetValue("sCustomString") + "Tuto_14/");
+            Click("bt_Unit");
+            Wait(2);
             Click("bt_Shop");
             Wait(2);
+            Assert.False(IsActive("Form_Unit"));
             Click("Form_Shop/Buttons/bt_Gold");
             Wait(1);
             Assert.Equal("Gold Pouch", Label("Form_ShopListView/ScrollView/m_pf_Grid_ShopItem(Clone)/Title/lb_Title"));

@@ -150,11 +150,19 @@ namespace UnityEngine.StandIn
             return t == typeof(Component) || t == typeof(Behaviour) || t == typeof(MonoBehaviour) || t.IsAbstract || t.IsInterface || t.ContainsGenericParameters;
         }
 
+        static Type Family(Type t)
+        {
+            while (t.BaseType != null && t.BaseType != typeof(MonoBehaviour) && t.BaseType != typeof(Component) && t.BaseType != typeof(Behaviour)) t = t.BaseType;
+            return t;
+        }
+
         // GetComponent of a missing component on a placeholder adds it (a Collider is a BoxCollider there).
         internal static Component PlaceholderComponent(GameObject go, Type type)
         {
             if (type == typeof(Collider)) type = typeof(BoxCollider);
             if (!typeof(Component).IsAssignableFrom(type) || Generic(type)) return null;
+            // A project script is not added beside one of its own family (a form holds one Form_Base): the code asks which one it holds.
+            if (!IsStandIn(type) && go.m_Components.Exists(c => c.GetType() != type && Family(c.GetType()) == Family(type))) return null;
             if (go.m_Blank && go.m_Components.Count == 1 && StartsHidden(type)) go.m_ActiveSelf = false;
             return AddComponent(go, type);
         }
