@@ -103,7 +103,6 @@ namespace Player
             Hidden("Form/Form_StageItem", "GetItemInfo");
             Hidden("Form/Form_Infinity", "Comment", "KeyInfo/Keys/Add_Count");
             Hidden("Form/Form_Main", "Btns_Side/HotTimeInfo", "Btns_Side/SpecialInfo", "InfoBox/CostInfo/HeartGen");
-            Setup("Form/Form_Stage", go => Hide(go.GetComponent<Form_Stage>().m_pfStageButton, "sp_Unlock"));
         }
 
         // Adds to what the table already gives the prefab.
@@ -158,13 +157,14 @@ namespace Player
             form.m_pfItemButton.AddComponent<ItemButton>();
         }
 
-        // Form_Stage: its 18 maps are saved hidden (ScrollCheck shows them), no stage item form is set (SetStageNumber sets it), and its stage buttons take no touch until Init opens them.
+        // Form_Stage: its 18 maps are saved hidden (ScrollCheck shows them), no stage item form is set (SetStageNumber sets it), and its stage buttons take no touch until Init opens them, their unlock effect hidden.
         static void StageMap(GameObject go)
         {
             Form_Stage stage = go.GetComponent<Form_Stage>();
             Object.DestroyImmediate(stage.m_NowOpenStageForm.gameObject);
             stage.m_NowOpenStageForm = null;
             stage.m_pfStageButton.AddComponent<BoxCollider>().enabled = false;
+            Hide(stage.m_pfStageButton, "sp_Unlock");
             for (int i = 0; i < 18; i++)
                 go.transform.Find("StageScroll/StageMap_" + i).gameObject.SetActive(false);
         }

@@ -92,13 +92,13 @@ namespace GameServer
             ctx.Response.Close();
         }
 
-        // A field of the last request to PATH, deciphered as the answer reads it; null when none came.
+        // A field of the last ciphered request to PATH, deciphered; null when none came (a test reads what the game sent).
         public string Received(string path, string key)
         {
             Dictionary<string, string> form;
             string v;
             if (!m_Received.TryGetValue(path, out form) || !form.TryGetValue(key, out v)) return null;
-            return path == CouponPath ? v : Cipher(v, false);
+            return Cipher(v, false);
         }
 
         // Query string and url-encoded form body together; the last value of a repeated key wins.
