@@ -319,9 +319,9 @@ public class StageTable : BaseTable
     }
 
     /// <summary>
-    /// The stored row is replaced whole if either stars or score improve, so a better score with
-    /// fewer stars also lowers the saved stars. Returns true only the first time a stage goes from
-    /// 0 stars to some stars.
+    /// The higher stars and the higher score are kept, each on its own, so a loss with a better
+    /// score keeps the stars of a clear. Returns true only the first time a stage goes from 0 stars
+    /// to some stars.
     /// </summary>
     public bool UpdateStageInfo(int iArea, int score, int star)
     {
@@ -333,7 +333,7 @@ public class StageTable : BaseTable
             {
                 if (int.Parse(data[0]) < star && int.Parse(data[0]) == 0)
                     firstCleared = true;
-                SetValue(iArea.ToString(), star + "," + score);
+                SetValue(iArea.ToString(), Mathf.Max(int.Parse(data[0]), star) + "," + Mathf.Max(int.Parse(data[1]), score));
             }
         }
         else
@@ -343,7 +343,8 @@ public class StageTable : BaseTable
             SetValue(iArea.ToString(), star + "," + score);
         }
         this.SetStageRecord();
-        MonoSingleton<SLDatabase>.Instance.tbAttendance.ResetLastClearStage(iArea);
+        if (star > 0)
+            MonoSingleton<SLDatabase>.Instance.tbAttendance.ResetLastClearStage(iArea);
         return firstCleared;
     }
 

@@ -150,14 +150,14 @@ namespace Tests
             Assert.Equal("UE000002", Enemies[1].GetUnitCode);
         }
     
-        /// <summary>Three blocks of one element, each touching the one before, as a finger would trace them.</summary>
+        /// <summary>Three blocks of one element, each touching the one before, as a finger would trace them; the middle one also touches another element.</summary>
         static Block_Base[] FindPath()
         {
             Block_Base[] blocks = Blocks;
             foreach (Block_Base mid in blocks)
             {
                 Block_Base[] near = blocks.Where(b => b != mid && b.Elemental == mid.Elemental && Touching(b, mid)).ToArray();
-                if (near.Length >= 2)
+                if (near.Length >= 2 && blocks.Any(b => b.Elemental != mid.Elemental && Touching(b, mid)))
                     return new[] { near[0], mid, near[1] };
             }
             throw new Xunit.Sdk.XunitException("no chain on the board");
@@ -375,6 +375,35 @@ namespace Tests
             Click(UI + "Result/bt_Close");
             WaitUntil(() => Object.FindObjectOfType(typeof(LobbySceneControl)) != null, 10, "the lobby");
             WaitUntil(() => IsActive("StageMap_0/2/2"), 10, "the stage map again");
+        }
+
+        /// <summary>The stage map to the stage's result, lost by the tower falling.</summary>
+        void LoseStage(int stage)
+        {
+            OpenStage(stage);
+            Click(StageItem + "/bt_StartGame");
+            WaitUntil(() => Game != null && Game.GetStageState == GameManager.StageState.PLAY && Time.timeScale > 0, 20, "the doors to open");
+            BaseUnit tower = Defence.GetAllyBoss;
+            tower.SetHp(tower.GetMaxHp * 100, null, false);
+            Engine.FireEvent(tower.GetAnimationScripts.gameObject, "UnitDeathEvent");
+            WaitUntil(() => IsActive(UI + "Result/bt_Close"), 20, "the result");
+            Wait(3);
+            Assert.False(GameDataManager.Instance.m_bStageClear);
+            Click(UI + "Result/bt_Close");
+            WaitUntil(() => IsActive("Form_Main/bt_Stage"), 10, "the main form");
+        }
+
+        [Fact]
+        public void ALostStageKeepsItsStarsWithTheBetterScore_TheNextStageStaysOpen_AndIsNoClearForInfinityMode()
+        {
+            StartInMainWith(0, stars: 1);
+            for (int n = 2; n <= 9; n++)
+                Db.tbStage.UpdateStageInfo(n, 10, 1);
+            LoseStage(9);   // no block crushed: 9 x 50 beats the clear's 10
+            Assert.Equal("1,450", Db.tbStage.GetValue("9"));
+            LoseStage(10);   // a locked stage takes no touch
+            Assert.Equal("0,500", Db.tbStage.GetValue("10"));
+            Assert.Equal(9, Db.tbAttendance.GetInt("LastClearStage"));
         }
 
         [Fact]
