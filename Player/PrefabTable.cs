@@ -92,7 +92,7 @@ namespace Player
             Hidden("Form/Form_SlotUpgrade", "UpgradeResult", "UpgradeResult/Result", "UpgradeResult/sp_Effect", "Information", "MaterialTab");
             Hidden("Form/Form_Unit", "TowerUpgrade", "TowerBuyUpgrade_China", "BuySpecial_China", "TowerLevel/UnitCost");
             Hidden("Form/Form_UnitListView", "ScrollView/NotHave");
-            Hidden("Form/Form_UnitUpgrade", "Information", "ResultElixir");
+            Hidden("Form/Form_UnitUpgrade", "Information", "ResultElixir", "UseElixir");
             Hidden("Form/Form_Consume", "Result", "Panel_Top/UnitImage/After/lb_UpMark");
             Hidden("Form/Form_Mix", "Result_Success", "Result_Fail", "Unit_2/Grid_Unit");
             Hidden("Form/Form_Evolution", "Result_Success");
@@ -103,6 +103,10 @@ namespace Player
             Hidden("Form/Form_StageItem", "GetItemInfo");
             Hidden("Form/Form_Infinity", "Comment", "KeyInfo/Keys/Add_Count");
             Hidden("Form/Form_Main", "Btns_Side/HotTimeInfo", "Btns_Side/SpecialInfo", "InfoBox/CostInfo/HeartGen");
+            // Grid_Unit's equip mark, which only the unit list sets, on the lists' cell prefab.
+            Setup("Form/Form_UnitListView", go => Hide(go.GetComponent<Form_UnitListView>().m_pf_Grid_Unit, "sp_Equip"));
+            Setup("Form/Form_UnitUpgrade", go => Hide(go.GetComponent<Form_UnitUpgrade>().m_pf_Grid_Unit, "sp_Equip"));
+            Setup("Form/Form_Consume", go => Hide(go.GetComponent<Form_Consume>().m_pf_Grid_Unit, "sp_Equip"));
         }
 
         // Adds to what the table already gives the prefab.

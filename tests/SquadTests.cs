@@ -147,6 +147,7 @@ namespace Tests
 
             Press("UnitInfo/bt_Upgrade");
             Press("BottomView/bt_ElixirList");
+            Assert.False(IsActive("UseElixir"));   // the prompt waits for a pick
             Press("Elixir_Button_0");
             Press("UseElixir/Message/bt_Use");
             Assert.Single(Db.tbUnitEnchant.GetUnitEnchant(main.ID));
@@ -155,7 +156,9 @@ namespace Tests
 
             Press("BottomView/bt_ConsumeList");
             Press("ConsumeList/ScrollView/0");
+            Assert.False(IsActive("ConsumeList/ScrollView/0/sp_Equip"));   // only the unit list marks a slotted unit
             Press("ConsumeList/bt_Consume");
+            Assert.False(IsActive("Form_Consume/Panel_Bottom/m_pf_Grid_Unit(Clone)/sp_Equip"));
             Press("Form_Consume/bt_Check");
             WaitUntil(() => IsActive("Form_Consume/Result"), 5, "the absorb result");
             Assert.Single(GameDataManager.Instance.HaveUnitInfoList);
@@ -201,6 +204,7 @@ namespace Tests
             Press("Unit_2/Empty");
             // The mix list is the unit list opened last: the other level-5 unit, not in a slot.
             GameObject mixList = Engine.AllObjects().Last(go => go.activeInHierarchy && go.GetComponents<Form_UnitListView>().Length > 0);
+            Assert.False(mixList.transform.FindChild("ScrollView/0/sp_Equip").gameObject.activeSelf);
             Engine.Click(mixList.transform.FindChild("ScrollView/0").gameObject);
             Wait(1.1f);
             Press("Form_Mix/bt_Mix");
