@@ -103,7 +103,7 @@ namespace Player
             Hidden("Form/Form_StageItem", "GetItemInfo");
             Hidden("Form/Form_Infinity", "Comment", "KeyInfo/Keys/Add_Count");
             Hidden("Form/Form_Main", "Btns_Side/HotTimeInfo", "Btns_Side/SpecialInfo", "InfoBox/CostInfo/HeartGen");
-            // Grid_Unit's equip mark, which only the unit list sets, on the lists' cell prefab.
+            // The lists' cell prefab (Grid_Unit) is saved with its equip mark hidden: only the unit list shows it.
             Setup("Form/Form_UnitListView", go => Hide(go.GetComponent<Form_UnitListView>().m_pf_Grid_Unit, "sp_Equip"));
             Setup("Form/Form_UnitUpgrade", go => Hide(go.GetComponent<Form_UnitUpgrade>().m_pf_Grid_Unit, "sp_Equip"));
             Setup("Form/Form_Consume", go => Hide(go.GetComponent<Form_Consume>().m_pf_Grid_Unit, "sp_Equip"));

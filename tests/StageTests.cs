@@ -42,11 +42,17 @@ namespace Tests
             Wait(1);
         }
 
-        /// <summary>The stage map to the Game scene in PLAY, past the door tweens.</summary>
+        /// <summary>A saved player from Form_Main to the Game scene in PLAY.</summary>
         void PlayStage(int stage = 1, int gold = 0, int stars = 0, bool auto = false)
         {
             StartInMainWith(gold, stars);
             PlayerPrefs.SetInt("AutoCheck", auto ? 1 : 0);
+            EnterStage(stage);
+        }
+
+        /// <summary>The stage map to the Game scene in PLAY, past the door tweens.</summary>
+        void EnterStage(int stage)
+        {
             OpenStage(stage);
             Click(StageItem + "/bt_StartGame");
             WaitUntil(() => Game != null && Game.GetStageState == GameManager.StageState.PLAY && Time.timeScale > 0, 20, "the doors to open");
@@ -264,9 +270,7 @@ namespace Tests
             Db.tbUser.SetUserInfo();
             Db.tbSlot.SetSlot("MULTI", GameDataManager.Instance.HaveUnitInfoList[0].ID);
             PlayerPrefs.SetInt("AutoCheck", 0);
-            OpenStage(4);
-            Click(StageItem + "/bt_StartGame");
-            WaitUntil(() => Game != null && Game.GetStageState == GameManager.StageState.PLAY && Time.timeScale > 0, 20, "the doors to open");
+            EnterStage(4);
 
             Block_Base block = Puzzle.BlockList[3][3];
             block.SetSpecialBlock(kind);   // as RebuildBlockLine gives a special back its kind
@@ -380,9 +384,7 @@ namespace Tests
         /// <summary>The stage map to the stage's result, lost by the tower falling.</summary>
         void LoseStage(int stage)
         {
-            OpenStage(stage);
-            Click(StageItem + "/bt_StartGame");
-            WaitUntil(() => Game != null && Game.GetStageState == GameManager.StageState.PLAY && Time.timeScale > 0, 20, "the doors to open");
+            EnterStage(stage);
             BaseUnit tower = Defence.GetAllyBoss;
             tower.SetHp(tower.GetMaxHp * 100, null, false);
             Engine.FireEvent(tower.GetAnimationScripts.gameObject, "UnitDeathEvent");
@@ -401,7 +403,7 @@ namespace Tests
                 Db.tbStage.UpdateStageInfo(n, 10, 1);
             LoseStage(9);   // no block crushed: 9 x 50 beats the clear's 10
             Assert.Equal("1,450", Db.tbStage.GetValue("9"));
-            LoseStage(10);   // a locked stage takes no touch
+            LoseStage(10);   // it opens: a locked stage takes no touch
             Assert.Equal("0,500", Db.tbStage.GetValue("10"));
             Assert.Equal(9, Db.tbAttendance.GetInt("LastClearStage"));
         }
@@ -413,9 +415,7 @@ namespace Tests
             for (int n = 2; n <= 9; n++)
                 Db.tbStage.UpdateStageInfo(n, 1000, 1);
             Assert.Equal("lobby_mode_2_off", Find("Form_Main/bt_Infinite/Background").GetComponent<UISprite>().spriteName);
-            OpenStage(10);
-            Click(StageItem + "/bt_StartGame");
-            WaitUntil(() => Game != null && Game.GetStageState == GameManager.StageState.PLAY && Time.timeScale > 0, 20, "the doors to open");
+            EnterStage(10);
             BaseUnit boss = Defence.GetEnemyBoss;
             boss.SetHp(boss.GetMaxHp * 100, null, false);
             Engine.FireEvent(boss.GetAnimationScripts.gameObject, "UnitDeathEvent");
