@@ -305,6 +305,10 @@ public class BaseSceneControl : MonoBehaviour
     public CartoonControl OpenCartoon(int num, string opening, MIFormEvent additionalEventOpenForm = null)
     {
         CartoonControl cartoon = MIPopup.ShowForm(m_PrefabContainer.GetCartoonPrefab(num, opening), m_tFormContainer).GetComponent<CartoonControl>();
+        if (additionalEventOpenForm != null)
+        {
+            cartoon.FormOpened += additionalEventOpenForm;
+        }
         cartoon.FormClosing += (o, e) =>
         {
             m_CreateFormList.Remove(cartoon);
@@ -317,6 +321,10 @@ public class BaseSceneControl : MonoBehaviour
     public TutorialControl OpenTutorial(int num, MIFormEvent additionalEventOpenForm = null)
     {
         TutorialControl cartoon = MIPopup.ShowForm(m_PrefabContainer.GetTutorialPrefab(num), m_tFormContainer).GetComponent<TutorialControl>();
+        if (additionalEventOpenForm != null)
+        {
+            cartoon.FormOpened += additionalEventOpenForm;
+        }
         // The flag stays true until this tutorial's FormClosing runs; it is cleared only there.
         TWGiftManager.TutorialShow = true;
         cartoon.FormClosing += (o, e) =>
