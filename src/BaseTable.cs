@@ -79,7 +79,7 @@ public abstract class BaseTable
         }
         else
         {
-            rand = (randomObject.NextDouble() % (max - min));
+            rand = (randomObject.NextDouble() * (max - min));
         }
 
         return System.Math.Round(min + rand, digitLength);
@@ -267,7 +267,7 @@ public abstract class BaseTable
     {
         try
         {
-            byte[] rgbKey = Encoding.UTF8.GetBytes(decryptKey);
+            byte[] rgbKey = Encoding.UTF8.GetBytes(decryptKey.Substring(0,8));
             byte[] rgbIV = Keys;
             byte[] inputByteArray = Convert.FromBase64String(decryptString);
             DESCryptoServiceProvider DCSP = new DESCryptoServiceProvider();
