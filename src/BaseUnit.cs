@@ -1053,10 +1053,11 @@ public abstract class BaseUnit : MonoBehaviour
         {
             var name = ((UnitEffectControl.BuffEffectType)i).ToString();
             Transform t;
-            // Find returns the first child with that name; the loop repeats until none is left,
-            // hiding one per 0.01 seconds.
-            while ((t = transform.Find(name)) != null)
+            // Each active child with that name is hidden, one per 0.01 seconds.
+            for (int c = 0; c < transform.childCount; c++)
             {
+                t = transform.GetChild(c);
+                if (t.name != name || !t.gameObject.activeSelf) continue;
                 yield return new WaitForSeconds(0.01f);
                 t.gameObject.SetActive(false);
             }

@@ -56,7 +56,9 @@ namespace Tests
             Engine.Step();
             Assert.True(goblin.GetHp < hp, "the attack event hurt the goblin");
 
-            // The swordsman fights on until its target falls; a unit at 0 HP plays its death clip and leaves the field.
+            // The swordsman fights on until its target falls; a unit at 0 HP plays its death clip and leaves the field, its buff effects hidden.
+            foreach (var effect in new[] { UnitEffectControl.BuffEffectType.DEFENCE_DOWN, UnitEffectControl.BuffEffectType.SPEED_DOWN })
+                GameDataManager.Instance.m_cUnitEffectControl.SetBuffEffect(effect, 30f, goblin);
             for (int i = 0; i < 400 && goblin.GetHp > 0; i++)
             {
                 Engine.FireEvent(clip, "SetAttackDelayEvent");
@@ -68,6 +70,7 @@ namespace Tests
             Wait(0.5f);
             Assert.False(goblin.GetAliveState);
             Assert.DoesNotContain(goblin, Alive("Enemy"));
+            Assert.DoesNotContain(goblin.GetComponentsInChildren<Transform>(), t => t.name == "DEFENCE_DOWN" || t.name == "SPEED_DOWN");
             if (goblin is Mon_Boss_GoblinShaman)
                 Assert.Equal(GameManager.StageState.END, GameDataManager.Instance.m_cGameManager.GetStageState);
         }
