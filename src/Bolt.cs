@@ -105,13 +105,14 @@ public class Bolt : MonoBehaviour {
         m_TPList[0].AddOnFinished(new EventDelegate(() =>
         {
             PlayAttackEffect();
-            m_target.SetHp(GetDamage());
+            if (m_target)
+                m_target.SetHp(GetDamage());
             
             // The count starts at 0 and is checked before it is incremented, so a sword lands at
             // legs 0, 1, 2 and 3. That is four hits on randomly picked targets before it hides.
             if (m_iSwordMoveCount >= m_iSwordMoveMaxCount)
             {
-                StartCoroutine(StartEffectCoroutine(m_target.transform));
+                StartCoroutine(StartEffectCoroutine(m_target ? m_target.transform : null));
 
                 transform.localPosition = Vector3.zero;
                 sp_Bolt.gameObject.SetActive(false);
@@ -124,7 +125,8 @@ public class Bolt : MonoBehaviour {
             }
             else {
                 m_iSwordMoveCount++;
-                CreateEffect(m_target.transform);
+                if (m_target)
+                    CreateEffect(m_target.transform);
                 
                 if (m_iSwordMoveCount == 1)
                 {
@@ -145,7 +147,7 @@ public class Bolt : MonoBehaviour {
             // Fist and spear deal their damage only while flying, through the area coroutine. When
             // the tween finishes they just stop that check and hide.
             StopCoroutine("CheckAttackInAreaCoroutine");
-            StartCoroutine(StartEffectCoroutine(m_target.transform));
+            StartCoroutine(StartEffectCoroutine(m_target ? m_target.transform : null));
             transform.localPosition = Vector3.zero;
             transform.localRotation = Quaternion.Euler(Vector3.zero);
             sp_Bolt.gameObject.SetActive(false);
@@ -159,7 +161,7 @@ public class Bolt : MonoBehaviour {
         m_TPList[2].AddOnFinished(new EventDelegate(() =>
         {
             StopCoroutine("CheckAttackInAreaCoroutine");
-            StartCoroutine(StartEffectCoroutine(m_target.transform));
+            StartCoroutine(StartEffectCoroutine(m_target ? m_target.transform : null));
             transform.localPosition = Vector3.zero;
             sp_Bolt.gameObject.SetActive(false);
             transform.localRotation = Quaternion.Euler(Vector3.zero);
@@ -171,8 +173,9 @@ public class Bolt : MonoBehaviour {
         m_TPList[3].AddOnFinished(new EventDelegate(() =>
         {
             PlayAttackEffect();
-            m_target.SetHp(GetDamage());
-            StartCoroutine(StartEffectCoroutine(m_target.transform));
+            if (m_target)
+                m_target.SetHp(GetDamage());
+            StartCoroutine(StartEffectCoroutine(m_target ? m_target.transform : null));
             transform.localPosition = Vector3.zero;
             sp_Bolt.gameObject.SetActive(false);
             transform.localRotation = Quaternion.Euler(Vector3.zero);
@@ -552,8 +555,14 @@ public class Bolt : MonoBehaviour {
                 ts.localPosition = new Vector3(0, 5, 5);
                 ts.localEulerAngles = Vector3.zero;
                 yield return new WaitForSeconds(1.5f);
-                m_gEffect.SetActive(false);
+                if (m_gEffect != null)
+                    m_gEffect.SetActive(false);
                 // Deactivating the object also ends every coroutine still running on it.
+                gameObject.SetActive(false);
+            }
+            else
+            {
+                yield return new WaitForSeconds(1.5f);
                 gameObject.SetActive(false);
             }
         }
