@@ -89,6 +89,10 @@ public class Box{
 					}
 					// 박스에서 남은 값의 총합을 기록
 					dropMaxRange.Add(groupCode, boxMax);
+					if( boxMax == 0 ){
+						groupChanceList.RemoveAt(groupChanceList.Count - 1);
+						groupMax -= groupCutValue;
+					}
 				}
 			}
 		}else{
@@ -125,8 +129,8 @@ public class Box{
                 var findGroup = groupChanceList.Find( i=> i.StartRangeChance <= pickGroupNum && i.EndRangeChance > pickGroupNum);
 				string pickGroupKey = findGroup.sValue;
 				int endRange = dropMaxRange[pickGroupKey];
-				// A group whose drops were all filtered out has a total of 0. Next(0, 0) returns
-				// 0, Find then matches nothing, and reading sValue from the result throws.
+				// A group whose drops were all filtered out has a total of 0 and is taken out of
+				// the group ranges when the box is built, so it is never drawn here.
 				int selectNum = random.Next(0, endRange);
 				var regists = dropChanceList[pickGroupKey].Find(i => i.StartRangeChance <= selectNum && i.EndRangeChance > selectNum);
            		result = regists.sValue;
