@@ -41,7 +41,7 @@ public class DefenceGameControl : MonoBehaviour
 
     private BaseUnit OriAllyBossUnit;
     private BaseUnit OriEnemyBossUnit;
-    private BaseUnit[] OriFriendUnit;
+    private BaseUnit[] OriFriendUnit = new BaseUnit[0];
     private MainCharacterBase m_MainCharacter;
 
     private BaseUnit UsedAllyBossTower;
