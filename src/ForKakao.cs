@@ -22,10 +22,10 @@ public class ForKakao : MonoBehaviour
         {
             if (_instance == null)
             {
-                // Instance creates the object with new instead of AddComponent, so it is not
-                // attached to any GameObject and Unity MonoBehaviour callbacks will not run on it.
-                _instance = new ForKakao();
-                DontDestroyOnLoad(_instance);
+                // Instance creates its own GameObject and adds the component to it, so Unity
+                // MonoBehaviour callbacks run on it.
+                _instance = new GameObject("ForKakao").AddComponent<ForKakao>();
+                DontDestroyOnLoad(_instance.gameObject);
             }
 
             return _instance;
@@ -240,21 +240,20 @@ public class ForKakao : MonoBehaviour
         // lands under persistentDataPath.
         string capturefile = "capture_for_image_message.png";
         string capturePath = Application.persistentDataPath + "/" + capturefile;
-        // CaptureScreenshot writes the file asynchronously, so the file at capturePath may not
-        // exist yet when SendImageMessage reads it.
-        Application.CaptureScreenshot(capturefile);
-
+        // CaptureScreenshot writes the file asynchronously, so the send waits until the file at
+        // capturePath exists.
         Dictionary<string, string> execParams = new Dictionary<string, string>();
         execParams.Add("nickname", "A Good Friend");
 
         // The first argument is a message template ID; execParams supplies values for that
         // template's placeholders.
+        StartCoroutine(CaptureThenSend(capturefile, capturePath, () =>
         KakaoNativeExtension.Instance.SendImageMessage("1513", friend.userid, capturePath, "itemid=01&count=1", execParams,
             complete += () =>
             { },
             error += (status, message) =>
             { }
-        );
+        )));
     }
 
     public void SendInviteImageMessage(KakaoGameFriends.KakaotalkFriend friend, delegateSendInviteImageMessageComplete complete = null, delegateSendInviteImageMessageError error = null)
@@ -292,10 +291,9 @@ public class ForKakao : MonoBehaviour
     {
         string capturefile = "capture_for_post_story.png";
         string capturePath = Application.persistentDataPath + "/" + capturefile;
-        // Same asynchronous capture as SendImageMessage: the story post may run before the
+        // Same asynchronous capture as SendImageMessage: the story post waits until the
         // screenshot is written.
-        Application.CaptureScreenshot(capturefile);
-
+        StartCoroutine(CaptureThenSend(capturefile, capturePath, () =>
         KakaoNativeExtension.Instance.PostToKakaoStory("This is testing", capturePath, "itemid=03",
             complete += () =>
             {
@@ -303,7 +301,7 @@ public class ForKakao : MonoBehaviour
             },
             error += (status, message) =>
             { }
-        );
+        )));
     }
 
     #region 리더보드
@@ -581,6 +579,17 @@ public class ForKakao : MonoBehaviour
             else
                 LobbyScene.m_bKakaoBtnActive = true;
         }
+    }
+
+    private System.Collections.IEnumerator CaptureThenSend(string capturefile, string capturePath, Action send)
+    {
+        if (System.IO.File.Exists(capturePath)) { System.IO.File.Delete(capturePath); }
+        Application.CaptureScreenshot(capturefile);
+        // A capture that never lands still sends after 5 s, so the SDK's error callback runs.
+        float limit = Time.realtimeSinceStartup + 5f;
+        while (!System.IO.File.Exists(capturePath) && Time.realtimeSinceStartup < limit) { yield return null; }
+        yield return null;
+        send();
     }
 
     private void onTokens(string accessToken, string refreshToken)
