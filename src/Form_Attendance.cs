@@ -22,6 +22,8 @@ public class Form_Attendance : Form_Base {
 
 	private List<Item> m_ItemList;
 
+	private PritaDor.MIEventHandler<PritaDor.ButtonClickEventArgs>[] m_PressHandlers = new PritaDor.MIEventHandler<PritaDor.ButtonClickEventArgs>[10];
+
 	public struct Item
 	{
 		public UILabel lb_Count;
@@ -127,6 +129,14 @@ public class Form_Attendance : Form_Base {
 
 		for(int i=0;i<m_ItemList.Count;i++)
 		{
+			if(m_PressHandlers[i] != null){
+				m_ItemList[i].bt_Item.ButtonPressed -= m_PressHandlers[i];
+				m_PressHandlers[i] = null;
+			}
+		}
+
+		for(int i=0;i<m_ItemList.Count;i++)
+		{
 			if(GameDataManager.Instance.AttendanceInfo.UserAttendanceTable.Count > i){
 				gStruct.UserAttendanceTable t = GameDataManager.Instance.AttendanceInfo.UserAttendanceTable[i];
 
@@ -141,7 +151,7 @@ public class Form_Attendance : Form_Base {
 					m_ItemList[t.iDay-1].sp_Unit.gameObject.SetActive(false);
 					m_ItemList[t.iDay-1].sp_Item.spriteName = t.sContent;
 					// Tooltip opens only for slots not yet stamped; each press toggles it.
-					m_ItemList[t.iDay-1].bt_Item.ButtonPressed+= 
+					m_PressHandlers[t.iDay-1] = 
 						(PritaDor.ButtonClickEventArgs arg , System.Object obj) =>
 					{
 						if(!m_ItemList[t.iDay-1].sp_Mark.gameObject.activeSelf){
@@ -162,6 +172,7 @@ public class Form_Attendance : Form_Base {
 							lb_InfoDesc.text = itemInfo.sDescription;
 						}
 					};
+					m_ItemList[t.iDay-1].bt_Item.ButtonPressed += m_PressHandlers[t.iDay-1];
 				}else if(t.sType == "UNIT"){
 					gStruct.BaseUnitInfo unitInfo = gFunction.SearchUnitInfo(t.sContent);
 					m_ItemList[t.iDay-1].lb_Date.text = t.iDay+GameDataManager.Instance.m_LanguageControl.XMLGetText ("Attendance3");
@@ -171,7 +182,7 @@ public class Form_Attendance : Form_Base {
 					m_ItemList[t.iDay-1].sp_Item.gameObject.SetActive(false);
 					m_ItemList[t.iDay-1].sp_Unit.gameObject.SetActive(true);
 					m_ItemList[t.iDay-1].sp_Unit.spriteName = t.sContent;
-					m_ItemList[t.iDay-1].bt_Item.ButtonPressed+= 
+					m_PressHandlers[t.iDay-1] = 
 						(PritaDor.ButtonClickEventArgs arg , System.Object obj) =>{
 						if(!m_ItemList[t.iDay-1].sp_Mark.gameObject.activeSelf){
 							m_gInformation.SetActive(!m_gInformation.activeSelf);
@@ -190,6 +201,7 @@ public class Form_Attendance : Form_Base {
 							lb_InfoDesc.text = unitInfo.sDescription;
 						}
 					};
+					m_ItemList[t.iDay-1].bt_Item.ButtonPressed += m_PressHandlers[t.iDay-1];
 				}else{
 					m_ItemList[t.iDay-1].lb_Date.text = t.iDay+GameDataManager.Instance.m_LanguageControl.XMLGetText ("Attendance3");
 					m_ItemList[t.iDay-1].lb_Count.gameObject.SetActive(false);

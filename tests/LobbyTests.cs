@@ -185,6 +185,12 @@ namespace Tests
             Wait(1);
             Assert.Equal(0, Gold);
             Assert.Equal(2, GameDataManager.Instance.MessageList.Count(m => m.sMessageType == "GOLD"));
+            // after the reset, a day not yet stamped still shows its item while pressed
+            GameObject day3 = Find("Form_Attendance/Items/Item_2");
+            Engine.Press(day3);
+            Assert.True(IsActive("Form_Attendance/Information"));
+            Engine.Lift(day3);
+            Assert.False(IsActive("Form_Attendance/Information"));
         }
 
         [Fact]
