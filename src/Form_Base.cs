@@ -226,6 +226,11 @@ public abstract class Form_Base : MonoBehaviour
     /// </summary>
     public virtual void Close()
     {
+        if (IsClosing)
+            return;
+
+        IsClosing = true;
+
         GameDataManager.Instance.m_bFormAniState = true;
 
         if (this.FormClosing != null)
@@ -248,14 +253,6 @@ public abstract class Form_Base : MonoBehaviour
         }
         else
             DisposeThis();
-
-        // IsClosing is set only after the close animation has started. A form with no close
-        // animation may already be destroyed before this point, though Destroy takes effect at the
-        // end of the frame.
-        if (IsClosing)
-            return;
-
-        IsClosing = true;
     }
 
     /// <summary>
