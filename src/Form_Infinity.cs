@@ -261,6 +261,7 @@ public class Form_Infinity : Form_Base
         {
             if (!string.IsNullOrEmpty (GameDataManager.Instance.UserInfo.dtLastHeart2Gen))
             {
+                m_gHeartGen.SetActive (true);
                 // Stop by name first so repeated checks never leave two countdowns running.
                 StopCoroutine ("CheckGenTime");
                 StartCoroutine ("CheckGenTime", gFunction.CalcServerTime (GameDataManager.Instance.UserInfo.dtLastHeart2Gen));
@@ -315,6 +316,8 @@ public class Form_Infinity : Form_Base
 
         while (true)
         {
+            lb_HeartGen.text = string.Format ("{0:00}:{1:00}", Math.Max (result, 0) / 60, Math.Max (result, 0) % 60);
+
             // When the countdown ends the server is asked again, and a success restarts the whole
             // check for the next key.
             if (result <= 0)

@@ -186,6 +186,8 @@ namespace Tests
             // The stand-in keeps no accounts, so it grants no key: the client asks once and waits for the day's check.
             Assert.Single(log.ToString().Split('\n'), l => l.Contains("/Login/CheckHeart2"));
             Assert.Equal(2, GameDataManager.Instance.UserInfo.iHeart2);
+            Assert.True(IsActive("Form_Infinity/KeyInfo/Count"));
+            Assert.Equal("00:00", Label("Form_Infinity/KeyInfo/Count/lb_Count"));
 
             RestartInMain();
             Wait(3);
