@@ -549,6 +549,12 @@ public class Form_Main : Form_Base
 		// through the form's open event.
 		MINetworkUtil.Instance.WebConnect ("/Message/GetFriendList", null, delegate(ResultEventArgs ar, object o) {
 			
+			if(!ar.Result)
+			{
+				arg.Button.ClickFinish();
+				return;
+			}
+
 			if(ar.Result)
 			{
 				JSONObject json = (JSONObject)o;
@@ -598,7 +604,11 @@ public class Form_Main : Form_Base
 				// Opening happens in FormClosed.
 				Form_Base form = GameDataManager.Instance.m_cNowOpenSceneControl.GetLastOpenForm();
 
-				if(form.GetComponent<Form_ShopListView>() == null)
+				if(form.GetComponent<Form_ShopListView>() != null)
+				{
+					btn.ClickFinish();
+				}
+				else
 				{
 					// When a character detail form is on top, it is closed first, and the Unit
 					// form under it is the one swapped out.

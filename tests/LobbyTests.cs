@@ -55,6 +55,11 @@ namespace Tests
             Assert.False(IsActive("m_Prefab_MessageBox/bt_Buy"));
             Assert.Equal(5, Cash);
 
+            // another bottom tab waits while the list is open, and still takes a later click
+            Click("bt_Bag");
+            Wait(1);
+            Assert.True(IsActive("Form_ShopListView"));
+
             // A unit box for gold: Form_BoxInfo, then Form_OpenBox draws from TB_Box
             Click("Form_ShopListView/bt_Close");
             Wait(1);
@@ -76,6 +81,10 @@ namespace Tests
             Assert.Equal("50", Label("Form_Shop/Buttons/bt_SpecialBox/Label/lb_Price"));
             Assert.Contains(OpenUnitBox("bt_SpecialBox"), new[] { "U0000010", "U0000108", "U0000211", "U0000306", "U0000410" });
             Assert.Equal(0, Cash);
+            Click("Form_OpenBox/Result/bt_Close");
+            Wait(1);
+            Click("bt_Bag");
+            WaitUntil(() => Form<Form_Inventory>() != null, 5, "the bag");
         }
 
         /// <summary>Buys a box of Form_Shop: its Form_BoxInfo, OK, then Form_OpenBox shows what it drew.</summary>
