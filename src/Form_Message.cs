@@ -164,14 +164,14 @@ public class Form_Message : Form_Base	// 메시지 UI
 		// The "/100" is display text only. This form enforces no limit on the number of messages.
 		lb_Count.text = messageList.Count + "/100";
 
-		// m_iMaxLine is only ever lowered, never restored. After the list shrinks below 10 and
-		// then grows again, the window stays at the smaller size for the life of the form.
-		if(messageList.Count < m_iMaxLine)
-		{
-			m_iMaxLine = messageList.Count;
-		}
-
+		// The first fill is capped at the list length. m_iMaxLine itself keeps its size, so the
+		// window is the same again once the list grows.
 		int LogCount = m_iMaxLine;
+
+		if(messageList.Count < LogCount)
+		{
+			LogCount = messageList.Count;
+		}
 
 		if(messageList.Count == 0)
 		{
