@@ -211,7 +211,7 @@ public class Form_Book : Form_Base
 							
 				// Recycling upward restores the cell just above the active window, at index
 				// m_GridIndex - 33, which must be non-negative.
-				if(m_tScrollView.localPosition.y < ((m_iGridHeight/m_iWidth) * m_GridIndex) - (m_iGridHeight * m_iMaxLine))
+				if(m_tScrollView.localPosition.y < ((m_iGridHeight/m_iWidth) * (m_GridIndex - 1)) - (m_iGridHeight * m_iMaxLine))
 				{
 					if((m_GridIndex - m_iMaxLine * m_iWidth - 1) >= 0)
 					{

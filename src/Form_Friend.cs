@@ -236,7 +236,7 @@ public class Form_Friend : Form_Base {
                     AddGridCell();
             }
             if (m_tScrollView.localPosition.y < 
-                m_iGridHeight / m_iWidth * m_iGridIndex - (m_iGridHeight) * m_iMaxLine) {
+                m_iGridHeight / m_iWidth * (m_iGridIndex - 1) - (m_iGridHeight) * m_iMaxLine) {
                 
                 // Scrolling back up only adds a head row while an earlier data index is still left
                 // to show.

@@ -633,7 +633,7 @@ public class Form_Inventory : Form_Base
 				// Scrolling back below the threshold restores cells at the top, one index at a
 				// time. This only happens while a cell exists above the window (GridIndex - 41 >=
 				// 0).
-				if (m_tScrollView.localPosition.y < m_iGridHeight / m_iWidth * m_GridIndex - m_iGridHeight * m_iMaxLine)
+				if (m_tScrollView.localPosition.y < m_iGridHeight / m_iWidth * (m_GridIndex - 1) - m_iGridHeight * m_iMaxLine)
 				{	
 					if( m_GridIndex - m_iMaxLine * m_iWidth - 1  >= 0)
 					{

@@ -123,7 +123,7 @@ public class Form_Invite : Form_Base
                 if (m_GridIndex < m_FriendList.Count)
                     AddGridCell();
             }
-            if (m_tScrollView.localPosition.y < ((m_iGridHeight / m_iWidth) * m_GridIndex) - (m_iGridHeight * m_iMaxLine))
+            if (m_tScrollView.localPosition.y < ((m_iGridHeight / m_iWidth) * (m_GridIndex - 1)) - (m_iGridHeight * m_iMaxLine))
             {
                 if ((m_GridIndex - (m_iMaxLine * m_iWidth) - 1) >= 0)
                     AddGridCell(false);

@@ -357,8 +357,8 @@ public class Form_Message : Form_Base	// 메시지 UI
 		{
 			// Cells are added while the view's y has scrolled past the bottom edge of the active
 			// window (row m_GridIndex minus m_iMaxLine rows), and removed when it moves back above
-			// it. With 150-pixel rows and 10 lines, at m_GridIndex 12 the threshold is 150*12 -
-			// 1500 = 300.
+			// the edge one row up. With 150-pixel rows and 10 lines, at m_GridIndex 12 the
+			// threshold is 150*12 - 1500 = 300.
 			if((m_tScrollView.localPosition.y > m_iGridHeight / m_iWidth * m_GridIndex - m_iGridHeight * m_iMaxLine) && m_GridIndex < messageList.Count)
 			{
 				AddGridCell(true);
@@ -366,7 +366,7 @@ public class Form_Message : Form_Base	// 메시지 UI
 
 			// The second guard stops upward recycling before the row at the top of the window
 			// would drop below index 0.
-			if((m_tScrollView.localPosition.y < m_iGridHeight / m_iWidth * m_GridIndex - m_iGridHeight * m_iMaxLine) && (m_GridIndex - m_iMaxLine * m_iWidth - 1 >= 0))
+			if((m_tScrollView.localPosition.y < m_iGridHeight / m_iWidth * (m_GridIndex - 1) - m_iGridHeight * m_iMaxLine) && (m_GridIndex - m_iMaxLine * m_iWidth - 1 >= 0))
 			{
 				AddGridCell(false);
 			}

@@ -235,7 +235,7 @@ public class Form_NoticeList : Form_Base
 
             if (
                 m_tScrollView.localPosition.y <
-                ((float)m_iGridHeight) / ((float)m_iWidth) * ((float)m_GridIndex) - ((float)(m_iGridHeight * m_iMaxLine))
+                ((float)m_iGridHeight) / ((float)m_iWidth) * ((float)(m_GridIndex - 1)) - ((float)(m_iGridHeight * m_iMaxLine))
                 && m_GridIndex - m_iMaxLine * m_iWidth - 1 >= 0)
             {
                 // Scrolling up: bring back the row above the window, but only while its index is

@@ -180,7 +180,7 @@ public class Form_Quest : Form_Base
                 AddGridCell();
             }
 
-            if ((m_tScrollView.localPosition.y < m_iGridHeight / m_iWidth * m_GridIndex - m_iGridHeight * m_iMaxLine) && (m_GridIndex - m_iMaxLine * m_iWidth - 1) >= 0)
+            if ((m_tScrollView.localPosition.y < m_iGridHeight / m_iWidth * (m_GridIndex - 1) - m_iGridHeight * m_iMaxLine) && (m_GridIndex - m_iMaxLine * m_iWidth - 1) >= 0)
             {
                 AddGridCell(false);
             }
