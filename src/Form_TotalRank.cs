@@ -142,7 +142,7 @@ public class Form_TotalRank : Form_Base {
 			}
 
 			//현재 위치가 fist grid 앞에 있으면 추가
-			if (m_tScrollView.localPosition.y < (m_iGridHeight / m_iWidth) * m_GridIndex - m_iGridHeight * m_iMaxLine) {
+			if (m_tScrollView.localPosition.y < (m_iGridHeight / m_iWidth) * (m_GridIndex - 1) - m_iGridHeight * m_iMaxLine) {
 				// The index above the window is GridIndex - maxLine - 1; adding upward stops at
 				// row 0.
 				if (m_GridIndex - m_iMaxLine * m_iWidth - 1 >= 0) {
