@@ -152,7 +152,7 @@ public class Form_VIP : Form_Base
 
 	void bt_Right_ButtonClicked(ButtonClickEventArgs e, object addArg)
 	{
-		VIPListInit(scrollView.transform.childCount+1);
+		VIPListInit(Mathf.Min(scrollView.transform.childCount+1, VipItemList.Count));
 		e.Button.ClickFinish();		
 	}
 
