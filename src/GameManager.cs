@@ -415,7 +415,7 @@ public class GameManager : MonoBehaviour
         }
         int m_iUnitCreateCost = CreateUnitOrigin.GetCreateCost;
 
-        while (true) {
+        while (!m_bGameFinished) {
             int m_iElementalValue = GetElementalValue(ElementalType);
 
             if(GameDataManager.Instance.m_bInfinityRecoveryItemCreate && GameDataManager.Instance.m_bInfinityStageState)

@@ -216,7 +216,7 @@ namespace Tests
         }
 
         [Fact]
-        public void AFullGaugeFieldsTheSlotsUnit_UpToTheElementsLimit()
+        public void AFullGaugeFieldsTheSlotsUnit_UpToTheElementsLimit_UntilTheStageIsOver()
         {
             PlayStage(2, stars: 1);
             BaseUnit sword = Defence.GetElementalUnitInfo(GameManager.Elemental.SWORD);
@@ -229,6 +229,14 @@ namespace Tests
             Assert.Contains(Defence.GetAliveUnitList(DefenceGameControl.BaseCamp.Ally), u => u.GetUnitCode == "U0000001");
             Wait(2 * DefenceGameControl.CreateMaxUnitCount + 4);
             Assert.Equal(DefenceGameControl.CreateMaxUnitCount, Defence.GetCreateUnitCount((int)GameManager.Elemental.SWORD));
+
+            // once the stage is over, a full gauge fields no more units
+            TowerFalls();
+            BaseUnit arrow = Defence.GetElementalUnitInfo(GameManager.Elemental.ARROW);
+            Game.AddElementalValue(GameManager.Elemental.ARROW, arrow.GetCreateCost);
+            int gauge = Game.GetElementalValue(GameManager.Elemental.ARROW);
+            Wait(1);
+            Assert.Equal(gauge, Game.GetElementalValue(GameManager.Elemental.ARROW));
         }
     
         [Fact]
@@ -382,13 +390,19 @@ namespace Tests
         }
 
         /// <summary>The stage map to the stage's result, lost by the tower falling.</summary>
-        void LoseStage(int stage)
+        /// <summary>The ally tower takes a deadly blow and its death clip ends: the stage is lost.</summary>
+        void TowerFalls()
         {
-            EnterStage(stage);
             BaseUnit tower = Defence.GetAllyBoss;
             tower.SetHp(tower.GetMaxHp * 100, null, false);
             Engine.FireEvent(tower.GetAnimationScripts.gameObject, "UnitDeathEvent");
             WaitUntil(() => IsActive(UI + "Result/bt_Close"), 20, "the result");
+        }
+
+        void LoseStage(int stage)
+        {
+            EnterStage(stage);
+            TowerFalls();
             Wait(3);
             Assert.False(GameDataManager.Instance.m_bStageClear);
             Click(UI + "Result/bt_Close");
