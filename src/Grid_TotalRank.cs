@@ -62,8 +62,10 @@ public class Grid_TotalRank : Form_Base
 				// texture.
 				if (m_MyRank.sPlatformURL == null || m_MyRank.sPlatformURL.Equals("")) {
 						sp_Profile.spriteName = m_MyRank.sCharacterNo;
+						sp_Profile.gameObject.SetActive (true);
 						tx_Profile.gameObject.SetActive (false);
 				} else {
+						tx_Profile.gameObject.SetActive (true);
 						StartCoroutine (gFunction.GetProfileImage (m_MyRank.sPlatformURL, tx_Profile));
 						sp_Profile.gameObject.SetActive (false);
 				}
