@@ -2,7 +2,7 @@ using UnityEngine;
 
 /// <summary>
 /// Device bridge component kept across scene loads. Instance only returns the static field, which
-/// this class only ever sets to null, from ClearInstance and OnDestroy.
+/// Awake sets and ClearInstance and OnDestroy reset to null.
 /// </summary>
 public class IOSDevice : MonoBehaviour
 {
@@ -22,6 +22,7 @@ public class IOSDevice : MonoBehaviour
 
     void Awake()
     {
+        _instance = this;
         DontDestroyOnLoad(gameObject);
     }
 
