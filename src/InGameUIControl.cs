@@ -641,6 +641,10 @@ public class InGameUIControl : MonoBehaviour {
 	//	block crush button
 	public void BlockCrushBtnClicked( ButtonClickEventArgs arg, System.Object obj )
 	{
+		if(GameDataManager.Instance.m_cGameManager.GetFeverMode) {
+			arg.Button.ClickFinish();
+			return;
+		}
 		// Owned stock is spent first. Gold is charged only when stock is 0, and the gold package
 		// opens only when both run short.
 		int Cnt = MonoSingleton<SLDatabase>.Instance.tbShop.GetShopItemCount("P0000001");
@@ -2165,8 +2169,8 @@ public class InGameUIControl : MonoBehaviour {
 
 	private void PlayerCrushEffect(GameObject obj)
 	{
-		// During fever the crush item does nothing, yet the caller has already taken the stock or
-		// gold.
+		// During fever the crush item does nothing, and the caller declines the press before
+		// taking stock or gold.
 		if(!GameDataManager.Instance.m_cGameManager.GetFeverMode) {
 			gFunction.UMEventReport(gConstant.UMEventType.USE_PROP, "Crush", 0);
 			GameDataManager.Instance.m_cPuzzleGameControl.CrushAllBlock();

@@ -255,6 +255,10 @@ namespace Tests
             Assert.True(Game.AddFeverGage(1));
             Assert.True(Puzzle.FeverMode);
             Assert.Equal(1, Game.GetFeverCount);
+            // the block crush does nothing in fever, so it takes no stock
+            Db.tbShop.HandleShopItem("P0000001", true, 1);
+            Click(UI + "m_tItemButtons/bt_Item_0");
+            Assert.Equal(1, Db.tbShop.GetShopItemCount("P0000001"));
             Wait(9.5f);
             Assert.True(Game.GetFeverMode);
             Wait(1);
