@@ -318,7 +318,7 @@ public class InventoryTable : BaseTable
         string sNeedCount = GameDataManager.Instance.BaseItemInfoList.Find(obj => obj.sItemCode == itemCode).sEtc2;
         // When sEtc2 is empty, one item is used per opening. Otherwise that many are needed and
         // spent.
-        int iNeedCount = sNeedCount == null ? 1 : int.Parse(sNeedCount);
+        int iNeedCount = string.IsNullOrEmpty(sNeedCount) ? 1 : int.Parse(sNeedCount);
         if (GetInt(itemCode) < iNeedCount)
         {
             return false;
