@@ -272,7 +272,7 @@ public class Form_Infinity : Form_Base
                 // countdown starts.
                 MINetworkUtil.Instance.WebConnect ("/Login/CheckHeart2", null, delegate(PritaDor.ResultEventArgs arg, object obj)
                 {
-                    UnityEngine.Debug.Log (arg.ToString () + "///////" + obj.ToString ());
+                    UnityEngine.Debug.Log (arg.ToString () + "///////" + obj);
 
                     if (CheckHeartCount ())
                     {

@@ -90,6 +90,15 @@ public class MINetworkUtil : MonoBehaviour
                  SetLoadingBox(false);
 
 
+                 if (arg.UserObject == null)
+                 {
+                     if (eventHandler != null)
+                     {
+                         eventHandler(new PritaDor.ResultEventArgs(false), null);
+                     }
+                     return;
+                 }
+
                  // The reply must be a JSON object. Only Result is read unconditionally.
                  JSONObject resultValue = new JSONObject(arg.UserObject.ToString());
                  JSONObject resultMessage = resultValue.GetField("Message");
@@ -451,7 +460,7 @@ public class MINetworkUtil : MonoBehaviour
     /// <param name="json"></param>
     private void SetUnitCollectionInfo(JSONObject json)
     {
-        // Fully replaced on every call. A [null] entry is not skipped here.
+        // Fully replaced on every call. A [null] entry is skipped.
         GameDataManager.Instance.UnitCollectionList.Clear();
 
         for (int i = 0; i < json.list.Count; i++)
@@ -459,6 +468,8 @@ public class MINetworkUtil : MonoBehaviour
             gStruct.UnitCollection tempUnitInfo = new gStruct.UnitCollection();
 
             JSONObject tempUnitObject = (JSONObject)json.list[i];
+            if (tempUnitObject == null || tempUnitObject.ToString().ToUpper() == "NULL")
+                continue;
 
             tempUnitInfo.ID = (int)tempUnitObject.GetField("ID").n;
             tempUnitInfo.sUnitNo = tempUnitObject.GetField("sUnitNo").str;
