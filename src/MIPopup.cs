@@ -10,15 +10,16 @@ public class MIPopup
 {
     public void Remove(GameObject obj)
     {
-        // The layer only drops when the object was actually in the list; an empty list always
-        // resets it to 0.
+        // The layer only drops when the object was the most recently created form in the list; an
+        // empty list always resets it to 0.
+        int index = m_CreateFormList.IndexOf(obj);
         bool tempBool = m_CreateFormList.Remove(obj);       
 
         if (tempBool == false)
         {
             Debug.Log("remove false : " + m_CreateFormList.Count + " obj is : " + obj);
         }
-        else
+        else if (index == m_CreateFormList.Count)
         {
             m_iCurrentLayer--;
         }
