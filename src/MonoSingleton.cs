@@ -11,9 +11,9 @@ public abstract class MonoSingleton<T> : MonoBehaviour where T : MonoSingleton<T
 				if(m_Instance == null){
 					m_Instance = new GameObject(typeof(T).ToString(), typeof(T)).GetComponent<T>(); 
 					DontDestroyOnLoad(m_Instance);
+				} else {
+					m_Instance.Init();
 				}
-				
-				m_Instance.Init();
 			}
 			return m_Instance; 
 		}
