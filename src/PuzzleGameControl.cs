@@ -1206,7 +1206,7 @@ public class PuzzleGameControl : MonoBehaviour
                         // The longest possible chain is chosen.
                         if (newlist.Count > choicelist.Count)
                         {
-                            choicelist = newlist;
+                            choicelist = new List<Block_Base>(newlist);
                         }
                     }
                     // The chosen chain goes through CheckResult as if it had been traced by touch.
