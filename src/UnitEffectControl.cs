@@ -142,7 +142,7 @@ public class UnitEffectControl : MonoBehaviour
         if (TargetUnit.GetAliveState == true)
         {   
             //타입에 맞는 디버프 이펙트를 활성화
-            GameObject ef = UsedBuffEffectList.Find(m => !m.gameObject.activeSelf && m.name == BuffEffectType.ToString());
+            GameObject ef = UsedBuffEffectList.Find(m => m != null && !m.gameObject.activeSelf && m.name == BuffEffectType.ToString());
 
             if (ef != null)
             {
@@ -201,7 +201,7 @@ public class UnitEffectControl : MonoBehaviour
     //해당 촤표에 디버프 이펙트 적용
     public void SetBuffEffect(BuffEffectType BuffEffectType, float m_fEffectDelayTime, Vector3 m_Position)
     {
-        GameObject obj = UsedBuffEffectList.Find(m => !m.gameObject.activeSelf && m.name == BuffEffectType.ToString());
+        GameObject obj = UsedBuffEffectList.Find(m => m != null && !m.gameObject.activeSelf && m.name == BuffEffectType.ToString());
 
         if (obj != null)
         {
@@ -245,6 +245,11 @@ public class UnitEffectControl : MonoBehaviour
         // If the target is destroyed before this ends, the effect is destroyed with it and drops
         // out of use.
         yield return new WaitForSeconds(m_fDelayTime);
+        if (obj == null)
+        {
+            UsedBuffEffectList.RemoveAll(m => m == null);
+            yield break;
+        }
         // Returning to the root first keeps a pooled copy from being taken along when the unit is
         // later removed.
         obj.transform.parent = Root_BuffEffect;
