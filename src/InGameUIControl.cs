@@ -1415,12 +1415,11 @@ public class InGameUIControl : MonoBehaviour {
 			int num = MonoSingleton<SLDatabase>.Instance.tbConfig.GetInt("INFINITY_DROP_COUNT_RATE", 3);
 			
 			var lists = MonoSingleton<SLDatabase>.Instance.tbInfinity.infinityRewads.FindAll(i => i.iChance != 0);
-			// The comparer returns −1 or 0, never 1. Its ordering is only as reliable as List.Sort
-			// allows for that input.
+			// Lower chances first.
 			lists.Sort((x, y) => {
 				if(x.iChance < y.iChance)
 					return -1;
-				else return 0;
+				else return x.iChance > y.iChance ? 1 : 0;
 			});
 			
 			// Draws scale with cleared waves. With num 3 and wave 25 that is 72 draws.

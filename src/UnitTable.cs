@@ -376,9 +376,9 @@ public class UnitTable : BaseTable
 			
 			materialDefault.Add( item );
 		}
-		// This comparer never returns 1, so it is not a consistent ordering and the result of the
-		// sort is not guaranteed. It is meant to put lower drop chances first.
-		materialDefault.Sort(delegate(MaterialDefault x, MaterialDefault y) { if ( x.iDropChance < y.iDropChance ) return -1; else return 0; });
+		// This comparer is a consistent ordering on drop chance, so the result of the sort is
+		// well defined. It is meant to put lower drop chances first.
+		materialDefault.Sort(delegate(MaterialDefault x, MaterialDefault y) { return x.iDropChance.CompareTo( y.iDropChance ); });
 	}
 	
 	void SetMaterialSlot()
@@ -415,7 +415,7 @@ public class UnitTable : BaseTable
 			
 			materialSlot.Add( item );
 		}
-		materialSlot.Sort(delegate(MaterialSlot x, MaterialSlot y) { if ( x.iDropChance < y.iDropChance ) return -1; else return 0; });
+		materialSlot.Sort(delegate(MaterialSlot x, MaterialSlot y) { return x.iDropChance.CompareTo( y.iDropChance ); });
 	}
 	
 	void SetMaterialSpecial()
@@ -452,7 +452,7 @@ public class UnitTable : BaseTable
 			
 			materialSpecial.Add( item );
 		}
-		materialSpecial.Sort(delegate(MaterialSpecial x, MaterialSpecial y) { if ( x.iDropChance < y.iDropChance ) return -1; else return 0; });
+		materialSpecial.Sort(delegate(MaterialSpecial x, MaterialSpecial y) { return x.iDropChance.CompareTo( y.iDropChance ); });
 	}
 	
 	/// <summary>
