@@ -38,9 +38,10 @@ public class Unit_Skill_Curse : UnitSkillBase
             // Lerp progress is elapsed time times m_fVV, scaling the caster's distance by 1/640
             // against the path length. It is not clamped past 1 beyond what Lerp itself does.
             transform.position = Vector3.Lerp(m_vStartPosition, m_vEndPosition, (Time.time - m_fStartTime) * m_fVV);
-            // The hit check compares against the target's current position. If the target moves
-            // off the path, the loop never breaks.
-            if (gFunction.Vector3ForVector2Distance(transform.position, m_TargetUnit.transform.position) < 0.01f)
+            // The hit check compares against the target's current position, or ends once the
+            // projectile has reached the end of its path.
+            if (gFunction.Vector3ForVector2Distance(transform.position, m_TargetUnit.transform.position) < 0.01f
+                || (Time.time - m_fStartTime) * m_fVV >= 1f)
             {
                 SetDamage();
                 break;
