@@ -120,8 +120,18 @@ public class Unit_Summoner : ShotDistanceUnit
 	//유닛 라이브 
 	private IEnumerator SummonLiveTime()
 	{
-		yield return new WaitForSeconds(AO_Summoner.m_fValue1); 
+		BaseUnit summon=m_SummonMonster;
+		float elapsed=0f;
+		while(elapsed<AO_Summoner.m_fValue1)
+		{
+			if(summon==null||summon!=m_SummonMonster||!summon.GetAliveState)
+			{
+				yield break;
+			}
+			yield return null;
+			elapsed+=Time.deltaTime;
+		}
 		// The summon is killed when its lifetime runs out, even if it is still fighting.
-		m_SummonMonster.SetDeathEvent();
+		summon.SetDeathEvent();
 	} 
 }
