@@ -812,7 +812,7 @@ public class gFunction : MonoBehaviour
     {
         if (string.IsNullOrEmpty(GameDataManager.Instance.UserInfo.sCustomString) || !GameDataManager.Instance.UserInfo.sCustomString.Contains("Tuto_" + num + "/"))
         {
-            if (before == -1 || GameDataManager.Instance.UserInfo.sCustomString.Contains("Tuto_" + before + "/"))
+            if (before == -1 || (!string.IsNullOrEmpty(GameDataManager.Instance.UserInfo.sCustomString) && GameDataManager.Instance.UserInfo.sCustomString.Contains("Tuto_" + before + "/")))
             {
                 GameDataManager.Instance.m_cNowOpenSceneControl.OpenTutorial(num);
                 return true;
