@@ -10,8 +10,8 @@ using FormName = BaseSceneControl.FormName;
 namespace Tests
 {
     /// <summary>
-    /// The forms that no button of this build opens (issue 13): each opens through its FormName and its main button runs to
-    /// its end, on local data or against the game server stand-in. And the Kakao login button of the Login scene (issue 4).
+    /// The forms that no button of this build opens: each opens through its FormName and its main button runs to
+    /// its end, on local data or against the game server stand-in. And the Kakao login button of the Login scene.
     /// </summary>
     public class FormsTests : GameTest
     {

@@ -5,7 +5,7 @@ using Xunit;
 
 namespace Tests
 {
-    /// <summary>Slips that gave wrong results (issue 7), each seen where the game shows it.</summary>
+    /// <summary>Slips that gave wrong results, each seen where the game shows it.</summary>
     public class SlipTests : GameTest
     {
         [Fact]

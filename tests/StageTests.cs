@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Tests
 {
-    /// <summary>Issue 9: a stage from the map to its result and back.</summary>
+    /// <summary>A stage from the map to its result and back.</summary>
     public class StageTests : GameTest
     {
         const string StageItem = "Form_StageItem";
