@@ -911,7 +911,7 @@ public class DefenceGameControl : MonoBehaviour
 
     private void InitPreCreateUnit(BaseUnit unit, string UnitName)
     {
-        unit.m_iEquipMark = 10;
+        unit.m_iEquipMark = (int)gConstant.Mark.NONE;
         UsedAllUnit.Add(unit);
         unit.transform.parent = Root_Unit;
 
@@ -1550,8 +1550,8 @@ public class DefenceGameControl : MonoBehaviour
     {
         if (unit != null && state == true)
         { 
-            // Merged units (mark 10) and "Special" units do not count toward the per-type cap.
-            if( unit.m_iEquipMark == 10 || unit.m_sMark == "Special")
+            // Merged units (mark NONE) and "Special" units do not count toward the per-type cap.
+            if( unit.m_iEquipMark == (int)gConstant.Mark.NONE || unit.m_sMark == "Special")
             {
                 return;
             }
@@ -1644,8 +1644,8 @@ public class DefenceGameControl : MonoBehaviour
                         DeathOriUnitPlust(unit, m_PlusUnit, 3);
                         m_PlusUnit.transform.parent = Root_Unit;
                         this.InitPosition(m_PlusUnit, BaseCamp.Ally, unit.tag);
-                        // Mark 10 keeps the merged unit out of the type caps.
-                        m_PlusUnit.m_iEquipMark = 10;
+                        // Mark NONE keeps the merged unit out of the type caps.
+                        m_PlusUnit.m_iEquipMark = (int)gConstant.Mark.NONE;
                         m_PlusUnit.SetStatus(CreateDragonUnitInfo(unit));                    
                         m_PlusUnit.SetAlive(true);
                     }                    
@@ -1674,7 +1674,7 @@ public class DefenceGameControl : MonoBehaviour
                         DeathOriUnitPlust(unit, m_PlusUnit, 3);
                         m_PlusUnit.transform.parent = Root_Unit;
                         this.InitPosition(m_PlusUnit, BaseCamp.Ally, unit.tag);
-                        m_PlusUnit.m_iEquipMark = 10;
+                        m_PlusUnit.m_iEquipMark = (int)gConstant.Mark.NONE;
                         m_PlusUnit.SetStatus(CreateAsuraUnitInfo(unit));
                         m_PlusUnit.SetAlive(true);
                     }
@@ -1716,7 +1716,7 @@ public class DefenceGameControl : MonoBehaviour
         for (int i = 0; i < DeathCount; i++)
         {
             // The merged unit records the type slots of the three units it consumed. Counting them
-            // is skipped only if they already carry mark 10.
+            // is skipped only if they already carry mark NONE.
             PlusUnit.CreateUnitSlot.Add(DeathList[i].m_iEquipMark);
             // Passing true here does not free the cap. For an ordinary unit it counts the unit's
             // type again.
