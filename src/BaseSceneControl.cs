@@ -320,21 +320,21 @@ public class BaseSceneControl : MonoBehaviour
 
     public TutorialControl OpenTutorial(int num, MIFormEvent additionalEventOpenForm = null)
     {
-        TutorialControl cartoon = MIPopup.ShowForm(m_PrefabContainer.GetTutorialPrefab(num), m_tFormContainer).GetComponent<TutorialControl>();
+        TutorialControl tutorial = MIPopup.ShowForm(m_PrefabContainer.GetTutorialPrefab(num), m_tFormContainer).GetComponent<TutorialControl>();
         if (additionalEventOpenForm != null)
         {
-            cartoon.FormOpened += additionalEventOpenForm;
+            tutorial.FormOpened += additionalEventOpenForm;
         }
         // The flag stays true until this tutorial's FormClosing runs; it is cleared only there.
         TWGiftManager.TutorialShow = true;
-        cartoon.FormClosing += (o, e) =>
+        tutorial.FormClosing += (o, e) =>
         {
             TWGiftManager.TutorialShow = false;
-            m_CreateFormList.Remove(cartoon);
+            m_CreateFormList.Remove(tutorial);
         };
-        m_CreateFormList.Add(cartoon);
+        m_CreateFormList.Add(tutorial);
 
-        return cartoon;
+        return tutorial;
     }
 
 	protected string GetFormPrefabName( FormName name )
