@@ -393,7 +393,6 @@ namespace Tests
             WaitUntil(() => IsActive("StageMap_0/2/2"), 10, "the stage map again");
         }
 
-        /// <summary>The stage map to the stage's result, lost by the tower falling.</summary>
         /// <summary>The ally tower takes a deadly blow and its death clip ends: the stage is lost.</summary>
         void TowerFalls()
         {
@@ -403,6 +402,7 @@ namespace Tests
             WaitUntil(() => IsActive(UI + "Result/bt_Close"), 20, "the result");
         }
 
+        /// <summary>The stage map to the stage's result, lost by the tower falling.</summary>
         void LoseStage(int stage)
         {
             EnterStage(stage);
