@@ -90,7 +90,7 @@ public class AndroidDevice : MonoBehaviour
         get
         {
             // Lookup order: cached field, then an existing scene object, then a new GameObject.
-            // Init runs only on that last path.
+            // Init runs on both of the last two paths.
             if (_instance == null)
             {
                 _instance = FindObjectOfType(typeof(AndroidDevice)) as AndroidDevice;
@@ -99,8 +99,8 @@ public class AndroidDevice : MonoBehaviour
                     // The object is named "AndroidDevice"; native callbacks sent by object name
                     // need that exact name.
                     _instance = new GameObject("AndroidDevice").AddComponent<AndroidDevice>();
-                    Init();
                 }
+                Init();
             }
 
             return _instance;

@@ -26,6 +26,15 @@ namespace Tests
         }
 
         [Fact]
+        public void ADeviceObjectAlreadyInTheSceneStillReachesTheActivity()
+        {
+            new GameObject("AndroidDevice").AddComponent<AndroidDevice>();
+            StartGame();
+            WaitUntil(() => IsActive("Cartoon_0_0"), 30, "the intro cartoon in the lobby");
+            Assert.Contains(Device.Calls, c => c.StartsWith("GetSoundState("));
+        }
+
+        [Fact]
         public void LoadingShowsAUnitOrATipThenLoadsTheSceneAskedFor()
         {
             StartGame();
